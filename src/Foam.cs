@@ -1,0 +1,27 @@
+using System;
+
+using UnityEngine;
+
+[Serializable]
+[AddComponentMenu("Hero/Foam")]
+public class Foam : MonoBehaviour {
+	/// <summary>
+	/// Sent on every physics step while the hero stays inside the trigger.
+	/// </summary>
+	public virtual void OnTriggerStay(Collider other) {
+		HeroController charmessenger =
+			(HeroController)other.GetComponent(typeof(HeroController));
+		if (charmessenger != null)
+			charmessenger.InFoam();
+	}
+
+	/// <summary>
+	/// Only colliders that carry a HeroController are told.
+	/// </summary>
+	public virtual void OnTriggerExit(Collider other) {
+		HeroController charmessenger =
+			(HeroController)other.GetComponent(typeof(HeroController));
+		if (charmessenger != null)
+			charmessenger.LeftFoam();
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public enum TriggerCreateAction
+{
+	none,
+	activateAll,
+	deactivateAll,
+	activateFollowers,
+	deactivateFollowers,  
+}
