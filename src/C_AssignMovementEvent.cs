@@ -16,7 +16,7 @@ public class C_AssignMovementEvent : C_MultiTargetEvent {
 	/// under each target, and expects each to carry ScriptedMovementController and
 	/// FollowerDeactivator.
 	/// </summary>
-	public override void Execute() {			
+	public virtual void Execute() {			
 		if(affectOnlyFollowers){
 			for(int i=0;i<targets.Length;i++){
 				if(targets[i]==null)continue;

@@ -408,7 +408,7 @@ public class FollowerController : MonoBehaviour {
 					    heroCommand = true;
 					}
 				}
-				if (MainMenu.LadTyCheatsEnabled){
+				if (MainMenu.NorteZoCheatsEnabled){
 				    if (Time.time - HeroController.lastDoubleclickTime < maxTimeWithoutHero / 4.0f){
 	 			        lastTimeInsideInfluence = Time.time;
 			            DoubleclickBehavior();
@@ -948,7 +948,7 @@ public class FollowerController : MonoBehaviour {
 			if (fDestr != null)
 				if (fDestr.responsibleScript != null)
 					if (fDestr.responsibleScript.generatorManager != null)
-					fDestr.responsibleScript.generatorManager.RegisterFollower(myTransform, (int)followerType);
+					fDestr.responsibleScript.generatorManager.RegisterFollower(myTransform, followerType == FollowerType.antifollower);
 	}
 
 	public void SetStinkArea(StinkArea sArea){

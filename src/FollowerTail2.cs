@@ -31,12 +31,12 @@ public class FollowerTail2 : UnityEngine.MonoBehaviour
     private UnityEngine.Vector3[] tailPointPos;
     private UnityEngine.Transform myTransform;
 
-    public override void Start()
+    public virtual void Start()
     {
         Init();
     }
 
-    public override void Init()
+    public virtual void Init()
     {
         myTransform = transform;
 
@@ -59,7 +59,7 @@ public class FollowerTail2 : UnityEngine.MonoBehaviour
         maxSpeedSq = followerMovement.GetMaxSpeedSq();
     }
 
-    public override void SetEnabled(bool enabled)
+    public virtual void SetEnabled(bool enabled)
     {
         if (lineRenderer == null || tailPointPos == null)
             Init();
@@ -99,7 +99,7 @@ public class FollowerTail2 : UnityEngine.MonoBehaviour
         lineRenderer.UpdateMesh();
     }
 
-    public override void Update()
+    public virtual void Update()
     {
         var myUp = myTransform.up;
         // Square root of the speed ratio, times 1.3. At full speed the phase advances 35 * (1.3 *
@@ -139,7 +139,7 @@ public class FollowerTail2 : UnityEngine.MonoBehaviour
 
     }
 
-    public override void SetWidth(float w)
+    public virtual void SetWidth(float w)
     {
         if (lineRenderer == null)
             Init();
@@ -152,7 +152,7 @@ public class FollowerTail2 : UnityEngine.MonoBehaviour
         lineRenderer.SetWidth(multipliers);
     }
 
-    public override void Main()
+    public virtual void Main()
     {
     }
 }

@@ -160,7 +160,7 @@ public class GUIController : MonoBehaviour
 	}
 	public virtual void OnGUI()
 	{
-		if (MainMenu.LadTyCheatsEnabled)
+		if (MainMenu.NorteZoCheatsEnabled)
 		{
 			Event e = Event.current;
 			if (e.clickCount == 2)

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// The main menu's screens.
+/// </summary>
+public enum MenuScreen
+{
+	main,
+	levels,
+	about
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// What a powerup gives when taken.
+/// </summary>
+public enum PowerupType
+{
+	heroHeal
+}
