@@ -40,7 +40,10 @@ public class Object {
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				found.AddRange(go.components.Where(type.IsInstanceOfType));
 			}
-		return found.ToArray();
+		// Typed as asked, so callers may cast it to an array of that type, as in Unity.
+		Array typed = Array.CreateInstance(type, found.Count);
+		for (int i = 0; i < found.Count; ++i) typed.SetValue(found[i], i);
+		return (Object[])typed;
 	}
 }
 

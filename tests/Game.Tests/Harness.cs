@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using Example;
 using UnityEngine;
 using Xunit;
 
@@ -9,9 +13,58 @@ namespace Game.Tests {
 	public abstract class EngineTest {
 		protected EngineTest() {
 			Engine.Reset();
+			ResetStatics();
 			Debug.output = TextWriter.Null;
 			PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-prefs.txt");
 			PlayerPrefs.DeleteAll();
 		}
+
+		/// <summary>The game's static fields as the program starts, put back before each test.</summary>
+		static readonly Dictionary<FieldInfo, object> statics = typeof(MainMenu).Assembly.GetTypes()
+			.Where(t => !t.IsGenericTypeDefinition)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly)
+			.ToDictionary(f => f, f => f.GetValue(null));
+
+		static void ResetStatics() {
+			foreach (KeyValuePair<FieldInfo, object> s in statics) s.Key.SetValue(null, s.Value);
+		}
+
+		protected static void Run(float seconds) { Engine.Run(seconds); }
+
+		/// <summary>Registers the example's scenes and starts scene <paramref name="scene"/>.</summary>
+		protected static void Start(int scene) {
+			Scenes.Register();
+			Engine.Start(scene);
+		}
+
+		/// <summary>A press and release at a screen point, as a finger tap.</summary>
+		protected static void Tap(float x, float y) {
+			Input.SetMouse(new Vector2(x, y), true);
+			Run(0.1f);
+			Input.SetMouse(new Vector2(x, y), false);
+			Run(0.1f);
+		}
+
+		protected static void Drag(Vector2 from, Vector2 to) {
+			for (int i = 0; i <= 10; ++i) { Input.SetMouse(Vector2.Lerp(from, to, i / 10f), true); Engine.Frame(); }
+			Input.SetMouse(to, false);
+			Run(0.1f);
+		}
+
+		protected static void Key(KeyCode key) {
+			Input.SetKey(key, true); Engine.Frame();
+			Input.SetKey(key, false); Engine.Frame();
+		}
+
+		/// <summary>The screen point where the main camera sees a world point.</summary>
+		protected static Vector2 ScreenOf(Vector3 world) {
+			Vector3 v = Camera.main.WorldToViewportPoint(world);
+			return new Vector2(v.x * Screen.width, v.y * Screen.height);
+		}
+
+		protected static bool Drawn(string content) { return GUI.drawCalls.Any(c => c.content == content); }
+
+		protected static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
 	}
 }
