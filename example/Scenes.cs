@@ -130,8 +130,145 @@ public static class Scenes {
 	}
 
 	// ------------------------------------------------------------ scenes 3 and on: levels
+	/// <summary>A prefab: built like a scene object, then taken out of the scene.</summary>
+	public static GameObject Prefab(string name, Action<GameObject> build) {
+		var go = new GameObject(name);
+		build(go);
+		return Engine.MakePrefab(go);
+	}
+
+	public static Rigidbody Body(GameObject go, float mass, float drag) {
+		var rb = Add<Rigidbody>(go);
+		rb.mass = mass;
+		rb.drag = drag;
+		rb.useGravity = false;
+		rb.constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
+		return rb;
+	}
+
+	static GameObject Blast<T>(string name) where T : Component {
+		return Prefab(name, go => {
+			Add<T>(go);
+			Visual(go, name);
+			var c = Add<SphereCollider>(go);
+			c.isTrigger = true;
+			c.radius = 1;
+		});
+	}
+
+	static GameObject Cell(string name) {
+		return Prefab(name, go => {
+			Add<HeroHeadCell>(go);
+			Body(go, 0.1f, 1);
+			Visual(go, name);
+		});
+	}
+
+	public static C_BlastProperties BlastProperties(GameObject prefab, GameObject restored, float radius, float strength, float delay) {
+		return new C_BlastProperties { prefab = prefab, restoredVisual = restored, restoredSound = Clip("Restored"),
+			radius = radius, strength = strength, delay = delay };
+	}
+
+	/// <summary>A hero as HeroController, HeroMovement and HealthController need it.</summary>
+	public static HeroController Hero(string name, string tag, Vector3 pos, bool player) {
+		var go = Obj(name, pos);
+		go.tag = tag;
+		var hero = Add<HeroController>(go);
+		hero.player = player;
+		var movement = Add<HeroMovement>(go);
+		movement.acceleration = 1800;
+		var health = Add<HealthController>(go);
+		health.maxHealth = 10;
+		health.startHealth = 6;
+		Body(go, 20, 2);
+		var capsule = Add<CapsuleCollider>(go);
+		capsule.radius = 0.8f;
+		capsule.height = 1.6f;
+		Add<AudioSource>(go);
+		var fade = Add<FadeSound>(go);
+		fade.fadeOnStart = false;
+		fade.destroyAfter = false;
+		Add<ScriptedMovementController>(go);
+		Visual(go, name);
+		var influence = Obj("Influence", pos, go.transform);
+		Add<MeshRenderer>(influence).sharedMaterial = new Material("_TintColor") { name = "Influence" };
+
+		GameObject restored = Prefab("RestoredVisual", r => Add<DelayedDestroy>(r));
+		hero.knockback = BlastProperties(Blast<Knockback>("Knockback"), restored, 15, 25, 3);
+		hero.callback = BlastProperties(Blast<Callback>("Callback"), restored, 15, 10, 3);
+		hero.payback = BlastProperties(Blast<Payback>("Payback"), restored, 15, 6, 5);
+		hero.paybackChannelingSound = Clip("PaybackChanneling", 2);
+		hero.cells = new C_HeroCells {
+			whiteCellPrefab = Cell("WhiteCell"), blackCellPrefab = Cell("BlackCell"), redCellPrefab = Cell("RedCell"),
+			greenCellPrefab = Cell("GreenCell"), blueCellPrefab = Cell("BlueCell"),
+			whiteCells = new[] { new Vector3(0, 0, 10), new Vector3(0, 0, 12), new Vector3(0, 0, 14) },
+			blackCells = new Vector3[0],
+			redCells = new[] { new Vector3(0, 0, 5) }, greenCells = new[] { new Vector3(0, 0, 6) }, blueCells = new[] { new Vector3(0, 0, 7) }
+		};
+		return hero;
+	}
+
+	static GameObject followerPrefab;
+
+	/// <summary>A follower prefab with everything FollowerController needs.</summary>
+	public static GameObject FollowerPrefab() {
+		if (followerPrefab != null) return followerPrefab;
+		GameObject[] heads = new GameObject[6];
+		for (int i = 0; i < 6; ++i)
+			heads[i] = Prefab("HeadModel" + (i + 1), h => { Add<FollowerModelUpdater>(h); Visual(h, "Head"); });
+		return followerPrefab = Prefab("Follower", go => {
+			go.tag = "Follower";
+			var fc = Add<FollowerController>(go);
+			Add<FollowerTail2>(go);
+			Add<FollowerDeactivator>(go);
+			Body(go, 1, 2);
+			Add<SphereCollider>(go).radius = 0.4f;
+			Obj("Head", Vector3.zero, go.transform);
+			Obj("Misc", Vector3.zero, go.transform);
+			fc.materials = new[] { Mat("Follower"), Mat("Antifollower") };
+			fc.finMaterials = new[] { Mat("FollowerFin"), Mat("AntifollowerFin") };
+			fc.glowMaterials = new[] { Mat("FollowerGlow"), Mat("AntifollowerGlow") };
+			fc.particleColors = new[] { Color.white, Color.black };
+			fc.biteSounds = new[] { Clip("Bite") };
+			fc.newFollowerSounds = new[] { Clip("NewFollower") };
+			fc.idleSoundsFollowers = new[] { Clip("FollowerIdle") };
+			fc.idleSoundsAntifollowers = new[] { Clip("AntifollowerIdle") };
+			fc.enemySpottedSoundsFollowers = new[] { Clip("EnemySpotted") };
+			fc.enemySpottedSoundsAntifollowers = new[] { Clip("EnemySpottedEvil") };
+			go.GetComponent<LevelController>().models_head = heads;
+		});
+	}
+
+	public static FollowerController Follower(Vector3 pos, FollowerType type) {
+		var go = (GameObject)UnityEngine.Object.Instantiate(FollowerPrefab(), pos, Quaternion.identity);
+		var fc = go.GetComponent<FollowerController>();
+		fc.followerType = type;
+		go.tag = type == FollowerType.follower ? "Follower" : "Antifollower";
+		return fc;
+	}
+
+	/// <summary>The level's camera (CameraMovement and GUIController), GlobalUpdater and player hero.</summary>
+	public static HeroController LevelCore() {
+		followerPrefab = null;
+		Add<GlobalUpdater>(Obj("GlobalUpdater", Vector3.zero));
+		Camera cam = MainCamera(new Vector3(0, 0, -10), 10);
+		var gui = Add<GUIController>(cam.gameObject);
+		gui.pauseMenuButtonTexture = Tex("Pause");
+		gui.rewindMenuButtonTexture = Tex("Rewind");
+		gui.restartMenuButtonTexture = Tex("Restart");
+		gui.exitMenuButtonTexture = Tex("Exit");
+		gui.cutsceneIco = Tex("CutsceneIcon");
+		gui.loadingIco = Tex("LoadingIcon");
+		gui.menuGUIStyle = new GUIStyle();
+		return Hero("Hero", "Hero", Vector3.zero, true);
+	}
+
 	static void BuildLevel() {
-		MainCamera(new Vector3(0, 0, -10), 10);
+		LevelCore();
+		Follower(new Vector3(3, 2, 0), FollowerType.follower);
+		Follower(new Vector3(-3, 2, 0), FollowerType.follower);
+		Follower(new Vector3(2, -3, 0), FollowerType.follower);
+		Follower(new Vector3(40, 0, 0), FollowerType.antifollower);
 	}
 }
 }

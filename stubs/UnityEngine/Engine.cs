@@ -167,7 +167,7 @@ public static class Engine {
 
 	static void Activate(MonoBehaviour b) {
 		if (b.destroyed || b.gameObject.isPrefab || !b.gameObject.activeInHierarchy || !Runs(b)) return;
-		if (!b.awoken) { b.awoken = true; Invoke(b, "Awake"); }
+		if (!b.awakeSent) { b.awakeSent = true; Invoke(b, "Awake"); }
 		if (b.isEnabled && !b.destroyed && b.gameObject.activeInHierarchy) Invoke(b, "OnEnable");
 	}
 
@@ -183,7 +183,7 @@ public static class Engine {
 				if (now) {
 					if (building == 0) Activate(b);
 				} else {
-					if (b.awoken && b.isEnabled) Invoke(b, "OnDisable");
+					if (b.awakeSent && b.isEnabled) Invoke(b, "OnDisable");
 					StopCoroutines(b);
 				}
 			}
@@ -195,7 +195,7 @@ public static class Engine {
 		var mb = b as MonoBehaviour;
 		if (mb == null || mb.gameObject.isPrefab || !mb.gameObject.activeInHierarchy || building > 0 || !Runs(mb)) return;
 		if (value) Activate(mb);
-		else if (mb.awoken) Invoke(mb, "OnDisable");
+		else if (mb.awakeSent) Invoke(mb, "OnDisable");
 	}
 
 	static MethodInfo Method(Type type, string name) {
@@ -232,7 +232,10 @@ public static class Engine {
 		foreach (GameObject go in SceneObjects()) {
 			if (!go.activeInHierarchy) continue;
 			foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList())
-				if (b.isEnabled && b.awoken && (b.started || !needsStart) && go.activeInHierarchy) Invoke(b, message);
+				if (b.isEnabled && b.awakeSent && (b.startSent || !needsStart) && go.activeInHierarchy) {
+					if (message == "OnGUI") GUI.BeginScript();
+					Invoke(b, message);
+				}
 		}
 	}
 
@@ -243,8 +246,8 @@ public static class Engine {
 			foreach (GameObject go in SceneObjects()) {
 				if (!go.activeInHierarchy) continue;
 				foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList())
-					if (b.isEnabled && b.awoken && !b.started && go.activeInHierarchy) {
-						b.started = true;
+					if (b.isEnabled && b.awakeSent && !b.startSent && go.activeInHierarchy) {
+						b.startSent = true;
 						again = true;
 						Invoke(b, "Start");
 					}
@@ -283,8 +286,8 @@ public static class Engine {
 		if (notify)
 			foreach (Transform t in subtree)
 				foreach (MonoBehaviour b in t.gameObject.components.OfType<MonoBehaviour>().ToList()) {
-					if (b.awoken && b.isEnabled && t.gameObject.activeInHierarchy) Invoke(b, "OnDisable");
-					if (b.awoken) Invoke(b, "OnDestroy");
+					if (b.awakeSent && b.isEnabled && t.gameObject.activeInHierarchy) Invoke(b, "OnDisable");
+					if (b.awakeSent) Invoke(b, "OnDestroy");
 				}
 		go.transform.SetParentLocal(null);
 		foreach (Transform t in subtree) {
@@ -301,8 +304,8 @@ public static class Engine {
 		if (c.destroyed || c is Transform) return;
 		var b = c as MonoBehaviour;
 		if (b != null && notify) {
-			if (b.awoken && b.isEnabled && b.gameObject.activeInHierarchy) Invoke(b, "OnDisable");
-			if (b.awoken) Invoke(b, "OnDestroy");
+			if (b.awakeSent && b.isEnabled && b.gameObject.activeInHierarchy) Invoke(b, "OnDisable");
+			if (b.awakeSent) Invoke(b, "OnDestroy");
 			StopCoroutines(b);
 		}
 		c.destroyed = true;

@@ -166,7 +166,7 @@ public class Behaviour : Component {
 }
 
 public class MonoBehaviour : Behaviour {
-	internal bool awoken, started;
+	internal bool awakeSent, startSent;
 	public static void print(object message) { Debug.Log(message); }
 	public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 	public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }

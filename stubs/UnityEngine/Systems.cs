@@ -166,6 +166,8 @@ public static class GUI {
 		released = Input.wasMouseHeld && !held;
 		Event.current = new Event { mousePosition = held || released ? lastMouse : new Vector2(m.x, Screen.height - m.y), clickCount = released ? 1 : 0 };
 	}
+	/// <summary>Each script's OnGUI starts with the default colour and depth.</summary>
+	internal static void BeginScript() { color = Color.white; depth = 0; }
 	internal static void Reset() { drawCalls.Clear(); color = Color.white; depth = 0; released = false; }
 	static void Record(string kind, Rect r, string content) {
 		drawCalls.Add(new GUIDrawCall { kind = kind, rect = r, content = content, color = color, depth = depth });
