@@ -21,7 +21,7 @@ public class CaptainBiting : MonoBehaviour
 		if (enabled && GlobalUpdater.AntifollowersAttackingEnabled() && lastAttackTime + minTimeBetweenAttacks <= Time.time)
 		{
 			Transform other = collision.transform;
-			if (other.tag == "Follower" || other.tag == "Hero" || other.tag == "Egg" || other.tag == "Allyhero")
+			if (other.tag == "Follower" || other.tag == "Hero" || other.tag == "Egg" || other.tag == "AllyHero")
 			{
 				HealthController hc = (HealthController)other.GetComponent(typeof(HealthController));
 				if (hc != null)

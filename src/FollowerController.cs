@@ -314,8 +314,6 @@ public class FollowerController : MonoBehaviour {
 
 							nearestEnemyDistSq = distSq;
 							nearestEnemy = curEnemy;
-
-							break;
 						}
 
 						if (nearestEnemy != null)

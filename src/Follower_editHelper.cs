@@ -273,9 +273,9 @@ public class FollowersGenerator : MonoBehaviour {
 	/// Callback assigned by followeObject (when maxFollowersAlive > 0 || generatorManager != null)
 	public virtual void FollowerDied(Transform tr)
 	{
-		// The countdown restarts only when the live count is above the cap. The check runs before
-		// the decrement below.
-		if (numFollowersAlive > maxFollowersAlive) 
+		// The countdown restarts when the generator was at its cap, which stopped it. The check
+		// runs before the decrement below.
+		if (numFollowersAlive >= maxFollowersAlive) 
 					delayNow = objectsPerSecond <= 0
 					? Random.Range(randomDelayInSeconds.x, randomDelayInSeconds.y)
 					: 1 / objectsPerSecond;
@@ -442,15 +442,14 @@ public class FollowersGeneratorManager : MonoBehaviour {
 		var followers = (!evilFollower ? (!countAllExistingFollowers ? myFollowers : allFollowers) : myAntifollowers);
 
 		Transform maxFolTr = null;
-		// Despite the names, this search keeps the invisible follower closest to the camera.
-		float maxFolSqrMagn = float.PositiveInfinity;
+		float maxFolSqrMagn = -1;
 		Vector3 cameraPos = Camera.main.transform.position;
 		foreach (Transform fol in followers) {
 			if (fol == null) {
 				continue;
 			}
 			var magn = Vector3.SqrMagnitude(cameraPos - fol.position);
-			if (!fol.renderer.isVisible && magn < maxFolSqrMagn) {
+			if (!fol.renderer.isVisible && magn > maxFolSqrMagn) {
 				// Followers that have a buddy are never culled. Antifollowers are culled without
 				// this check.
 				if (evilFollower || !((FollowerController) fol.GetComponent(typeof(FollowerController))).buddy) {
@@ -462,7 +461,7 @@ public class FollowersGeneratorManager : MonoBehaviour {
 
 		// If nothing qualified, nothing is destroyed. FollowerDied runs first so the counts drop
 		// before Destroy triggers OnDestroy callbacks.
-		if (maxFolSqrMagn != float.PositiveInfinity) {
+		if (maxFolSqrMagn >= 0) {
 			FollowerDied(maxFolTr);
 			Destroy(maxFolTr.gameObject);
 		}

@@ -423,9 +423,7 @@ public class GUIController : MonoBehaviour
 			}
 			if (close)
 			{
-				// Any positive target opens the menu, so a target of 63.9 keeps it open after an
-				// action, while the level load blocks further presses.
-				pauseMenuTimerTarget = pauseButtonsSize - 0.1f;
+				pauseMenuTimerTarget = -0.1f;
 				if (pauseGameWhileMenuOpened)
 				{
 					Time.timeScale = 1;

@@ -120,9 +120,8 @@ public class HealthController : MonoBehaviour {
 		// shorter than timeToHeal1Hp.
 		lastHpUpdateTime = (int)Time.time;
 		
-		// Damage is added, so callers pass a negative amount to hurt. The result is clamped at
-		// minHealth, e.g. health 0.5, damage -2, minHealth -1 gives -1.
-		actualHealth = Mathf.Max(actualHealth + damage, minHealth);
+		// The result is clamped at minHealth, e.g. health 0.5, damage 2, minHealth -1 gives -1.
+		actualHealth = Mathf.Max(actualHealth - damage, minHealth);
 		
 		HeroUpdate();
 		if (heroController != null)

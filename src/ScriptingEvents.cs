@@ -137,8 +137,7 @@ public class C_ScriptedEvent
 				}
 			}
 			// The object name is how later fadeSound events find this sound: they look up
-			// "Zzz_sound_fromProcedure_" plus their own label, case as given, so a sound started
-			// here is only found when the fadeSound label matches the uppercased label.
+			// "Zzz_sound_fromProcedure_" plus their own label, upper-cased the same way.
 			soundObject = new GameObject("Zzz_sound_fromProcedure_" + eventLabel.ToUpper());
 
             //- needed for proper 3D sounds
@@ -220,16 +219,15 @@ public class C_ScriptedEvent
 			if(singleTarget.rigidbody != null)
 				singleTarget.rigidbody.useGravity = false;
 		} else if (eventType == ScriptingEventType.fadeSound) {
-			// Unlike playSound, the label is not uppercased here, so the fadeSound label must
-			// already be in upper case to match an object created by playSound.
-			soundObject = GameObject.Find("Zzz_sound_fromProcedure_" + eventLabel);
+			// The label is upper-cased as playSound does, so the object it created is found.
+			soundObject = GameObject.Find("Zzz_sound_fromProcedure_" + eventLabel.ToUpper());
 			while (soundObject != null){
 				FadeSound fs = (FadeSound) soundObject.AddComponent(typeof(FadeSound));
 				fs.duration = duration;
 				// Renaming is what ends the loop; without it Find returns the same object forever
 				// and keeps adding FadeSound components.
 				soundObject.name = soundObject.name + "_fading";
-				soundObject = GameObject.Find("Zzz_sound_fromProcedure_" + eventLabel);
+				soundObject = GameObject.Find("Zzz_sound_fromProcedure_" + eventLabel.ToUpper());
 			}
 		} else if (eventType == ScriptingEventType.addHeroCell) {
 			if(singleTarget != null && singleTarget.GetComponent( typeof ( DynamicHeroCells )  ) != null ) {

@@ -37,6 +37,7 @@ public static class Engine {
 		foreach (GameObject go in scene.ToList()) DestroyNow(go, false);
 		scene.Clear(); pendingAwake.Clear(); pendingDestroy.Clear(); routines.Clear(); scenes.Clear();
 		exceptions.Clear();
+		sceneLoaded = null;
 		pendingLoad = -1; fixedTime = 0; building = 0;
 		Time.Reset(); Input.Reset(); GUI.Reset(); Physics.Reset(); Application.Reset();
 		Random.seed = 1;

@@ -10,13 +10,18 @@ using Xunit;
 
 namespace Game.Tests {
 	/// <summary>Each test starts the engine stand-in afresh, with its own PlayerPrefs file.</summary>
-	public abstract class EngineTest {
+	public abstract class EngineTest : System.IDisposable {
 		protected EngineTest() {
 			Engine.Reset();
 			ResetStatics();
 			Debug.output = TextWriter.Null;
 			PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-prefs.txt");
 			PlayerPrefs.DeleteAll();
+		}
+
+		/// <summary>No script threw while the test ran (the engine logs such throws and goes on).</summary>
+		public void Dispose() {
+			Assert.True(Engine.exceptions.Count == 0, string.Join("\n", Engine.exceptions));
 		}
 
 		/// <summary>The game's static fields as the program starts, put back before each test.</summary>
