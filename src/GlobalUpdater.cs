@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -167,10 +168,20 @@ public class GlobalUpdater : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Asks for a checkpoint save; GUIController shows its overlay while one is pending.
+	/// Asks for a checkpoint save, made at the end of the frame, when what was destroyed in it
+	/// is gone; GUIController shows its overlay while one is pending.
 	/// </summary>
 	public static void RequestSave() {
 		++saveRequest;
+		instance.StartCoroutine(instance.SaveCheckpoint());
+	}
+
+	public virtual IEnumerator SaveCheckpoint() {
+		yield return new WaitForEndOfFrame();
+		LevelSerializer.SerializeLevelToFile("lastCheckpoint.sav");
+		// The level now goes on from the checkpoint: Play and Rewind load it.
+		PersistenceManager.SetLastStartedLevel_buildId(-1);
+		--saveRequest;
 	}
 
 	/// <summary>

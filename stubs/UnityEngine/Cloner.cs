@@ -39,7 +39,7 @@ internal static class Cloner {
 		var go = new GameObject(src.name);
 		map[src] = go;
 		map[src.transform] = go.transform;
-		go.tag = src.tag; go.layer = src.layer; go.activeSelf = src.activeSelf;
+		go.tag = src.tag; go.layer = src.layer; go.selfActive = src.selfActive;
 		go.transform.localPosition = src.transform.localPosition;
 		go.transform.localRotation = src.transform.localRotation;
 		go.transform.localScale = src.transform.localScale;

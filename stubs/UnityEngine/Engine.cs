@@ -19,6 +19,7 @@ public static class Engine {
 	static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 	static int building;
 	static int pendingLoad = -1;
+	static Action afterLoad;
 	static float fixedTime;
 	/// <summary>Exceptions the game's messages threw; Unity logs them and goes on, and so does this.</summary>
 	public static readonly List<Exception> exceptions = new List<Exception>();
@@ -38,7 +39,7 @@ public static class Engine {
 		scene.Clear(); pendingAwake.Clear(); pendingDestroy.Clear(); routines.Clear(); scenes.Clear();
 		exceptions.Clear();
 		sceneLoaded = null;
-		pendingLoad = -1; fixedTime = 0; building = 0;
+		pendingLoad = -1; afterLoad = null; fixedTime = 0; building = 0; startsDone = null;
 		Time.Reset(); Input.Reset(); GUI.Reset(); Physics.Reset(); Application.Reset();
 		Random.seed = 1;
 	}
@@ -103,7 +104,12 @@ public static class Engine {
 		Broadcast("OnGUI", true);
 		ResumeRoutines(true);
 		ProcessDestroys();
-		if (pendingLoad >= 0) { int i = pendingLoad; pendingLoad = -1; LoadNow(i); }
+		if (pendingLoad >= 0) {
+			int i = pendingLoad;
+			Action after = afterLoad;
+			pendingLoad = -1; afterLoad = null;
+			LoadNow(i, after);
+		}
 		Input.EndFrame();
 	}
 
@@ -125,14 +131,25 @@ public static class Engine {
 	internal static void RequestLoad(int index) {
 		if (!scenes.ContainsKey(index)) { Debug.Log("Level " + index + " is not registered"); return; }
 		pendingLoad = index;
+		afterLoad = null;
 	}
 
-	static void LoadNow(int index) {
+	/// <summary>Loads a level at the end of the frame, as Application.LoadLevel, then runs
+	/// <paramref name="afterBuild"/> once its objects have had Awake (the level serializer's load).</summary>
+	public static void LoadLevel(int index, Action afterBuild) {
+		RequestLoad(index);
+		afterLoad = afterBuild;
+	}
+
+	internal static bool IsPendingDestroy(Object o) { return pendingDestroy.Contains(o); }
+
+	static void LoadNow(int index, Action afterBuild = null) {
 		foreach (GameObject go in scene.Where(g => g.transform.parent == null && !g.keepOnLoad).ToList())
 			DestroyNow(go, true);
 		pendingDestroy.Clear();
 		Application.loadedLevel = index;
 		Build(scenes[index].Value);
+		if (afterBuild != null) afterBuild();
 		foreach (GameObject go in SceneObjects()) Send(go, "OnLevelWasLoaded", index);
 		if (sceneLoaded != null) sceneLoaded(index);
 	}

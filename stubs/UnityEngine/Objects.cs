@@ -49,7 +49,7 @@ public class Object {
 
 public sealed class GameObject : Object {
 	internal readonly List<Component> components = new List<Component>();
-	internal bool activeSelf = true, keepOnLoad, isPrefab;
+	internal bool selfActive = true, keepOnLoad, isPrefab;
 	public string tag = "Untagged";
 	public int layer;
 
@@ -70,16 +70,17 @@ public sealed class GameObject : Object {
 	}
 
 	public Transform transform { get { return (Transform)components[0]; } }
+	public bool activeSelf { get { return selfActive; } }
 	public bool activeInHierarchy {
-		get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+		get { return selfActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 	}
 	public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 	public void SetActive(bool value) {
-		if (activeSelf == value) return;
-		Engine.ChangeActivation(this, () => activeSelf = value);
+		if (selfActive == value) return;
+		Engine.ChangeActivation(this, () => selfActive = value);
 	}
 	public void SetActiveRecursively(bool value) {
-		Engine.ChangeActivation(this, () => { foreach (Transform t in transform.Subtree()) t.gameObject.activeSelf = value; });
+		Engine.ChangeActivation(this, () => { foreach (Transform t in transform.Subtree()) t.gameObject.selfActive = value; });
 	}
 
 	public Component AddComponent(Type type) { return Engine.AddComponent(this, type); }
