@@ -263,12 +263,90 @@ public static class Scenes {
 		return Hero("Hero", "Hero", Vector3.zero, true);
 	}
 
+	public static Rope Rope(Vector3 start, Vector3 end, bool gravity) {
+		var go = Obj("Rope", start);
+		var rope = Add<Rope>(go);
+		Add<RopeDeactivator>(go);
+		Visual(go, "Rope");
+		rope.endPoint = Obj("RopeEnd", end).transform;
+		rope.gravityEnabled = gravity;
+		rope.collisionsEnabled = true;
+		var rub = Add<Rope_rubSoundController>(go);
+		rub.sounds = new[] { Clip("Rub") };
+		rub.sensitivityTreshold = 1;
+		return rope;
+	}
+
+	public static Tentacle Tentacle(Vector3 start, Vector3 end) {
+		var go = Obj("Tentacle", start);
+		var tentacle = Add<Tentacle>(go);
+		Add<RopeDeactivator>(go);
+		Visual(go, "Tentacle");
+		tentacle.endPoint = Obj("TentacleEnd", end).transform;
+		return tentacle;
+	}
+
+	public static Barrier Barrier(Vector3 start, Vector3 end) {
+		var go = Obj("Barrier", start);
+		var barrier = Add<Barrier>(go);
+		Add<RopeDeactivator>(go);
+		Visual(go, "Barrier").sharedMaterial.mainTexture = Tex("BarrierTexture", 256, 64);
+		barrier.endPoint = Obj("BarrierEnd", end).transform;
+		barrier.width = new float[] { 1, 0.5f, 1 };
+		return barrier;
+	}
+
+	public static Snake Snake(Vector3 pos, int segments) {
+		var go = Obj("Snake", pos);
+		var snake = Add<Snake>(go);
+		Add<CustomLineRenderer>(go);
+		Visual(go, "Snake");
+		snake.numSegments = segments;
+		snake.segmentsRadius = 0.1f;
+		var head = Obj("SnakeHead", pos, go.transform);
+		Add<SnakeHeadMovement>(head).rotateLerpKoef = 0.1f;
+		Body(head, 50, 1);
+		Add<SphereCollider>(head);
+		Add<RotateAccordingToDirection>(head);
+		Visual(head, "SnakeHead");
+		snake.head = head;
+		return snake;
+	}
+
+	public static Current Current(Vector3 pos, Vector2 size, float intensity) {
+		var go = Obj("Current", pos);
+		var current = Add<Current>(go);
+		current.intensityA = intensity;
+		var box = Add<BoxCollider>(go);
+		box.isTrigger = true;
+		box.size = new Vector3(size.x, size.y, 4);
+		var sound = Add<CurrentSound>(go);
+		sound.weakCurrentSound = Clip("WeakCurrent");
+		sound.mediumCurrentSound = Clip("MediumCurrent");
+		sound.strongCurrentSound = Clip("StrongCurrent");
+		Add<CurrentParticles>(Obj("CurrentParticles", pos, go.transform));
+		return current;
+	}
+
+	/// <summary>A plain body the current can carry: a rigidbody with a CurrentHandler.</summary>
+	public static Rigidbody Drifter(Vector3 pos) {
+		var go = Obj("Drifter", pos);
+		Add<CurrentHandler>(go);
+		Add<SphereCollider>(go);
+		return Body(go, 1, 0);
+	}
+
 	static void BuildLevel() {
 		LevelCore();
 		Follower(new Vector3(3, 2, 0), FollowerType.follower);
 		Follower(new Vector3(-3, 2, 0), FollowerType.follower);
 		Follower(new Vector3(2, -3, 0), FollowerType.follower);
 		Follower(new Vector3(40, 0, 0), FollowerType.antifollower);
+		Rope(new Vector3(60, 10, 0), new Vector3(60, 0, 0), true);
+		Tentacle(new Vector3(70, -10, 0), new Vector3(70, -2, 0));
+		Barrier(new Vector3(80, 5, 0), new Vector3(80, -5, 0));
+		Snake(new Vector3(100, 0, 0), 8);
+		Current(new Vector3(0, 40, 0), new Vector2(20, 10), 20);
 	}
 }
 }

@@ -21,15 +21,18 @@ public class CustomLineRenderer : MonoBehaviour {
 	private bool zPosSet;
 	private float zPos;
 	private Mesh mesh;
+	private bool changed;
 	private Vector3 preparedOrigin;
 	private float preparedCos = 1, preparedSin, preparedScaleX = 1, preparedScaleY = 1;
 
 	public virtual void SetVertexCount(int count) {
 		Array.Resize(ref positions, count);
+		changed = true;
 	}
 
 	public virtual void SetPosition(int index, Vector3 position) {
 		positions[index] = useWorldSpace ? transform.InverseTransformPoint(position) : position;
+		changed = true;
 	}
 
 	public virtual void SetPosition_Prepare() {
@@ -43,6 +46,7 @@ public class CustomLineRenderer : MonoBehaviour {
 	}
 
 	public virtual void SetPosition_WithoutGoniometry(int index, Vector3 position) {
+		changed = true;
 		if (!useWorldSpace) {
 			positions[index] = position;
 			return;
@@ -53,16 +57,26 @@ public class CustomLineRenderer : MonoBehaviour {
 	}
 
 	public virtual void SetWidth(float startWidth, float endWidth) {
-		widths = new float[] { startWidth, endWidth };
+		SetWidth(new float[] { startWidth, endWidth });
 	}
 
 	public virtual void SetWidth(float[] newWidths) {
 		widths = (float[])newWidths.Clone();
+		changed = true;
 	}
 
 	public virtual void SetZPos(float z) {
 		zPos = z;
 		zPosSet = true;
+		changed = true;
+	}
+
+	/// <summary>
+	/// Points set during the frame are drawn at its end, whether or not UpdateMesh was called.
+	/// </summary>
+	public virtual void LateUpdate() {
+		if (changed)
+			UpdateMesh();
 	}
 
 	public virtual Mesh GetMesh() {
@@ -82,6 +96,7 @@ public class CustomLineRenderer : MonoBehaviour {
 	}
 
 	public virtual void UpdateMesh() {
+		changed = false;
 		int n = positions.Length;
 		Mesh m = GetMesh();
 		Vector3[] vertices = new Vector3[n * 2];

@@ -49,11 +49,6 @@ public static class LevelSerializer {
 					yield return f;
 	}
 
-	static PropertyInfo EnabledProperty(Type type) {
-		PropertyInfo p = type.GetProperty("enabled", typeof(bool));
-		return p != null && p.CanWrite ? p : null;
-	}
-
 	// ---------------------------------------------------------------- saving
 	/// <summary>Saves the loaded level and its objects to <paramref name="file"/>.</summary>
 	public static void SerializeLevelToFile(string file) {
@@ -65,8 +60,6 @@ public static class LevelSerializer {
 			var comps = new JsonArray();
 			foreach (Component c in go.GetComponents<Component>().Where(c => !(c is Transform))) {
 				var fields = new JsonObject();
-				PropertyInfo enabled = EnabledProperty(c.GetType());
-				if (enabled != null) fields["enabled"] = (bool)enabled.GetValue(c);
 				foreach (FieldInfo f in SavedFields(c.GetType())) {
 					bool ok;
 					JsonNode v = Write(f.GetValue(c), keys, out ok);
@@ -88,7 +81,17 @@ public static class LevelSerializer {
 		File.WriteAllText(file, root.ToJsonString());
 	}
 
-	static JsonArray Floats(params float[] v) { return new JsonArray(v.Select(x => (JsonNode)x).ToArray()); }
+	static JsonArray Floats(params float[] v) { return new JsonArray(v.Select(x => Number(x)).ToArray()); }
+
+	/// <summary>A number; infinities and NaN, which JSON lacks, are written as their names.</summary>
+	static JsonNode Number(double d) {
+		return double.IsInfinity(d) || double.IsNaN(d) ? (JsonNode)d.ToString(System.Globalization.CultureInfo.InvariantCulture) : d;
+	}
+
+	static double ReadNumber(JsonNode n) {
+		string s;
+		return n.AsValue().TryGetValue(out s) ? double.Parse(s, System.Globalization.CultureInfo.InvariantCulture) : (double)n;
+	}
 
 	static bool IsStruct(Type t) { return t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Quaternion) || t == typeof(Color) || t == typeof(Rect); }
 
@@ -102,7 +105,7 @@ public static class LevelSerializer {
 		if (t.IsEnum) return Convert.ToInt64(v);
 		if (v is bool) return (bool)v;
 		if (v is string) return (string)v;
-		if (t.IsPrimitive) return Convert.ToDouble(v);
+		if (t.IsPrimitive) return Number(Convert.ToDouble(v));
 		if (IsStruct(t)) return Floats(StructFields(t).Select(f => (float)f.GetValue(v)).ToArray());
 		if (v is GameObject || v is Component) {
 			GameObject go = v as GameObject ?? ((Component)v).gameObject;
@@ -174,7 +177,7 @@ public static class LevelSerializer {
 			string parent = (string)o["parent"];
 			if (parent != null && byKey.ContainsKey(parent) && go.transform.parent != byKey[parent].transform)
 				go.transform.parent = byKey[parent].transform;
-			float[] p = Read<float[]>(o["position"]), r = Read<float[]>(o["rotation"]), s = Read<float[]>(o["scale"]);
+			float[] p = Floats(o["position"]), r = Floats(o["rotation"]), s = Floats(o["scale"]);
 			go.transform.localPosition = new Vector3(p[0], p[1], p[2]);
 			go.transform.localRotation = new Quaternion(r[0], r[1], r[2], r[3]);
 			go.transform.localScale = new Vector3(s[0], s[1], s[2]);
@@ -196,8 +199,6 @@ public static class LevelSerializer {
 					JsonNode v;
 					if (fields.TryGetPropertyValue(f.DeclaringType.Name + "." + f.Name, out v)) f.SetValue(comp, Read(v, f.FieldType, byKey));
 				}
-				PropertyInfo enabled = EnabledProperty(t);
-				if (enabled != null && fields.ContainsKey("enabled")) enabled.SetValue(comp, (bool)fields["enabled"]);
 			}
 		}
 		foreach (JsonNode o in saved) {
@@ -212,19 +213,19 @@ public static class LevelSerializer {
 		};
 	}
 
-	static T Read<T>(JsonNode n) { return (T)Read(n, typeof(T), null); }
+	static float[] Floats(JsonNode n) { return n.AsArray().Select(x => (float)ReadNumber(x)).ToArray(); }
 
 	static object Read(JsonNode n, Type t, Dictionary<string, GameObject> byKey) {
 		if (n == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
 		if (t.IsEnum) return Enum.ToObject(t, (long)n);
 		if (t == typeof(bool)) return (bool)n;
 		if (t == typeof(string)) return (string)n;
-		if (t.IsPrimitive) return Convert.ChangeType((double)n, t);
+		if (t.IsPrimitive) return Convert.ChangeType(ReadNumber(n), t);
 		if (IsStruct(t)) {
 			object v = Activator.CreateInstance(t);
 			FieldInfo[] fs = StructFields(t);
 			JsonArray a = n.AsArray();
-			for (int i = 0; i < fs.Length; ++i) fs[i].SetValue(v, (float)a[i]);
+			for (int i = 0; i < fs.Length; ++i) fs[i].SetValue(v, (float)ReadNumber(a[i]));
 			return v;
 		}
 		if (typeof(Object).IsAssignableFrom(t)) {

@@ -35,7 +35,7 @@ public static class Engine {
 
 	/// <summary>Clears every object, the time, the input and the scene list, as at a new start.</summary>
 	public static void Reset() {
-		foreach (GameObject go in scene.ToList()) DestroyNow(go, false);
+		foreach (GameObject go in scene.Where(g => g.transform.parent == null).ToList()) DestroyNow(go, true);
 		scene.Clear(); pendingAwake.Clear(); pendingDestroy.Clear(); routines.Clear(); scenes.Clear();
 		exceptions.Clear();
 		sceneLoaded = null;

@@ -1,0 +1,161 @@
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests {
+	/// <summary>Ropes and tails (J19), tentacles (J20), barriers (J21), the snake (J22), currents and foam (J23).</summary>
+	public class RopeTests : EngineTest {
+		static HeroController StartLevel() {
+			Start(Scenes.FirstLevel);
+			Run(0.5f);
+			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
+		}
+
+		static T Build<T>(System.Func<T> build) {
+			T made = default(T);
+			Engine.Build(() => made = build());
+			return made;
+		}
+
+		static Mesh MeshOf(Component c) { return c.GetComponent<CustomLineRenderer>().GetMesh(); }
+
+		[Fact]
+		public void ARopeBuildsItsSegmentsAndItsStripMovesWithThemAndRubsSound() {
+			HeroController hero = StartLevel();
+			Rope rope = Build(() => Scenes.Rope(new Vector3(5, 3, 0), new Vector3(5, -3, 0), false));
+			Run(0.1f);
+			Transform segments = rope.transform.Find("Segments");
+			Assert.Equal(7, segments.childCount);
+			Vector3[] vertices = MeshOf(rope).vertices;
+			Assert.Equal(14, vertices.Length);
+			Assert.Equal(-6, (vertices[12] + vertices[13]).y / 2, 2);
+
+			segments.GetChild(6).position += new Vector3(2, 0, 0);
+			Run(0.05f);
+			Assert.Equal(2, (MeshOf(rope).vertices[12] + MeshOf(rope).vertices[13]).x / 2, 0);
+
+			Input.SetMouse(ScreenOf(new Vector3(12, 0, 0)), true);
+			Run(1);
+			Assert.True(rope.audio.isPlaying);
+		}
+
+		[Fact]
+		public void ATailWaves() {
+			StartLevel();
+			Tail tail = Build(() => {
+				var go = Scenes.Obj("Tailed", new Vector3(0, 5, 0));
+				Scenes.Visual(go, "Tail");
+				return Scenes.Add<Tail>(go);
+			});
+			Run(0.1f);
+			float x1 = MeshOf(tail).vertices[10].x;
+			Run(0.15f);
+			Assert.NotEqual(x1, MeshOf(tail).vertices[10].x, 2);
+		}
+
+		[Fact]
+		public void ATentacleGrabsWhatTouchesItShrinksWhenBlastedAndDevoursOffScreen() {
+			HeroController hero = StartLevel();
+			Tentacle tentacle = Build(() => Scenes.Tentacle(new Vector3(-6, -4, 0), new Vector3(-6, 4, 0)));
+			Run(0.1f);
+			Transform grip = tentacle.transform.Find("Segments").GetChild(5);
+			FollowerController victim = Build(() => Scenes.Follower(grip.position, FollowerType.antifollower));
+			Run(1);
+			Assert.True((victim.transform.position - grip.position).magnitude < 0.01f);
+
+			hero.KnockbackBlast();
+			Run(1);
+			Vector3 root = tentacle.transform.Find("Segments").GetChild(0).position;
+			Assert.True((grip.position - root).magnitude < 1.5f, "segment at " + grip.position);
+			Run(6);
+			Assert.True((grip.position - root).magnitude > 4, "regrown to " + grip.position);
+			tentacle.Eat(victim.rigidbody, 2);
+			GlobalUpdater.instance.cameraFixed = false;
+			Camera.main.transform.position = new Vector3(200, 0, -10);
+			Run(0.2f);
+			Assert.True(victim == null);
+		}
+
+		[Fact]
+		public void ABrokenJointTearsTheBarrierOnceIntoPartsThatKeepDrawing() {
+			StartLevel();
+			Barrier barrier = Build(() => Scenes.Barrier(new Vector3(-4, 4, 0), new Vector3(4, 4, 0)));
+			Run(0.1f);
+			Transform segments = barrier.transform.Find("Segments");
+			Assert.Equal(9, segments.childCount);
+			Engine.Send(segments.GetChild(4).gameObject, "OnJointBreak", 1000f);
+			Engine.Send(segments.GetChild(6).gameObject, "OnJointBreak", 1000f);
+			Run(0.1f);
+			Barrier_tornPart[] parts = (Barrier_tornPart[])Object.FindObjectsOfType(typeof(Barrier_tornPart));
+			Assert.Equal(2, parts.Length);
+			Assert.Equal(new[] { 8, 10 }, parts.Select(p => MeshOf(p).vertices.Length).OrderBy(n => n).ToArray());
+			Assert.False(barrier.renderer.enabled);
+			segments.GetChild(8).position += new Vector3(0, -2, 0);
+			Run(0.05f);
+			Barrier_tornPart end = parts.First(p => MeshOf(p).vertices.Length == 10);
+			Assert.Equal(-2, (MeshOf(end).vertices[8] + MeshOf(end).vertices[9]).y / 2, 1);
+		}
+
+		[Fact]
+		public void TheSnakeWakesBuildsItsBodyChasesTheHeroAndItsSegmentsFollow() {
+			HeroController hero = StartLevel();
+			Snake snake = null;
+			Engine.Build(() => {
+				snake = Scenes.Snake(new Vector3(20, 0, 0), 6);
+				var zone = Scenes.Obj("AwakenZone", new Vector3(3, 0, 0));
+				var c = Scenes.Add<SphereCollider>(zone);
+				c.isTrigger = true;
+				Scenes.Add<Trigger_AwakenSnake>(zone).snake = snake;
+			});
+			Run(0.5f);
+			Assert.False(snake.enabled);
+			Assert.Null(snake.head.GetComponent<SnakeSegment>());
+			hero.transform.position = new Vector3(3, 0, 0);
+			Run(0.1f);
+			Assert.True(snake.enabled);
+			SnakeSegment[] body = snake.GetComponentsInChildren<SnakeSegment>();
+			Assert.Equal(6, body.Length);
+			float startDist = Vector3.Distance(snake.head.transform.position, hero.transform.position);
+			Run(2);
+			Assert.True(Vector3.Distance(snake.head.transform.position, hero.transform.position) < startDist - 3);
+			for (int i = 1; i < body.Length; ++i)
+				Assert.InRange(Vector3.Distance(body[i].transform.position, body[i - 1].transform.position), 0.3f, 2.5f);
+		}
+
+		[Fact]
+		public void ACurrentCarriesBodiesAlongItUnlessTerrainHidesItAndFoamHidesTheHero() {
+			HeroController hero = StartLevel();
+			Rigidbody open = null, hidden = null;
+			Current current = null;
+			Engine.Build(() => {
+				current = Scenes.Current(new Vector3(0, 20, 0), new Vector2(30, 10), 20);
+				open = Scenes.Drifter(new Vector3(-5, 20, 0));
+				hidden = Scenes.Drifter(new Vector3(12, 20, 0));
+				var wall = Scenes.Obj("Wall", new Vector3(8, 20, 0));
+				wall.layer = LayerMask.NameToLayer("Terrain");
+				Scenes.Add<BoxCollider>(wall).size = new Vector3(1, 10, 4);
+			});
+			Run(1);
+			Assert.True(open.transform.position.y > 21.5f, "open at " + open.transform.position);
+			Assert.Equal(20, hidden.transform.position.y, 2);
+			Assert.Equal(12, ((ParticleSystem)current.GetComponentInChildren(typeof(ParticleSystem))).startSpeed, 2);
+
+			GameObject foam = null;
+			Engine.Build(() => {
+				foam = Scenes.Obj("Foam", Vector3.zero);
+				var c = Scenes.Add<SphereCollider>(foam);
+				c.isTrigger = true;
+				c.radius = 3;
+				Scenes.Add<Foam>(foam);
+			});
+			Run(0.1f);
+			Assert.Equal("Untagged", hero.tag);
+			Assert.DoesNotContain(hero.transform, GlobalUpdater.heroes);
+			hero.transform.position = new Vector3(10, 0, 0);
+			Run(0.3f);
+			Assert.Equal("Hero", hero.tag);
+			Assert.Contains(hero.transform, GlobalUpdater.heroes);
+		}
+	}
+}
