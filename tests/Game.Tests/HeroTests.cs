@@ -224,5 +224,54 @@ namespace Game.Tests {
 			Run(0.1f);
 			Assert.Equal(3, white.Count(c => !c.l25_enabled));
 		}
+	
+		[Fact]
+		public void AHostileCaptainChasesAndBitesAnAllyFollowsAndAHealerHealsTheHurtPlayer() {
+			HeroController hero = StartLevel();
+			HealthController health = hero.GetComponent<HealthController>();
+			health.timeToHeal1Hp = 0;
+			HeroController hostile = null, ally = null, healer = null;
+			Engine.Build(() => {
+				hostile = Scenes.Hero("Captain", "Antihero", new Vector3(14, 0, 0), false);
+				hostile.aiMode = AIMode.hostile;
+				hostile.captain = true;
+				Scenes.Add<CaptainBiting>(hostile.gameObject);
+				ally = Scenes.Hero("Ally", "AllyHero", new Vector3(-20, 0, 0), false);
+				ally.aiMode = AIMode.follow;
+			});
+			Run(4);
+			Assert.True(health.actualHealth < 6, "health " + health.actualHealth);
+			Assert.True(Vector3.Distance(ally.transform.position, hero.transform.position) < 15);
+
+			Object.Destroy(hostile.gameObject);
+			health.ApplyDamage(3, hero.transform, 0);
+			float hurt = health.actualHealth;
+			Engine.Build(() => {
+				healer = Scenes.Hero("Healer", "AllyHero", new Vector3(0, 12, 0), false);
+				healer.aiMode = AIMode.heal;
+				Scenes.Add<HealOnContact>(healer.gameObject).hpRestored = 2;
+			});
+			Run(6);
+			Assert.True(health.actualHealth > hurt, "health " + health.actualHealth + " was " + hurt);
+		}
+
+		[Fact]
+		public void ACaptainBitesFollowersHeroesAndAllyHeroesWithItsFrontHalfOnly() {
+			HeroController hero = StartLevel();
+			CaptainBiting captain = null;
+			HealthController ally = null, follower = null;
+			Engine.Build(() => {
+				captain = Scenes.Add<CaptainBiting>(Scenes.Obj("Captain", new Vector3(40, 0, 0)));
+				ally = Scenes.Hero("Ally", "AllyHero", new Vector3(40, 3, 0), false).GetComponent<HealthController>();
+				follower = Scenes.Follower(new Vector3(40, -3, 0), FollowerType.follower).GetComponent<HealthController>();
+			});
+			Run(1);
+			float allyHealth = ally.actualHealth, followerHealth = follower.actualHealth;
+			captain.OnCollisionEnter(new Collision { collider = ally.collider });
+			Assert.Equal(allyHealth - 2, ally.actualHealth);
+			Run(1);
+			captain.OnCollisionEnter(new Collision { collider = follower.collider });
+			Assert.Equal(followerHealth, follower.actualHealth);
+		}
 	}
 }
