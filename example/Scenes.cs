@@ -221,6 +221,7 @@ public static class Scenes {
 			var fc = Add<FollowerController>(go);
 			Add<FollowerTail2>(go);
 			Add<FollowerDeactivator>(go);
+			Add<FollowersGenerator_informer_destroy>(go);
 			Body(go, 1, 2);
 			Add<SphereCollider>(go).radius = 0.4f;
 			Obj("Head", Vector3.zero, go.transform);
@@ -237,6 +238,25 @@ public static class Scenes {
 			fc.enemySpottedSoundsAntifollowers = new[] { Clip("EnemySpottedEvil") };
 			go.GetComponent<LevelController>().models_head = heads;
 		});
+	}
+
+	/// <summary>A creature the player steers directly.</summary>
+	public static FollowerController_Player PlayerCreature(Vector3 pos) {
+		var go = Obj("PlayerCreature", pos);
+		go.tag = "Follower";
+		var fc = Add<FollowerController_Player>(go);
+		Body(go, 1, 2);
+		Add<SphereCollider>(go).radius = 0.4f;
+		Visual(go, "PlayerCreature");
+		Obj("Head", pos, go.transform);
+		Obj("Misc", pos, go.transform);
+		fc.materials = new[] { Mat("Follower"), Mat("Antifollower") };
+		fc.finMaterials = new[] { Mat("FollowerFin"), Mat("AntifollowerFin") };
+		fc.glowMaterials = new[] { Mat("FollowerGlow"), Mat("AntifollowerGlow") };
+		fc.particleColors = new[] { Color.white, Color.black };
+		fc.biteSounds = new[] { Clip("Bite") };
+		go.GetComponent<LevelController>().models_head = FollowerPrefab().GetComponent<LevelController>().models_head;
+		return fc;
 	}
 
 	public static FollowerController Follower(Vector3 pos, FollowerType type) {
