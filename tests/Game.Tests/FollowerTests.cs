@@ -97,7 +97,7 @@ namespace Game.Tests {
 			GlobalUpdater.activeAntifollowers.Insert(0, far.transform);
 			watcher.nearestEnemy = null;
 			for (int i = 0; i < 23; ++i) { watcher.FindNearestEnemy(); Engine.Frame(); }
-			Assert.Equal(near.transform, watcher.nearestEnemy);
+			Assert.Same(near.transform, watcher.nearestEnemy);
 		}
 
 		[Fact]

@@ -151,11 +151,11 @@ namespace Game.Tests {
 			});
 			Run(0.1f);
 			Assert.Equal("Untagged", hero.tag);
-			Assert.DoesNotContain(hero.transform, GlobalUpdater.heroes);
+			Assert.False(GlobalUpdater.heroes.Contains(hero.transform));
 			hero.transform.position = new Vector3(10, 0, 0);
 			Run(0.3f);
 			Assert.Equal("Hero", hero.tag);
-			Assert.Contains(hero.transform, GlobalUpdater.heroes);
+			Assert.True(GlobalUpdater.heroes.Contains(hero.transform));
 		}
 	}
 }

@@ -93,7 +93,7 @@ namespace Game.Tests {
 			Assert.True(target.active);
 			Assert.True(GameObject.Find("Zzz_sound_fromProcedure_CHIME").audio.isPlaying);
 			Assert.Equal(AIMode.follow, ally.aiMode);
-			Assert.Equal(spawnPoint, GameObject.Find("Spawned(Clone)").transform.parent);
+			Assert.Same(spawnPoint, GameObject.Find("Spawned(Clone)").transform.parent);
 			Assert.False(otherTarget.active);
 			Assert.Equal(1, external.executed);
 			Assert.True((gateDoor.transform.localPosition - doorStart).magnitude > 1.5f);
