@@ -173,6 +173,7 @@ public static class Scenes {
 	public static HeroController Hero(string name, string tag, Vector3 pos, bool player) {
 		var go = Obj(name, pos);
 		go.tag = tag;
+		if (player) go.layer = LayerMask.NameToLayer("Player");
 		var hero = Add<HeroController>(go);
 		hero.player = player;
 		var movement = Add<HeroMovement>(go);

@@ -1,0 +1,188 @@
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests {
+	/// <summary>Health and damage (J11), the in-level GUI (J13) and waypoint movement (J17).</summary>
+	public class WorldTests : EngineTest {
+		static HeroController StartLevel() {
+			Start(Scenes.FirstLevel);
+			Run(0.5f);
+			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
+		}
+
+		static T Build<T>(System.Func<T> build) {
+			T made = default(T);
+			Engine.Build(() => made = build());
+			return made;
+		}
+
+		static GameObject Zone(string name, Vector3 pos, float radius) {
+			var zone = Scenes.Obj(name, pos);
+			var c = Scenes.Add<SphereCollider>(zone);
+			c.isTrigger = true;
+			c.radius = radius;
+			return zone;
+		}
+
+		[Fact]
+		public void HazardsLowerHealthHealsRaiseItAndAutohealRegenerates() {
+			HeroController hero = StartLevel();
+			HealthController health = hero.GetComponent<HealthController>();
+			health.timeToHeal1Hp = 0;
+			GameObject area = Build(() => {
+				GameObject a = Zone("DamageArea", hero.transform.position, 2);
+				Scenes.Add<DamageArea>(a).killOnExitOnWrongSide = false;
+				return a;
+			});
+			Run(0.7f);
+			Assert.Equal(4, health.actualHealth);
+			Object.Destroy(area);
+			Engine.Build(() => {
+				var thorns = Scenes.Add<Thorns>(Zone("Thorns", hero.transform.position, 2));
+				thorns.sounds = new[] { Scenes.Clip("Ouch") };
+			});
+			Run(0.1f);
+			Assert.Equal(2, health.actualHealth);
+
+			Engine.Build(() => {
+				var heal = Scenes.Add<HealOnContact>(Zone("Heal", hero.transform.position + new Vector3(0, 3, 0), 4));
+				heal.hpRestored = 3;
+			});
+			Run(0.1f);
+			Assert.Equal(5, health.actualHealth);
+			Engine.Build(() => Scenes.Add<Powerup>(Zone("Powerup", hero.transform.position, 3)).powerupValue = 2);
+			Run(0.1f);
+			Assert.Equal(7, health.actualHealth);
+
+			health.timeToHeal1Hp = 1;
+			health.ApplyDamage(3, hero.transform, 0);
+			Run(0.5f);
+			Assert.Equal(4, health.actualHealth);
+			Run(2);
+			Assert.True(health.actualHealth > 4);
+		}
+
+		[Fact]
+		public void DeathPlaysItsEffectsGivesExperienceToTheKillerAndRunsItsProcedure() {
+			HeroController hero = StartLevel();
+			FollowerController victim = null;
+			GameObject marker = null;
+			Engine.Build(() => {
+				victim = Scenes.Follower(new Vector3(20, 20, 0), FollowerType.antifollower);
+				HealthController h = victim.GetComponent<HealthController>();
+				h.deathPrefab = Scenes.Prefab("DeathBurst", g => Scenes.Add<ParticleSystem>(g));
+				h.deathSound = Scenes.Clip("Death");
+				marker = Scenes.Obj("Marker", new Vector3(30, 30, 0));
+				var p = Scenes.Add<ScriptedProcedure>(Scenes.Obj("AfterDeath", Vector3.zero));
+				p.events = new[] { new C_ScriptedEvent { eventType = ScriptingEventType.deactivateAll, multiTargetEventData = new C_MultiTargetEvent { targets = new[] { marker } } } };
+				h.procedureAfterDeath = p;
+			});
+			Run(0.1f);
+			victim.GetComponent<HealthController>().numExpToKiller = 2;
+			FollowerController killer = ((FollowerController[])Object.FindObjectsOfType(typeof(FollowerController))).First(f => f.followerType == FollowerType.follower);
+			victim.GetComponent<HealthController>().ApplyDamage(100, killer.transform, 0);
+			Run(0.1f);
+			Assert.NotNull(GameObject.Find("DeathBurst(Clone)"));
+			Assert.Contains(AudioSource.playedAtPoint, c => c.name == "Death");
+			Assert.False(marker.active);
+			killer.GetComponent<LevelController>().IncreaseExp(1);
+			Assert.Equal(2, killer.GetComponent<LevelController>().actualLevel);
+		}
+
+		static GUIDrawCall Button(string texture) { return GUI.drawCalls.LastOrDefault(c => c.kind == "Button" && c.content == texture); }
+
+		static void Click(GUIDrawCall button) {
+			Rect r = button.rect;
+			Tap(r.x + r.width / 2, Screen.height - (r.y + r.height / 2));
+		}
+
+		[Fact]
+		public void ThePauseMenuPausesTheGameAndClosesWhenAnActionIsChosen() {
+			HeroController hero = StartLevel();
+			GUIController gui = Camera.main.GetComponent<GUIController>();
+			gui.pauseGameWhileMenuOpened = true;
+			hero.audio.clip = Scenes.Clip("Hum", 100);
+			hero.audio.Play();
+			Run(0.5f);
+			Click(Button("Pause"));
+			Run(1);
+			Assert.Equal(0, Time.timeScale);
+			Assert.False(hero.audio.isPlaying);
+			float openY = Button("Pause").rect.y;
+			Assert.NotNull(Button("Exit"));
+
+			Click(Button("Exit"));
+			Assert.Equal(1, Time.timeScale);
+			Assert.True(hero.audio.isPlaying);
+			Run(0.5f);
+			Assert.True(Button("Pause").rect.y < openY);
+			var loads = new System.Collections.Generic.List<int>();
+			Engine.sceneLoaded = loads.Add;
+			Run(1);
+			Assert.Equal(new[] { Scenes.LoadingScene, Scenes.Menu }, loads);
+		}
+
+		[Fact]
+		public void EscapeOpensTheMenuCutscenesShowBarsTutorialsShowTheirPictureAndFpsShows() {
+			HeroController hero = StartLevel();
+			Key(KeyCode.Escape);
+			Run(1);
+			Assert.NotNull(Button("Rewind"));
+			Key(KeyCode.Escape);
+			Run(1.5f);
+			Assert.Null(Button("Rewind"));
+
+			GlobalUpdater.instance.playerControlsEnabled = false;
+			Run(3);
+			Assert.Equal(2, GUI.drawCalls.Count(c => c.kind == "Texture" && c.rect.width == Screen.width && c.rect.height > Screen.height * 0.1f && c.rect.height < Screen.height * 0.2f));
+			GlobalUpdater.instance.playerControlsEnabled = true;
+
+			Engine.Build(() => Scenes.Add<TextureInGUI>(Zone("Tutorial", hero.transform.position, 3)).texture = Scenes.Tex("TutorialPicture", 256, 128));
+			Run(2);
+			Assert.True(Drawn("TutorialPicture"));
+
+			MainMenu.showFpsEnabled = true;
+			Run(1);
+			Assert.Contains(GUI.drawCalls, c => c.kind == "Label" && float.Parse(c.content) > 50);
+		}
+
+		[Fact]
+		public void MoversGoFromWaypointToWaypointWaitingAndCycling() {
+			StartLevel();
+			Waypoint a = null, b = null;
+			SimpleMovement mover = null;
+			OnSpotMovement floater = null;
+			Engine.Build(() => {
+				a = Scenes.Add<Waypoint>(Scenes.Obj("A", new Vector3(20, 20, 0)));
+				b = Scenes.Add<Waypoint>(Scenes.Obj("B", new Vector3(28, 20, 0)));
+				b.timeToMoveOn = 1;
+				a.speedKoef = b.speedKoef = 1;
+				var go = Scenes.Obj("Mover", new Vector3(20, 14, 0));
+				mover = Scenes.Add<SimpleMovement>(go);
+				Scenes.Body(go, 1, 0);
+				go.GetComponent<ScriptedMovementController>().waypoints = new[] { a, b };
+				var f = Scenes.Obj("Floater", new Vector3(40, 40, 0));
+				floater = Scenes.Add<OnSpotMovement>(f);
+				Scenes.Body(f, 1, 1);
+			});
+			float Dist(Waypoint w) { return Vector3.Distance(mover.transform.position, w.transform.position); }
+			bool reachedB = false, backAtA = false;
+			for (int i = 0; i < 900 && !backAtA; ++i) {
+				Engine.Frame();
+				reachedB |= Dist(b) < 2;
+				backAtA = reachedB && Dist(a) < 2;
+			}
+			Assert.True(backAtA);
+			Assert.True(Vector3.Distance(floater.transform.position, new Vector3(40, 40, 0)) < 3);
+			Assert.True(Vector3.Distance(floater.transform.position, new Vector3(40, 40, 0)) > 0.01f);
+
+			var movers = Scenes.Obj("Movers", Vector3.zero);
+			FollowerController follower = Build(() => Scenes.Follower(new Vector3(-5, 5, 0), FollowerType.antifollower));
+			follower.transform.parent = movers.transform;
+			new C_AssignMovementEvent { targets = new[] { movers }, waypoints = new[] { a } }.Execute();
+			Assert.Same(a, follower.GetComponent<ScriptedMovementController>().waypoints[0]);
+		}
+	}
+}
