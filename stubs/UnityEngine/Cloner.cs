@@ -48,7 +48,7 @@ internal static class Cloner {
 			copy.gameObject = go;
 			go.components.Add(copy);
 			map[c] = copy;
-			if (copy is MonoBehaviour) Engine.QueueAwake((MonoBehaviour)copy);
+			Engine.QueueAwake(copy);
 		}
 		foreach (Transform child in src.transform.children.ToList())
 			CopyTree(child.gameObject, map).transform.SetParentLocal(go.transform);

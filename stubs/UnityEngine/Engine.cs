@@ -13,6 +13,7 @@ namespace UnityEngine {
 public static class Engine {
 	static readonly List<GameObject> scene = new List<GameObject>();
 	static readonly List<MonoBehaviour> pendingAwake = new List<MonoBehaviour>();
+	static readonly List<AudioSource> pendingAudio = new List<AudioSource>();
 	static readonly List<Object> pendingDestroy = new List<Object>();
 	static readonly List<Routine> routines = new List<Routine>();
 	static readonly SortedDictionary<int, KeyValuePair<string, Action>> scenes = new SortedDictionary<int, KeyValuePair<string, Action>>();
@@ -36,7 +37,7 @@ public static class Engine {
 	/// <summary>Clears every object, the time, the input and the scene list, as at a new start.</summary>
 	public static void Reset() {
 		foreach (GameObject go in scene.Where(g => g.transform.parent == null).ToList()) DestroyNow(go, true);
-		scene.Clear(); pendingAwake.Clear(); pendingDestroy.Clear(); routines.Clear(); scenes.Clear();
+		scene.Clear(); pendingAwake.Clear(); pendingAudio.Clear(); pendingDestroy.Clear(); routines.Clear(); scenes.Clear();
 		exceptions.Clear();
 		sceneLoaded = null;
 		pendingLoad = -1; afterLoad = null; fixedTime = 0; building = 0; startsDone = null;
@@ -76,6 +77,7 @@ public static class Engine {
 		Input.BeginFrame();
 		GUI.BeginFrame();
 		if (!Application.isPlaying) {
+			RunStarts();
 			Broadcast("Update", false);
 			Broadcast("OnGUI", false);
 			Input.EndFrame();
@@ -162,6 +164,7 @@ public static class Engine {
 		c.gameObject = go;
 		if (c is MonoBehaviour) Cloner.FillSerializedDefaults(c);
 		go.components.Add(c);
+		if (c is AudioSource && building > 0) pendingAudio.Add((AudioSource)c);
 		if (c is MonoBehaviour) {
 			if (building > 0) pendingAwake.Add((MonoBehaviour)c);
 			else Activate((MonoBehaviour)c);
@@ -169,7 +172,10 @@ public static class Engine {
 		return c;
 	}
 
-	internal static void QueueAwake(MonoBehaviour b) { pendingAwake.Add(b); }
+	internal static void QueueAwake(Component c) {
+		if (c is MonoBehaviour) pendingAwake.Add((MonoBehaviour)c);
+		if (c is AudioSource) pendingAudio.Add((AudioSource)c);
+	}
 
 	static void AwakePending() {
 		while (pendingAwake.Count > 0) {
@@ -177,6 +183,14 @@ public static class Engine {
 			pendingAwake.Clear();
 			foreach (MonoBehaviour b in list) Activate(b);
 		}
+		List<AudioSource> sources = pendingAudio.ToList();
+		pendingAudio.Clear();
+		foreach (AudioSource a in sources) PlayOnAwake(a);
+	}
+
+	/// <summary>A source set to play on awake starts as its object becomes active.</summary>
+	static void PlayOnAwake(AudioSource a) {
+		if (!a.destroyed && !a.gameObject.isPrefab && a.gameObject.activeInHierarchy && a.playOnAwake && a.clip != null && Application.isPlaying) a.Play();
 	}
 
 	static bool Runs(MonoBehaviour b) {
@@ -197,6 +211,10 @@ public static class Engine {
 			GameObject g = subtree[i].gameObject;
 			bool now = g.activeInHierarchy;
 			if (now == before[i] || g.isPrefab || g.destroyed) continue;
+			foreach (AudioSource a in g.components.OfType<AudioSource>().ToList()) {
+				if (!now) a.Stop();
+				else if (building == 0) PlayOnAwake(a);
+			}
 			foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList()) {
 				if (now) {
 					if (building == 0) Activate(b);

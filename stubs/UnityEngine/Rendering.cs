@@ -156,6 +156,7 @@ public class LineRenderer : Renderer {
 }
 
 public class ParticleSystem : Component {
+	/// <summary>Particles live in the system's own space, as Unity's default local simulation.</summary>
 	public struct Particle {
 		public Vector3 position, velocity;
 		public float lifetime, startLifetime, rotation, size;
@@ -170,10 +171,11 @@ public class ParticleSystem : Component {
 	public void Emit(int count) {
 		for (int i = 0; i < count; ++i) {
 			Vector3 dir = Random.insideUnitCircle.normalized;
-			particles.Add(new Particle { position = transform.position, velocity = dir * startSpeed, lifetime = startLifetime, startLifetime = startLifetime, size = startSize, color = startColor });
+			particles.Add(new Particle { position = Vector3.zero, velocity = dir * startSpeed, lifetime = startLifetime, startLifetime = startLifetime, size = startSize, color = startColor });
 		}
 	}
 	public int GetParticles(Particle[] into) {
+		if (into == null) return 0;
 		int n = Math.Min(into.Length, particles.Count);
 		particles.CopyTo(0, into, 0, n);
 		return n;
