@@ -8,15 +8,12 @@ public struct Vector2 {
 	public float x, y;
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
 	public static Vector2 zero { get { return new Vector2(0, 0); } }
-	public static Vector2 one { get { return new Vector2(1, 1); } }
 	public static Vector2 up { get { return new Vector2(0, 1); } }
-	public static Vector2 right { get { return new Vector2(1, 0); } }
 	public float sqrMagnitude { get { return x * x + y * y; } }
 	public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
 	public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 	public static float SqrMagnitude(Vector2 a) { return a.sqrMagnitude; }
 	public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-	public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 	public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 	public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -42,9 +39,7 @@ public struct Vector3 {
 	public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 	public static Vector3 down { get { return new Vector3(0, -1, 0); } }
 	public static Vector3 right { get { return new Vector3(1, 0, 0); } }
-	public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 	public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-	public static Vector3 back { get { return new Vector3(0, 0, -1); } }
 	public float this[int i] {
 		get { return i == 0 ? x : i == 1 ? y : z; }
 		set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; }
@@ -115,9 +110,6 @@ public struct Quaternion {
 	static float Wrap(float a) { a %= 360; return a < 0 ? a + 360 : a; }
 	public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 	public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-	public static float Angle(Quaternion a, Quaternion b) {
-		return Mathf.Acos(Mathf.Min(Mathf.Abs(Dot(a, b)), 1)) * 2 * Mathf.Rad2Deg;
-	}
 	public static Quaternion FromToRotation(Vector3 from, Vector3 to) {
 		Vector3 f = from.normalized, t = to.normalized;
 		float d = Vector3.Dot(f, t);
@@ -128,11 +120,6 @@ public struct Quaternion {
 		}
 		Vector3 c = Vector3.Cross(f, t);
 		return Normalize(new Quaternion(c.x, c.y, c.z, 1 + d));
-	}
-	public static Quaternion LookRotation(Vector3 forward, Vector3 up) {
-		Quaternion q = FromToRotation(Vector3.forward, forward);
-		Vector3 u = q * Vector3.up, wanted = up - forward.normalized * Vector3.Dot(up, forward.normalized);
-		return wanted.sqrMagnitude < 1e-8f ? q : FromToRotation(u, wanted) * q;
 	}
 	static Quaternion Normalize(Quaternion q) {
 		float m = Mathf.Sqrt(Dot(q, q));
@@ -149,7 +136,6 @@ public struct Quaternion {
 		}
 		return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
 	}
-	public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return Slerp(a, b, t); }
 	public static Quaternion operator *(Quaternion a, Quaternion b) {
 		return new Quaternion(
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -176,17 +162,6 @@ public struct Color {
 	public static Color black { get { return new Color(0, 0, 0, 1); } }
 	public static Color white { get { return new Color(1, 1, 1, 1); } }
 	public static Color red { get { return new Color(1, 0, 0, 1); } }
-	public static Color green { get { return new Color(0, 1, 0, 1); } }
-	public static Color blue { get { return new Color(0, 0, 1, 1); } }
-	public static Color clear { get { return new Color(0, 0, 0, 0); } }
-	public static Color Lerp(Color x, Color y, float t) {
-		t = Mathf.Clamp01(t);
-		return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-	}
-	public static Color operator *(Color c, float d) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
-	public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
-	public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
-	public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
 	public static bool operator ==(Color x, Color y) {
 		return Mathf.Abs(x.r - y.r) + Mathf.Abs(x.g - y.g) + Mathf.Abs(x.b - y.b) + Mathf.Abs(x.a - y.a) < 1e-5f;
 	}
@@ -234,21 +209,17 @@ public static class Mathf {
 	public const float Rad2Deg = 180f / PI;
 	public const float Infinity = float.PositiveInfinity;
 	public const float NegativeInfinity = float.NegativeInfinity;
-	public const float Epsilon = float.Epsilon;
 	public static float Abs(float f) { return Math.Abs(f); }
 	public static int Abs(int f) { return Math.Abs(f); }
 	public static float Sin(float f) { return (float)Math.Sin(f); }
 	public static float Cos(float f) { return (float)Math.Cos(f); }
-	public static float Tan(float f) { return (float)Math.Tan(f); }
 	public static float Asin(float f) { return (float)Math.Asin(f); }
 	public static float Acos(float f) { return (float)Math.Acos(f); }
 	public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 	public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-	public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 	public static float Sign(float f) { return f >= 0 ? 1 : -1; }
 	public static float Floor(float f) { return (float)Math.Floor(f); }
 	public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-	public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
 	public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 	public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 	public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
@@ -260,14 +231,10 @@ public static class Mathf {
 	public static int Clamp(int v, int lo, int hi) { return v < lo ? lo : v > hi ? hi : v; }
 	public static float Clamp01(float v) { return Clamp(v, 0, 1); }
 	public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-	public static float InverseLerp(float a, float b, float v) { return a == b ? 0 : Clamp01((v - a) / (b - a)); }
 	public static float SmoothStep(float from, float to, float t) {
 		t = Clamp01(t); t = -2f * t * t * t + 3f * t * t;
 		return to * t + from * (1f - t);
 	}
-	public static float Repeat(float t, float length) { return t - Floor(t / length) * length; }
-	public static float MoveTowards(float a, float b, float d) { return Abs(b - a) <= d ? b : a + Sign(b - a) * d; }
-	public static bool Approximately(float a, float b) { return Abs(a - b) < Max(1e-6f * Max(Abs(a), Abs(b)), 1e-6f); }
 }
 
 public static class Random {
@@ -279,13 +246,5 @@ public static class Random {
 	public static Vector2 insideUnitCircle {
 		get { float a = value * 2 * Mathf.PI, r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
 	}
-	public static Vector3 insideUnitSphere {
-		get {
-			Vector3 v;
-			do { v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); } while (v.sqrMagnitude > 1);
-			return v;
-		}
-	}
-	public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
 }
 }

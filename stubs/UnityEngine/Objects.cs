@@ -112,7 +112,6 @@ public sealed class GameObject : Object {
 	public Collider collider { get { return GetComponent<Collider>(); } }
 	public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 	public Camera camera { get { return GetComponent<Camera>(); } }
-	public bool CompareTag(string t) { return tag == t; }
 
 	public static GameObject Find(string name) {
 		string[] path = name.TrimStart('/').Split('/');
@@ -129,7 +128,6 @@ public sealed class GameObject : Object {
 		return null;
 	}
 	public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-	public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 	public static GameObject[] FindGameObjectsWithTag(string tag) {
 		return Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 	}
@@ -155,7 +153,6 @@ public class Component : Object {
 	public Component[] GetComponentsInChildren(Type type) { return go.GetComponentsInChildren(type); }
 	public T[] GetComponentsInChildren<T>() where T : class { return go.GetComponentsInChildren<T>(); }
 	public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return go.GetComponentsInChildren<T>(includeInactive); }
-	public bool CompareTag(string t) { return go.tag == t; }
 }
 
 public class Behaviour : Component {
@@ -194,9 +191,9 @@ public class Transform : Component, IEnumerable {
 	}
 	public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 	public Vector3 lossyScale { get { return parentTransform == null ? scale : Vector3.Scale(parentTransform.lossyScale, scale); } }
-	public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+	public Vector3 right { get { return rotation * Vector3.right; } }
 	public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-	public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value, Vector3.up); } }
+	public Vector3 forward { get { return rotation * Vector3.forward; } }
 	public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 	public Transform parent {
 		get { return parentTransform; }
@@ -228,7 +225,6 @@ public class Transform : Component, IEnumerable {
 		return new Vector3(Div(v.x, scale.x), Div(v.y, scale.y), Div(v.z, scale.z));
 	}
 	public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-	public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 	public int childCount { get { return children.Count; } }
 	public Transform GetChild(int i) { return children[i]; }

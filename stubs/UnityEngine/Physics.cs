@@ -14,7 +14,6 @@ public enum RigidbodyConstraints {
 	FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
 	FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
 }
-public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
 public class Rigidbody : Component {
 	public Vector3 velocity, angularVelocity, centerOfMass;
@@ -22,13 +21,7 @@ public class Rigidbody : Component {
 	public bool useGravity = true, isKinematic, detectCollisions = true;
 	public RigidbodyConstraints constraints;
 	[NonSerialized] internal Vector3 force;
-	public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-	public void AddForce(Vector3 f, ForceMode mode) {
-		if (mode == ForceMode.Force) force += f;
-		else if (mode == ForceMode.Acceleration) force += f * mass;
-		else if (mode == ForceMode.Impulse) velocity += f / mass;
-		else velocity += f;
-	}
+	public void AddForce(Vector3 f) { force += f; }
 
 	internal void Integrate(float dt) {
 		var cf = GetComponent<ConstantForce>();
@@ -165,7 +158,6 @@ public class Joint : Component {
 	public float breakForce = Mathf.Infinity, breakTorque = Mathf.Infinity;
 }
 public class FixedJoint : Joint { }
-public class HingeJoint : Joint { }
 public class SpringJoint : Joint { public float spring = 10, damper = 0.2f, minDistance, maxDistance; }
 public class CharacterJoint : Joint {
 	public Vector3 swingAxis = Vector3.up;

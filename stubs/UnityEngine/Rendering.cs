@@ -34,10 +34,6 @@ public class Camera : Behaviour {
 		float h = orthographicSize * 2, w = h * aspect;
 		return new Vector3(l.x / w + 0.5f, l.y / h + 0.5f, l.z);
 	}
-	public Vector3 WorldToScreenPoint(Vector3 p) {
-		Vector3 v = WorldToViewportPoint(p);
-		return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-	}
 	public Ray ScreenPointToRay(Vector3 s) {
 		return new Ray(ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane)), transform.forward);
 	}
@@ -56,7 +52,7 @@ public class Material : Object {
 	public Texture mainTexture { get { object v; properties.TryGetValue("_MainTex", out v); return v as Texture; } set { properties["_MainTex"] = value; } }
 	public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 	public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-	public Vector2 GetTextureScale(string p) { object v; return properties.TryGetValue(p + "_ST", out v) ? (Vector2)v : Vector2.one; }
+	public Vector2 GetTextureScale(string p) { object v; return properties.TryGetValue(p + "_ST", out v) ? (Vector2)v : new Vector2(1, 1); }
 	public Vector2 GetTextureOffset(string p) { object v; return properties.TryGetValue(p + "_Offset", out v) ? (Vector2)v : Vector2.zero; }
 	public void SetTextureScale(string p, Vector2 s) { properties[p + "_ST"] = s; }
 	public void SetTextureOffset(string p, Vector2 o) { properties[p + "_Offset"] = o; }
@@ -69,7 +65,6 @@ public class Texture2D : Texture {
 	Color[] pixels;
 	public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
 	public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
-	public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
 	public void Apply() { }
 }
 
@@ -77,15 +72,11 @@ public class Mesh : Object {
 	public Vector3[] vertices = new Vector3[0];
 	public Vector2[] uv = new Vector2[0];
 	public int[] triangles = new int[0];
-	public Color[] colors = new Color[0];
-	public Vector3[] normals = new Vector3[0];
 	public Bounds bounds;
-	public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; colors = new Color[0]; normals = new Vector3[0]; }
 	public void RecalculateBounds() {
 		bounds = new Bounds(vertices.Length > 0 ? vertices[0] : Vector3.zero, Vector3.zero);
 		foreach (Vector3 v in vertices) bounds.Encapsulate(v);
 	}
-	public void RecalculateNormals() { normals = vertices.Select(v => Vector3.back).ToArray(); }
 }
 
 public class MeshFilter : Component {
@@ -167,7 +158,6 @@ public class ParticleSystem : Component {
 	public bool enableEmission = true;
 	readonly List<Particle> particles = new List<Particle>();
 	[NonSerialized] float emitted, age;
-	public int particleCount { get { return particles.Count; } }
 	public void Emit(int count) {
 		for (int i = 0; i < count; ++i) {
 			Vector3 dir = Random.insideUnitCircle.normalized;
