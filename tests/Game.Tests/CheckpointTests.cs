@@ -5,12 +5,6 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>Savepoints and checkpoints (J12) and the player's death reload (J11's end).</summary>
 	public class CheckpointTests : EngineTest {
-		static HeroController StartLevel() {
-			Start(Scenes.FirstLevel);
-			Run(0.5f);
-			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
-		}
-
 		static GameObject Savepoint(Vector3 pos) {
 			GameObject point = null;
 			Engine.Build(() => {

@@ -6,29 +6,9 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>Followers join and follow (J8), fights and levels (J9), spawning and culling (J10).</summary>
 	public class FollowerTests : EngineTest {
-		static HeroController StartLevel() {
-			Start(Scenes.FirstLevel);
-			Run(0.5f);
-			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
-		}
-
-		static T Build<T>(System.Func<T> build) {
-			T made = default(T);
-			Engine.Build(() => made = build());
-			return made;
-		}
-
 		static FollowerController[] Followers() {
 			return ((FollowerController[])Object.FindObjectsOfType(typeof(FollowerController)))
 				.Where(f => f.followerType == FollowerType.follower).ToArray();
-		}
-
-		static GameObject Zone(string name, Vector3 pos, float radius) {
-			var zone = Scenes.Obj(name, pos);
-			var c = Scenes.Add<SphereCollider>(zone);
-			c.isTrigger = true;
-			c.radius = radius;
-			return zone;
 		}
 
 		[Fact]

@@ -43,6 +43,33 @@ namespace Game.Tests {
 			Engine.Start(scene);
 		}
 
+		/// <summary>Starts the example's first level and gives its player hero a moment to settle.</summary>
+		protected static HeroController StartLevel() {
+			Start(Scenes.FirstLevel);
+			Run(0.5f);
+			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
+		}
+
+		/// <summary>Makes objects as a scene load does (see Engine.Build) and returns what it made.</summary>
+		protected static T Build<T>(System.Func<T> build) {
+			T made = default(T);
+			Engine.Build(() => made = build());
+			return made;
+		}
+
+		/// <summary>A spherical trigger zone.</summary>
+		protected static GameObject Zone(string name, Vector3 pos, float radius) {
+			var zone = Scenes.Obj(name, pos);
+			var c = Scenes.Add<SphereCollider>(zone);
+			c.isTrigger = true;
+			c.radius = radius;
+			return zone;
+		}
+
+		protected static int Count(string name) {
+			return ((GameObject[])Object.FindObjectsOfType(typeof(GameObject))).Count(g => g.name == name);
+		}
+
 		/// <summary>A press and release at a screen point, as a finger tap.</summary>
 		protected static void Tap(float x, float y) {
 			Input.SetMouse(new Vector2(x, y), true);

@@ -6,18 +6,6 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>Hero abilities (J5), hero cells and look (J6) and AI heroes (J7).</summary>
 	public class HeroTests : EngineTest {
-		static HeroController StartLevel() {
-			Start(Scenes.FirstLevel);
-			Run(0.5f);
-			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
-		}
-
-		static T Build<T>(System.Func<T> build) {
-			T made = default(T);
-			Engine.Build(() => made = build());
-			return made;
-		}
-
 		static void Hold(KeyCode key, float seconds) {
 			Input.SetKey(key, true);
 			Run(seconds);

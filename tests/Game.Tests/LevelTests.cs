@@ -5,12 +5,6 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>The level scene: hero steering (J4) and the level camera (J18).</summary>
 	public class LevelTests : EngineTest {
-		static HeroController StartLevel() {
-			Start(Scenes.FirstLevel);
-			Run(0.5f);
-			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
-		}
-
 		/// <summary>How far the hero goes in half a second while the mouse is held at a world point.</summary>
 		static float PullToward(Vector3 offset) {
 			HeroController hero = StartLevel();

@@ -6,30 +6,6 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>Props and emitters (J24), sound (J25), visual effects (J26), off-screen deactivation (J27).</summary>
 	public class PropsTests : EngineTest {
-		static HeroController StartLevel() {
-			Start(Scenes.FirstLevel);
-			Run(0.5f);
-			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
-		}
-
-		static T Build<T>(System.Func<T> build) {
-			T made = default(T);
-			Engine.Build(() => made = build());
-			return made;
-		}
-
-		static GameObject Zone(string name, Vector3 pos, float radius) {
-			var zone = Scenes.Obj(name, pos);
-			var c = Scenes.Add<SphereCollider>(zone);
-			c.isTrigger = true;
-			c.radius = radius;
-			return zone;
-		}
-
-		static int Count(string name) {
-			return ((GameObject[])Object.FindObjectsOfType(typeof(GameObject))).Count(g => g.name == name);
-		}
-
 		[Fact]
 		public void RocksSoundAndDustMushroomsHoldMeatFleesAndGeneratorsEmit() {
 			HeroController hero = StartLevel();

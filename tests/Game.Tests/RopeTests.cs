@@ -6,18 +6,6 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>Ropes and tails (J19), tentacles (J20), barriers (J21), the snake (J22), currents and foam (J23).</summary>
 	public class RopeTests : EngineTest {
-		static HeroController StartLevel() {
-			Start(Scenes.FirstLevel);
-			Run(0.5f);
-			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
-		}
-
-		static T Build<T>(System.Func<T> build) {
-			T made = default(T);
-			Engine.Build(() => made = build());
-			return made;
-		}
-
 		static Mesh MeshOf(Component c) { return c.GetComponent<CustomLineRenderer>().GetMesh(); }
 
 		[Fact]

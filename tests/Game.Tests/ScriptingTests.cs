@@ -12,12 +12,6 @@ namespace Game.Tests {
 
 	/// <summary>Scripted procedures (J15), trigger zones (J16) and level flow (J14).</summary>
 	public class ScriptingTests : EngineTest {
-		static HeroController StartLevel() {
-			Start(Scenes.FirstLevel);
-			Run(0.5f);
-			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
-		}
-
 		static C_ScriptedEvent Event(ScriptingEventType type, params GameObject[] targets) {
 			return new C_ScriptedEvent { eventType = type, multiTargetEventData = new C_MultiTargetEvent { targets = targets } };
 		}
@@ -31,18 +25,6 @@ namespace Game.Tests {
 		static C_ScriptedEvent Spawn(GameObject prefab, Transform parent) {
 			return new C_ScriptedEvent { eventType = ScriptingEventType.instantiateObject,
 				instantiateEventData = new C_InstantiateObjectEvent { prefab = prefab, parent = parent } };
-		}
-
-		static int Count(string name) {
-			return ((GameObject[])Object.FindObjectsOfType(typeof(GameObject))).Count(g => g.name == name);
-		}
-
-		static GameObject Zone(string name, Vector3 pos, float radius) {
-			var zone = Scenes.Obj(name, pos);
-			var c = Scenes.Add<SphereCollider>(zone);
-			c.isTrigger = true;
-			c.radius = radius;
-			return zone;
 		}
 
 		[Fact]

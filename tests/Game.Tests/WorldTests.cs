@@ -6,26 +6,6 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>Health and damage (J11), the in-level GUI (J13) and waypoint movement (J17).</summary>
 	public class WorldTests : EngineTest {
-		static HeroController StartLevel() {
-			Start(Scenes.FirstLevel);
-			Run(0.5f);
-			return (HeroController)HeroController.playerHero.GetComponent(typeof(HeroController));
-		}
-
-		static T Build<T>(System.Func<T> build) {
-			T made = default(T);
-			Engine.Build(() => made = build());
-			return made;
-		}
-
-		static GameObject Zone(string name, Vector3 pos, float radius) {
-			var zone = Scenes.Obj(name, pos);
-			var c = Scenes.Add<SphereCollider>(zone);
-			c.isTrigger = true;
-			c.radius = radius;
-			return zone;
-		}
-
 		[Fact]
 		public void HazardsLowerHealthHealsRaiseItAndAutohealRegenerates() {
 			HeroController hero = StartLevel();
