@@ -62,6 +62,23 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void FollowersFindFoodThroughTheRegistryAndEatIt() {
+			HeroController hero = StartLevel();
+			GameObject food = Build(() => {
+				var f = Scenes.Obj("Food", new Vector3(4, -4, 0));
+				Scenes.Visual(f, "Food");
+				Scenes.Add<SphereCollider>(f);
+				Scenes.Add<HealthController>(f).timeToHeal1Hp = 0;
+				Scenes.Add<Food>(f);
+				return f;
+			});
+			Run(0.2f);
+			Assert.True(GlobalUpdater.food.Contains(food.transform));
+			Run(8);
+			Assert.True(food == null);
+		}
+
+		[Fact]
 		public void AFollowerTakesTheNearestEnemyInRange() {
 			HeroController hero = StartLevel();
 			FollowerController.attackHeroFirstProbability = 0;

@@ -40,7 +40,14 @@ namespace Game.Tests {
 			Vector2 levels = ScreenOf(Scenes.LevelsPos);
 			Tap(levels.x, levels.y);
 			Assert.Equal(MenuScreen.levels, menu.actualScreen);
-			Assert.Equal(Scenes.Levels, GameObject.FindGameObjectsWithTag("LevelPreview").Length);
+			GameObject[] previews = GameObject.FindGameObjectsWithTag("LevelPreview");
+			Assert.Equal(Scenes.Levels, previews.Length);
+			PersistenceManager.UnlockNextLevel(5);
+			menu.ResetPreviews();
+			float top = previews[0].transform.position.y;
+			Drag(new Vector2(640, 200), new Vector2(640, 560));
+			Run(1);
+			Assert.True(previews[0].transform.position.y > top + 1, "preview at " + previews[0].transform.position);
 			Tap(15, 15);
 			Assert.Equal(MenuScreen.main, menu.actualScreen);
 			Run(1.5f);
