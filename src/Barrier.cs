@@ -81,8 +81,7 @@ public class Barrier : MonoBehaviour {
 		float[] partWidths = new float[to - from];
 		for (int i = from; i < to; i++) {
 			partSegments[i - from] = segments[i];
-			float x = i / (segments.Length - 1f) * (width.Length - 1);
-			partWidths[i - from] = Mathf.Lerp(width[Mathf.FloorToInt(x)], width[Mathf.CeilToInt(x)], x - Mathf.Floor(x));
+			partWidths[i - from] = customLineRenderer.WidthAt(i);
 		}
 		tornPart.SetPositions(partSegments);
 		tornPart.SetWidth(partWidths);

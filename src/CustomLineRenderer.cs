@@ -88,7 +88,7 @@ public class CustomLineRenderer : MonoBehaviour {
 	/// <summary>
 	/// The width at point <paramref name="index"/>, between the neighbouring width keys.
 	/// </summary>
-	float WidthAt(int index) {
+	public virtual float WidthAt(int index) {
 		if (widths.Length == 0) return 0;
 		if (widths.Length == 1 || positions.Length < 2) return widths[0];
 		float x = index / (positions.Length - 1f) * (widths.Length - 1);

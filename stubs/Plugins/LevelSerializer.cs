@@ -18,12 +18,11 @@ using Object = UnityEngine.Object;
 
 public static class LevelSerializer {
 	public static bool IsDeserializing;
-	static readonly List<string> prefabPaths = new List<string>();
 	const BindingFlags Instance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-	public static void AddPrefabPath(string path) {
-		if (!prefabPaths.Contains(path)) prefabPaths.Add(path);
-	}
+	/// <summary>The plug-in finds prefabs under these resource paths to remake saved prefab
+	/// instances; this replacement remakes none, so it needs no paths.</summary>
+	public static void AddPrefabPath(string path) { }
 
 	// ---------------------------------------------------------------- keys
 	/// <summary>Each scene object's key: its path of names and which of that path it is.</summary>

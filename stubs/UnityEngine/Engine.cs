@@ -128,7 +128,6 @@ public static class Engine {
 	// ---------------------------------------------------------------- scene bookkeeping
 	internal static void Register(GameObject go) { scene.Add(go); }
 	internal static IEnumerable<GameObject> SceneObjects() { return scene.Where(g => !g.destroyed).ToList(); }
-	internal static bool IsBuilding { get { return building > 0; } }
 
 	internal static void RequestLoad(int index) {
 		if (!scenes.ContainsKey(index)) { Debug.Log("Level " + index + " is not registered"); return; }
