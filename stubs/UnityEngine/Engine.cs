@@ -102,6 +102,7 @@ public static class Engine {
 				if (c is AudioSource) ((AudioSource)c).Advance(Time.unscaledDeltaTime);
 				if (c is ParticleSystem) ((ParticleSystem)c).Advance(Time.deltaTime);
 			}
+		ProcessDestroys();
 		Renderer.UpdateVisibility();
 		Broadcast("OnGUI", true);
 		ResumeRoutines(true);
@@ -143,6 +144,13 @@ public static class Engine {
 	}
 
 	internal static bool IsPendingDestroy(Object o) { return pendingDestroy.Contains(o); }
+
+	/// <summary>A script is done with once it, or its object or one above, waits to be destroyed.</summary>
+	static bool Doomed(MonoBehaviour b) {
+		if (pendingDestroy.Contains(b)) return true;
+		for (Transform t = b.transform; t != null; t = t.parent) if (pendingDestroy.Contains(t.gameObject)) return true;
+		return false;
+	}
 
 	static void LoadNow(int index, Action afterBuild = null) {
 		foreach (GameObject go in scene.Where(g => g.transform.parent == null && !g.keepOnLoad).ToList())
@@ -267,7 +275,7 @@ public static class Engine {
 		foreach (GameObject go in SceneObjects()) {
 			if (!go.activeInHierarchy) continue;
 			foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList())
-				if (b.isEnabled && b.awakeSent && (b.startSent || !needsStart) && go.activeInHierarchy) {
+				if (b.isEnabled && b.awakeSent && (b.startSent || !needsStart) && go.activeInHierarchy && !Doomed(b)) {
 					if (message == "OnGUI") GUI.BeginScript();
 					Invoke(b, message);
 				}

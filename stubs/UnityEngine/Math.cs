@@ -216,9 +216,7 @@ public static class Mathf {
 	public static float Acos(float f) { return (float)Math.Acos(f); }
 	public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 	public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-	public static float Sign(float f) { return f >= 0 ? 1 : -1; }
 	public static float Floor(float f) { return (float)Math.Floor(f); }
-	public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 	public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 	public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 	public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }

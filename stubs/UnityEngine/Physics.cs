@@ -120,17 +120,8 @@ public class BoxCollider : Collider {
 	}
 }
 
-public class MeshCollider : Collider {
-	internal override void Shape(out Vector3 a, out Vector3 b, out float r) {
-		a = b = transform.position;
-		Vector3 s = transform.lossyScale;
-		r = 0.5f * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y));
-	}
-}
-
 public struct ContactPoint {
 	public Vector3 point, normal;
-	public Collider thisCollider, otherCollider;
 }
 
 public class Collision {
@@ -150,12 +141,12 @@ public struct RaycastHit {
 	public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 }
 
-public struct SoftJointLimit { public float limit, spring, damper, bounciness; }
+public struct SoftJointLimit { public float limit, spring, damper; }
 
 public class Joint : Component {
 	public Rigidbody connectedBody;
 	public Vector3 anchor, axis = Vector3.right;
-	public float breakForce = Mathf.Infinity, breakTorque = Mathf.Infinity;
+	public float breakForce = Mathf.Infinity;
 }
 public class FixedJoint : Joint { }
 public class SpringJoint : Joint { public float spring = 10, damper = 0.2f, minDistance, maxDistance; }
@@ -231,7 +222,7 @@ public static class Physics {
 		Vector3 vs = rs != null ? rs.velocity : Vector3.zero, vo = ro != null ? ro.velocity : Vector3.zero;
 		return new Collision {
 			collider = other, rigidbody = ro, relativeVelocity = vo - vs,
-			contacts = new[] { new ContactPoint { point = (pSelf + pOther) * 0.5f, normal = (pSelf - pOther).normalized, thisCollider = self, otherCollider = other } }
+			contacts = new[] { new ContactPoint { point = (pSelf + pOther) * 0.5f, normal = (pSelf - pOther).normalized } }
 		};
 	}
 

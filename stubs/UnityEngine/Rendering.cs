@@ -9,7 +9,7 @@ namespace UnityEngine {
 
 public class Camera : Behaviour {
 	public bool orthographic = true;
-	public float orthographicSize = 5, nearClipPlane = 0.3f, farClipPlane = 1000;
+	public float orthographicSize = 5, nearClipPlane = 0.3f;
 	public float aspect { get { return (float)Screen.width / Screen.height; } }
 	public static Camera main {
 		get {
@@ -68,14 +68,17 @@ public class Texture2D : Texture {
 	public void Apply() { }
 }
 
+/// <summary>Its arrays are handed out and taken in as copies, as Unity's are.</summary>
 public class Mesh : Object {
-	public Vector3[] vertices = new Vector3[0];
-	public Vector2[] uv = new Vector2[0];
+	internal Vector3[] verts = new Vector3[0];
+	Vector2[] uvs = new Vector2[0];
+	public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
+	public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
 	public int[] triangles = new int[0];
 	public Bounds bounds;
 	public void RecalculateBounds() {
-		bounds = new Bounds(vertices.Length > 0 ? vertices[0] : Vector3.zero, Vector3.zero);
-		foreach (Vector3 v in vertices) bounds.Encapsulate(v);
+		bounds = new Bounds(verts.Length > 0 ? verts[0] : Vector3.zero, Vector3.zero);
+		foreach (Vector3 v in verts) bounds.Encapsulate(v);
 	}
 }
 
@@ -102,7 +105,7 @@ public class Renderer : Component {
 			if (!instanced) { sharedMaterial = sharedMaterial == null ? new Material() : new Material(sharedMaterial); instanced = true; }
 			return sharedMaterial;
 		}
-		set { sharedMaterial = value; instanced = true; }
+		set { sharedMaterial = value; instanced = false; }
 	}
 	public bool isVisible { get { return visible; } }
 
@@ -111,9 +114,9 @@ public class Renderer : Component {
 		get {
 			MeshFilter f = GetComponent<MeshFilter>();
 			Mesh m = f != null ? f.sharedMesh : null;
-			if (m == null || m.vertices.Length == 0) return new Bounds(transform.position, transform.lossyScale);
-			var b = new Bounds(transform.TransformPoint(m.vertices[0]), Vector3.zero);
-			foreach (Vector3 v in m.vertices) b.Encapsulate(transform.TransformPoint(v));
+			if (m == null || m.verts.Length == 0) return new Bounds(transform.position, transform.lossyScale);
+			var b = new Bounds(transform.TransformPoint(m.verts[0]), Vector3.zero);
+			foreach (Vector3 v in m.verts) b.Encapsulate(transform.TransformPoint(v));
 			return b;
 		}
 	}

@@ -25,12 +25,12 @@ public static class Time {
 public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 public struct Touch {
 	public int fingerId;
-	public Vector2 position, deltaPosition;
+	public Vector2 position;
 	public TouchPhase phase;
 }
 
 public enum KeyCode {
-	None, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+	None, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
 	A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 	KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow, PageUp = 280, PageDown = 281, Menu = 319
 }
@@ -62,8 +62,7 @@ public static class SleepTimeout { public const int NeverSleep = -1, SystemSetti
 
 public static class Screen {
 	public static int width = 1280, height = 720, sleepTimeout = SleepTimeout.SystemSetting;
-	public static bool fullScreen;
-	public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+	public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
 }
 
 public static class Application {
@@ -100,7 +99,6 @@ public static class PlayerPrefs {
 	}
 	static void Save() { File.WriteAllLines(file, Values.Select(p => p.Key + "\t" + p.Value)); }
 	public static IEnumerable<string> keys { get { return Values.Keys.ToList(); } }
-	public static bool HasKey(string key) { return Values.ContainsKey(key); }
 	public static int GetInt(string key) { return GetInt(key, 0); }
 	public static int GetInt(string key, int defaultValue) {
 		string v; int i;
@@ -158,17 +156,22 @@ public static class GUI {
 	public static readonly List<GUIDrawCall> drawCalls = new List<GUIDrawCall>();
 	static Vector2 lastMouse;
 	static bool released;
+	static int clicks;
+	static float lastClick = -10;
+	/// <summary>Releases this close together in time count as one double (or triple...) click.</summary>
+	const float DoubleClickTime = 0.5f;
 	internal static void BeginFrame() {
 		drawCalls.Clear();
 		bool held = Input.GetMouseButton(0);
 		Vector3 m = Input.mousePosition;
 		if (held) lastMouse = new Vector2(m.x, Screen.height - m.y);
 		released = Input.wasMouseHeld && !held;
-		Event.current = new Event { mousePosition = held || released ? lastMouse : new Vector2(m.x, Screen.height - m.y), clickCount = released ? 1 : 0 };
+		if (released) { clicks = Time.realtimeSinceStartup - lastClick <= DoubleClickTime ? clicks + 1 : 1; lastClick = Time.realtimeSinceStartup; }
+		Event.current = new Event { mousePosition = held || released ? lastMouse : new Vector2(m.x, Screen.height - m.y), clickCount = released ? clicks : 0 };
 	}
 	/// <summary>Each script's OnGUI starts with the default colour and depth.</summary>
 	internal static void BeginScript() { color = Color.white; depth = 0; }
-	internal static void Reset() { drawCalls.Clear(); color = Color.white; depth = 0; released = false; }
+	internal static void Reset() { drawCalls.Clear(); color = Color.white; depth = 0; released = false; clicks = 0; lastClick = -10; }
 	static void Record(string kind, Rect r, string content) {
 		drawCalls.Add(new GUIDrawCall { kind = kind, rect = r, content = content, color = color, depth = depth });
 	}
@@ -196,20 +199,22 @@ public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
 /// <summary>Plays silently: it is playing for its clip's length (unless it loops).</summary>
 public class AudioSource : Behaviour {
 	public AudioClip clip;
-	public float volume = 1, pitch = 1, pan, panLevel = 1, spread, dopplerLevel = 1, minDistance = 1, maxDistance = 500, time;
+	float vol = 1;
+	/// <summary>Kept within 0..1, as the engine keeps it.</summary>
+	public float volume { get { return vol; } set { vol = Mathf.Clamp01(value); } }
+	public float pitch = 1, pan, panLevel = 1, spread, dopplerLevel = 1, minDistance = 1, maxDistance = 500, time;
 	public int priority = 128;
-	public bool loop, playOnAwake = true, bypassEffects, ignoreListenerPause, ignoreListenerVolume, mute;
+	public bool loop, playOnAwake = true, bypassEffects, ignoreListenerPause, ignoreListenerVolume;
 	public AudioRolloffMode rolloffMode;
 	public AudioVelocityUpdateMode velocityUpdateMode;
 	[NonSerialized] bool playing, paused;
-	/// <summary>The clips this source has played as one-shots, for the host to see.</summary>
-	[NonSerialized] public readonly List<AudioClip> oneShots = new List<AudioClip>();
 	public static readonly List<AudioClip> playedAtPoint = new List<AudioClip>();
 	public bool isPlaying { get { return playing && !paused; } }
-	public void Play() { playing = clip != null; paused = false; time = 0; }
+	/// <summary>Starts the clip from its start, or resumes it where it was paused.</summary>
+	public void Play() { if (!(playing && paused)) time = 0; playing = clip != null; paused = false; }
 	public void Stop() { playing = paused = false; time = 0; }
 	public void Pause() { paused = true; }
-	public void PlayOneShot(AudioClip c) { oneShots.Add(c); }
+	public void PlayOneShot(AudioClip c) { }
 	public static void PlayClipAtPoint(AudioClip c, Vector3 position) { PlayClipAtPoint(c, position, 1); }
 	public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { playedAtPoint.Add(c); }
 	internal void Advance(float dt) {

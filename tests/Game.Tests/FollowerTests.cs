@@ -35,6 +35,12 @@ namespace Game.Tests {
 			Run(0.4f);
 			Assert.Equal(6, HeroController.relativeFlingPosition_World.y, 2);
 			Assert.True(followers.Average(f => f.transform.position.y) > hero.transform.position.y + 1);
+
+			MainMenu.NorteZoCheatsEnabled = true;
+			Vector3 spot = hero.transform.position + new Vector3(0, -8, 0);
+			Tap(ScreenOf(spot).x, ScreenOf(spot).y);
+			Tap(ScreenOf(spot).x, ScreenOf(spot).y);
+			Assert.True((HeroController.lastDoubleclickWorldPos - spot).magnitude < 1, "double tap at " + HeroController.lastDoubleclickWorldPos);
 		}
 
 		[Fact]

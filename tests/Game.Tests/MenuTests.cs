@@ -42,6 +42,9 @@ namespace Game.Tests {
 			Assert.Equal(MenuScreen.levels, menu.actualScreen);
 			GameObject[] previews = GameObject.FindGameObjectsWithTag("LevelPreview");
 			Assert.Equal(Scenes.Levels, previews.Length);
+			Run(1);
+			Assert.Equal(new[] { 0.5f, 0 }, previews.Skip(1).Select(p => (float)System.Math.Round(p.renderer.material.color.a, 2)).ToArray());
+			Assert.Equal(1, menu.locked.color.a);
 			PersistenceManager.UnlockNextLevel(5);
 			menu.ResetPreviews();
 			float top = previews[0].transform.position.y;

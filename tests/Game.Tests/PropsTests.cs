@@ -140,12 +140,14 @@ namespace Game.Tests {
 				var lab = Scenes.Obj("Labyrinth", Vector3.zero);
 				Scenes.Add<LabyrinthSound>(lab).rotateSound = Scenes.Clip("Grind", 5);
 				labyrinth = lab.audio;
-				Scenes.Body(lab, 1, 0).angularVelocity = new Vector3(0, 0, 1);
+				Scenes.Body(lab, 1, 0);
 				Scenes.Add<SoundOnStart>(Scenes.Obj("Start", Vector3.zero)).sounds = new[] { Scenes.Clip("Hello") };
 				faded = Scenes.Add<FadedSound>(Scenes.Obj("Faded", Vector3.zero));
 			});
 			Run(0.1f);
 			Assert.Equal("Few", swarm.audio.clip.name);
+			Assert.False(labyrinth.isPlaying);
+			labyrinth.rigidbody.angularVelocity = new Vector3(0, 0, 1);
 			Engine.Build(() => { for (int k = 0; k < 2; ++k) Scenes.Follower(new Vector3(2 + k, 2, 0), FollowerType.follower); });
 			Run(0.5f);
 			Assert.Equal("Some", swarm.audio.clip.name);
@@ -215,6 +217,7 @@ namespace Game.Tests {
 			Run(0.3f);
 			Assert.NotEqual(uv0, uvMesh.uv[0]);
 			Assert.NotEqual(v0, vertexMesh.vertices[0]);
+
 			Assert.NotEqual(frame, sheet.material.mainTextureOffset);
 			Assert.Equal(new Vector2(0.25f, 1), sheet.material.mainTextureScale);
 			Assert.Equal(4, spinner.eulerAngles.z, 0);
@@ -228,6 +231,9 @@ namespace Game.Tests {
 			int n = spiral.GetParticles(particles);
 			Assert.True(n > 0);
 			Assert.All(particles.Take(n), q => Assert.True(new Vector2(q.position.x, q.position.y).magnitude <= 3.2f));
+			Run(2);
+			Assert.True(uvMesh.uv[0].magnitude <= 0.15f, "uv at " + uvMesh.uv[0]);
+			Assert.True((vertexMesh.vertices[0] - new Vector3(-1, -1, 0)).magnitude <= 0.15f, "vertex at " + vertexMesh.vertices[0]);
 		}
 
 		[Fact]

@@ -26,6 +26,15 @@ namespace Game.Tests {
 			Input.SetMouse(ScreenOf(new Vector3(12, 0, 0)), true);
 			Run(1);
 			Assert.True(rope.audio.isPlaying);
+
+			Rope held = Build(() => {
+				Rope r = Scenes.Rope(new Vector3(-5, 3, 0), new Vector3(-5, -3, 0), false);
+				r.attachedRigidbody = Scenes.Body(Scenes.Obj("Weight", new Vector3(-5, -3, 0)), 1, 0);
+				return r;
+			});
+			Run(0.1f);
+			Assert.Null(held.GetComponent<RopeDeactivator>());
+			Assert.Empty(Engine.exceptions);
 		}
 
 		[Fact]
@@ -128,6 +137,8 @@ namespace Game.Tests {
 			Assert.True(open.transform.position.y > 21.5f, "open at " + open.transform.position);
 			Assert.Equal(20, hidden.transform.position.y, 2);
 			Assert.Equal(12, ((ParticleSystem)current.GetComponentInChildren(typeof(ParticleSystem))).startSpeed, 2);
+			Assert.True(current.audio.isPlaying);
+			Assert.Equal(1, current.audio.volume);
 
 			GameObject foam = null;
 			Engine.Build(() => {

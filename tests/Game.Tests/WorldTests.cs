@@ -96,6 +96,7 @@ namespace Game.Tests {
 			Click(Button("Exit"));
 			Assert.Equal(1, Time.timeScale);
 			Assert.True(hero.audio.isPlaying);
+			Assert.True(hero.audio.time > 0.5f, "resumed at " + hero.audio.time);
 			Run(0.5f);
 			Assert.True(Button("Pause").rect.y < openY);
 			var loads = new System.Collections.Generic.List<int>();
