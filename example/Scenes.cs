@@ -314,6 +314,7 @@ public static class Scenes {
 		Visual(go, "Barrier").sharedMaterial.mainTexture = Tex("BarrierTexture", 256, 64);
 		barrier.endPoint = Obj("BarrierEnd", end).transform;
 		barrier.width = new float[] { 1, 0.5f, 1 };
+		barrier.breakForce = 1500;
 		return barrier;
 	}
 

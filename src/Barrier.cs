@@ -5,7 +5,7 @@ using UnityEngine;
 /// A jointed strip between this object and endPoint, anchored at both ends and drawn with a
 /// CustomLineRenderer; width holds the widths spread from start to end. When a segment's joint
 /// breaks, Broke tears the strip there into two Barrier_tornPart pieces, which go on drawing the
-/// segments on either side of the tear. It tears once.
+/// segments on either side of the tear. It tears once; its segments' joints break past breakForce.
 /// </summary>
 [Serializable]
 [RequireComponent(typeof(CustomLineRenderer))]
@@ -14,6 +14,7 @@ using UnityEngine;
 public class Barrier : MonoBehaviour {
 	[DoNotSerialize] public Transform endPoint;
 	[DoNotSerialize] public float[] width = new float[] { 1, 1 };
+	[DoNotSerialize] public float breakForce = Mathf.Infinity;
 
 	private Transform[] segments;
 	private CustomLineRenderer customLineRenderer;
@@ -31,6 +32,8 @@ public class Barrier : MonoBehaviour {
 		segments = builder.BuildRope(transform.position, endPoint, true, segmentGO.transform);
 		for (int i = 0; i < segments.Length; i++) {
 			segments[i].gameObject.layer = gameObject.layer;
+			if (segments[i].GetComponent(typeof(CharacterJoint)) != null)
+				((CharacterJoint)segments[i].GetComponent(typeof(CharacterJoint))).breakForce = breakForce;
 			((BarrierSegment)segments[i].gameObject.AddComponent(typeof(BarrierSegment))).SetSegmentId(i);
 		}
 

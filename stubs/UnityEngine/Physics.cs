@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: plain physics. Rigidbodies integrate forces, velocity, drag,
-// gravity and constraints each fixed step; sphere, box and capsule colliders are tested for
-// overlap to send the trigger and collision messages; raycasts hit them. There is no collision
-// response and no joint solver: joints hold their values.
+// gravity and constraints each fixed step; joints keep their two bodies at the distance they had
+// when joined (a spring joint pulls back beyond its max distance) and break past their breakForce;
+// sphere, box and capsule colliders are tested for overlap to send the trigger and collision
+// messages, and overlapping solid bodies are pushed apart; raycasts hit them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -147,6 +148,9 @@ public class Joint : Component {
 	public Rigidbody connectedBody;
 	public Vector3 anchor, axis = Vector3.right;
 	public float breakForce = Mathf.Infinity;
+	/// <summary>The body it was joined to and their distance then; the impulse it held this step.</summary>
+	[NonSerialized] internal Rigidbody restBody;
+	[NonSerialized] internal float restDistance, impulse;
 }
 public class FixedJoint : Joint { }
 public class SpringJoint : Joint { public float spring = 10, damper = 0.2f, minDistance, maxDistance; }
@@ -174,9 +178,32 @@ public static class Physics {
 			.SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed).ToList();
 	}
 
+	/// <summary>Contacts this close still touch, so bodies resting on each other stay in contact.</summary>
+	const float Skin = 0.01f;
+	const int JointIterations = 8;
+
 	internal static void Step(float dt) {
-		foreach (Rigidbody r in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
+		List<GameObject> live = Engine.SceneObjects().Where(g => g.activeInHierarchy).ToList();
+		List<Joint> joints = live.SelectMany(g => g.components.OfType<Joint>())
+			.Where(j => !j.destroyed && !Engine.IsPendingDestroy(j) && j.connectedBody && j.connectedBody.gameObject.activeInHierarchy).ToList();
+		var joined = new HashSet<Tuple<Rigidbody, Rigidbody>>();
+		foreach (Joint j in joints) {
+			Rigidbody a = j.GetComponent<Rigidbody>();
+			if (j.restBody != j.connectedBody) { j.restBody = j.connectedBody; j.restDistance = Vector3.Distance(j.transform.position, j.connectedBody.transform.position); }
+			j.impulse = 0;
+			joined.Add(Tuple.Create(a, j.connectedBody)); joined.Add(Tuple.Create(j.connectedBody, a));
+			if (j is SpringJoint) Spring((SpringJoint)j, a, dt);
+		}
+		foreach (Rigidbody r in live.SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
 			if (!r.destroyed) r.Integrate(dt);
+		for (int k = 0; k < JointIterations; ++k)
+			foreach (Joint j in joints) if (!(j is SpringJoint)) Hold(j, j.GetComponent<Rigidbody>(), dt);
+		// The joint most past its break force gives way; the load on the others eases with it.
+		Joint broken = joints.Where(j => Mathf.Abs(j.impulse) / dt > j.breakForce).OrderByDescending(j => Mathf.Abs(j.impulse) / dt / j.breakForce).FirstOrDefault();
+		if (broken != null) {
+			Engine.Destroy(broken);
+			Engine.Send(broken.gameObject, "OnJointBreak", Mathf.Abs(broken.impulse) / dt);
+		}
 
 		List<Collider> all = LiveColliders();
 		var now = new Dictionary<Tuple<Collider, Collider>, bool>();
@@ -188,9 +215,9 @@ public static class Physics {
 				if (ra != null && !ra.detectCollisions || rb != null && !rb.detectCollisions) continue;
 				if (ignored.Contains(Tuple.Create(a, b))) continue;
 				bool trigger = a.isTrigger || b.isTrigger;
-				if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
+				if (!trigger && (InverseMass(ra) == 0 && InverseMass(rb) == 0 || joined.Contains(Tuple.Create(ra, rb)))) continue;
 				Vector3 pa, pb;
-				if (!Overlap(a, b, out pa, out pb)) continue;
+				if (!Overlap(a, b, out pa, out pb, trigger ? 0 : Skin)) continue;
 				now[Tuple.Create(a, b)] = trigger;
 			}
 		var previous = touching;
@@ -203,6 +230,102 @@ public static class Physics {
 			if (!now.ContainsKey(pair.Key) && !pair.Key.Item1.destroyed && !pair.Key.Item2.destroyed
 				&& pair.Key.Item1.gameObject.activeInHierarchy && pair.Key.Item2.gameObject.activeInHierarchy)
 				Contact(pair.Key.Item1, pair.Key.Item2, pair.Value, "Exit");
+		foreach (KeyValuePair<Tuple<Collider, Collider>, bool> pair in now)
+			if (!pair.Value && !pair.Key.Item1.destroyed && !pair.Key.Item2.destroyed) PushApart(pair.Key.Item1, pair.Key.Item2);
+	}
+
+	static float InverseMass(Rigidbody r) { return r == null || r.isKinematic ? 0 : 1 / r.mass; }
+
+	/// <summary>A change of position or velocity, less what the body's constraints freeze.</summary>
+	static Vector3 Free(Rigidbody r, Vector3 v) {
+		if ((r.constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
+		if ((r.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
+		if ((r.constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+		return v;
+	}
+
+	/// <summary>Moves b from a by <paramref name="shift"/> along n and takes <paramref name="apart"/>,
+	/// b's speed from a along n, off their speeds; each in the share of its inverse mass.</summary>
+	static void Separate(Rigidbody a, Rigidbody b, Vector3 n, float shift, float apart) {
+		float wa = InverseMass(a), wb = InverseMass(b), w = wa + wb;
+		if (w == 0) return;
+		if (wa > 0) { a.transform.position -= Free(a, n * (shift * wa / w)); a.velocity += Free(a, n * (apart * wa / w)); }
+		if (wb > 0) { b.transform.position += Free(b, n * (shift * wb / w)); b.velocity -= Free(b, n * (apart * wb / w)); }
+	}
+
+	static Vector3 Velocity(Rigidbody r) { return r == null ? Vector3.zero : r.velocity; }
+
+	/// <summary>A joint's two bodies go back to their distance, and their speed apart is taken off.</summary>
+	static void Hold(Joint j, Rigidbody a, float dt) {
+		Rigidbody b = j.connectedBody;
+		Vector3 d = b.transform.position - j.transform.position;
+		float dist = d.magnitude, w = InverseMass(a) + InverseMass(b);
+		if (dist < 1e-6f || w == 0) return;
+		Vector3 n = d / dist;
+		float stretch = dist - j.restDistance, apart = Vector3.Dot(Velocity(b) - Velocity(a), n);
+		Separate(a, b, n, -stretch, apart);
+		j.impulse += (apart + stretch / dt) / w;
+	}
+
+	/// <summary>A spring joint pulls its bodies back with its spring and damper once they are
+	/// further apart than its max distance.</summary>
+	static void Spring(SpringJoint j, Rigidbody a, float dt) {
+		Rigidbody b = j.connectedBody;
+		Vector3 d = b.transform.position - j.transform.position;
+		float dist = d.magnitude, stretch = dist - j.restDistance - j.maxDistance;
+		if (dist < 1e-6f || stretch <= 0) return;
+		Vector3 n = d / dist;
+		float force = j.spring * stretch + j.damper * Vector3.Dot(Velocity(b) - Velocity(a), n);
+		if (force <= 0) return;
+		if (a != null) a.AddForce(n * force);
+		b.AddForce(-n * force);
+		j.impulse = force * dt;
+	}
+
+	/// <summary>Overlapping solid colliders are pushed apart along their contact normal and stop
+	/// driving into each other.</summary>
+	static void PushApart(Collider x, Collider y) {
+		Vector3 n;
+		float depth = Depth(x, y, out n);
+		if (depth <= 0) return;
+		Rigidbody a = x.attachedRigidbody, b = y.attachedRigidbody;
+		Separate(a, b, n, depth, Mathf.Min(0, Vector3.Dot(Velocity(b) - Velocity(a), n)));
+	}
+
+	/// <summary>How far two colliders sink into each other, and the normal from x toward y.</summary>
+	static float Depth(Collider x, Collider y, out Vector3 normal) {
+		if (x.IsBox && y.IsBox) {
+			Bounds p = ((BoxCollider)x).WorldBounds, q = ((BoxCollider)y).WorldBounds;
+			float best = float.MaxValue;
+			normal = Vector3.zero;
+			for (int i = 0; i < 3; ++i) {
+				float o = Mathf.Min(p.max[i], q.max[i]) - Mathf.Max(p.min[i], q.min[i]);
+				if (o < best) { best = o; normal = Vector3.zero; normal[i] = q.center[i] >= p.center[i] ? 1 : -1; }
+			}
+			return best;
+		}
+		if (y.IsBox) { float d = Depth(y, x, out normal); normal = -normal; return d; }
+		Vector3 px, py, a, b;
+		float rx, ry;
+		Overlap(x, y, out px, out py, 0);
+		x.Shape(out a, out b, out rx);
+		y.Shape(out a, out b, out ry);
+		Vector3 gap = py - px;
+		if (gap.sqrMagnitude > 1e-12f) { normal = gap.normalized; return rx + ry - gap.magnitude; }
+		if (!x.IsBox) {
+			normal = (y.transform.position - x.transform.position).normalized;
+			if (normal == Vector3.zero) normal = Vector3.up;
+			return rx + ry;
+		}
+		// The centre of y lies inside the box x: out through the nearest face.
+		var box = (BoxCollider)x;
+		Vector3 l = box.ToLocal(py), h = box.Half;
+		int axis = 0;
+		for (int i = 1; i < 3; ++i) if (Mathf.Abs(h[i]) - Mathf.Abs(l[i]) < Mathf.Abs(h[axis]) - Mathf.Abs(l[axis])) axis = i;
+		Vector3 local = Vector3.zero;
+		local[axis] = l[axis] >= 0 ? 1 : -1;
+		normal = box.transform.rotation * local;
+		return Mathf.Abs(h[axis]) - Mathf.Abs(l[axis]) + ry;
 	}
 
 	static void Contact(Collider a, Collider b, bool trigger, string phase) {
@@ -212,7 +335,7 @@ public static class Physics {
 			return;
 		}
 		Vector3 pa, pb;
-		Overlap(a, b, out pa, out pb);
+		Overlap(a, b, out pa, out pb, 0);
 		SendTo(a, "OnCollision" + phase, Describe(a, b, pa, pb));
 		SendTo(b, "OnCollision" + phase, Describe(b, a, pb, pa));
 	}
@@ -258,13 +381,13 @@ public static class Physics {
 		c1 = p1 + d1 * s; c2 = p2 + d2 * t;
 	}
 
-	static bool Overlap(Collider x, Collider y, out Vector3 px, out Vector3 py) {
+	static bool Overlap(Collider x, Collider y, out Vector3 px, out Vector3 py, float skin) {
 		if (x.IsBox && y.IsBox) {
 			var bx = (BoxCollider)x; var by = (BoxCollider)y;
 			px = by.ClampToBox(x.transform.position); py = bx.ClampToBox(y.transform.position);
 			return bx.WorldBounds.Intersects(by.WorldBounds);
 		}
-		if (y.IsBox) { bool hit = Overlap(y, x, out py, out px); return hit; }
+		if (y.IsBox) { bool hit = Overlap(y, x, out py, out px, skin); return hit; }
 		Vector3 a2, b2; float r2;
 		y.Shape(out a2, out b2, out r2);
 		if (x.IsBox) {
@@ -272,12 +395,12 @@ public static class Physics {
 			Vector3 onSeg = ClosestOnSegment(a2, b2, box.transform.TransformPoint(box.center));
 			for (int i = 0; i < 3; ++i) onSeg = ClosestOnSegment(a2, b2, box.ClampToBox(onSeg));
 			px = box.ClampToBox(onSeg); py = onSeg;
-			return (px - py).sqrMagnitude <= r2 * r2;
+			return (px - py).sqrMagnitude <= (r2 + skin) * (r2 + skin);
 		}
 		Vector3 a1, b1; float r1;
 		x.Shape(out a1, out b1, out r1);
 		ClosestSegments(a1, b1, a2, b2, out px, out py);
-		return (px - py).sqrMagnitude <= (r1 + r2) * (r1 + r2);
+		return (px - py).sqrMagnitude <= (r1 + r2 + skin) * (r1 + r2 + skin);
 	}
 
 	static bool RayHit(Collider c, Ray ray, out float distance) {

@@ -68,6 +68,24 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void AFreeFollowerBitesAnIdleEnemyAgainAndAgainUntilItDies() {
+			StartLevel();
+			GlobalUpdater.instance.antifollowersAttackingEnabled = false;
+			FollowerController enemy = Build(() => {
+				Scenes.Follower(new Vector3(-20, 10, 0), FollowerType.follower);
+				FollowerController e = Scenes.Follower(new Vector3(-17, 10, 0), FollowerType.antifollower);
+				HealthController h = e.GetComponent<HealthController>();
+				h.maxHealth = h.startHealth = 3;
+				h.timeToHeal1Hp = 0;
+				return e;
+			});
+			GlobalUpdater.instance.cameraFixed = false;
+			Camera.main.transform.position = new Vector3(-18, 10, -10);
+			Run(10);
+			Assert.True(enemy == null);
+		}
+
+		[Fact]
 		public void FollowersFindFoodThroughTheRegistryAndEatIt() {
 			HeroController hero = StartLevel();
 			GameObject food = Build(() => {
@@ -237,6 +255,9 @@ namespace Game.Tests {
 			Assert.True(spring.connectedBody.isKinematic);
 			Assert.Equal(0.5f, spring.maxDistance);
 			Assert.Null(walker.GetComponent<SpringJoint>());
+			pinned.rigidbody.velocity = new Vector3(12, 0, 0);
+			Run(1);
+			Assert.True(Vector3.Distance(pinned.transform.position, new Vector3(5, 5, 0)) < 1.5f, "pinned at " + pinned.transform.position);
 		}
 	}
 }

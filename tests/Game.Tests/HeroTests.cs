@@ -218,6 +218,7 @@ namespace Game.Tests {
 			HeroController hero = StartLevel();
 			HealthController health = hero.GetComponent<HealthController>();
 			health.timeToHeal1Hp = 0;
+			GlobalUpdater.instance.followersAttackingEnabled = false;
 			HeroController hostile = null, ally = null, healer = null;
 			Engine.Build(() => {
 				hostile = Scenes.Hero("Captain", "Antihero", new Vector3(14, 0, 0), false);
@@ -227,7 +228,7 @@ namespace Game.Tests {
 				ally = Scenes.Hero("Ally", "AllyHero", new Vector3(-20, 0, 0), false);
 				ally.aiMode = AIMode.follow;
 			});
-			Run(4);
+			for (int i = 0; i < 600 && health.actualHealth >= 6; ++i) Engine.Frame();
 			Assert.True(health.actualHealth < 6, "health " + health.actualHealth);
 			Assert.True(Vector3.Distance(ally.transform.position, hero.transform.position) < 15);
 

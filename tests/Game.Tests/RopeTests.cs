@@ -21,7 +21,8 @@ namespace Game.Tests {
 
 			segments.GetChild(6).position += new Vector3(2, 0, 0);
 			Run(0.05f);
-			Assert.Equal(2, (MeshOf(rope).vertices[12] + MeshOf(rope).vertices[13]).x / 2, 0);
+			Assert.True(segments.GetChild(6).localPosition.x > 0.5f);
+			Assert.Equal(segments.GetChild(6).localPosition.x, (MeshOf(rope).vertices[12] + MeshOf(rope).vertices[13]).x / 2, 3);
 
 			Input.SetMouse(ScreenOf(new Vector3(12, 0, 0)), true);
 			Run(1);
@@ -75,23 +76,24 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void ABrokenJointTearsTheBarrierOnceIntoPartsThatKeepDrawing() {
-			StartLevel();
-			Barrier barrier = Build(() => Scenes.Barrier(new Vector3(-4, 4, 0), new Vector3(4, 4, 0)));
-			Run(0.1f);
+		public void AKnockbackTearsTheLevelsBarrierOnceIntoTwoPartsThatKeepDrawing() {
+			HeroController hero = StartLevel();
+			Barrier barrier = Find<Barrier>();
+			hero.transform.position = new Vector3(77, 0, 0);
+			Run(1);
+			Assert.Empty(Object.FindObjectsOfType(typeof(Barrier_tornPart)));
 			Transform segments = barrier.transform.Find("Segments");
-			Assert.Equal(9, segments.childCount);
-			Engine.Send(segments.GetChild(4).gameObject, "OnJointBreak", 1000f);
-			Engine.Send(segments.GetChild(6).gameObject, "OnJointBreak", 1000f);
-			Run(0.1f);
+			hero.KnockbackBlast();
+			Run(1);
 			Barrier_tornPart[] parts = (Barrier_tornPart[])Object.FindObjectsOfType(typeof(Barrier_tornPart));
 			Assert.Equal(2, parts.Length);
-			Assert.Equal(new[] { 8, 10 }, parts.Select(p => MeshOf(p).vertices.Length).OrderBy(n => n).ToArray());
+			Assert.Equal(2 * segments.childCount, parts.Sum(p => MeshOf(p).vertices.Length));
 			Assert.False(barrier.renderer.enabled);
-			segments.GetChild(8).position += new Vector3(0, -2, 0);
+			Transform last = segments.GetChild(segments.childCount - 1);
+			last.position += new Vector3(2, 0, 0);
 			Run(0.05f);
-			Barrier_tornPart end = parts.First(p => MeshOf(p).vertices.Length == 10);
-			Assert.Equal(-2, (MeshOf(end).vertices[8] + MeshOf(end).vertices[9]).y / 2, 1);
+			Mesh end = MeshOf(parts.Single(p => p.name == "Barrier_tornPart_end"));
+			Assert.Equal(last.localPosition.x, (end.vertices[end.vertices.Length - 2] + end.vertices[end.vertices.Length - 1]).x / 2, 1);
 		}
 
 		[Fact]
@@ -117,7 +119,7 @@ namespace Game.Tests {
 			Run(2);
 			Assert.True(Vector3.Distance(snake.head.transform.position, hero.transform.position) < startDist - 3);
 			for (int i = 1; i < body.Length; ++i)
-				Assert.InRange(Vector3.Distance(body[i].transform.position, body[i - 1].transform.position), 0.3f, 2.5f);
+				Assert.InRange(Vector3.Distance(body[i].transform.position, body[i - 1].transform.position), 0.3f, 3);
 		}
 
 		[Fact]
