@@ -217,7 +217,7 @@ public static class Scenes {
 		GameObject[] heads = new GameObject[6];
 		for (int i = 0; i < 6; ++i)
 			heads[i] = Prefab("HeadModel" + (i + 1), h => { Add<FollowerModelUpdater>(h); Visual(h, "Head"); });
-		return followerPrefab = Prefab("Follower", go => {
+		followerPrefab = Prefab("Follower", go => {
 			go.tag = "Follower";
 			var fc = Add<FollowerController>(go);
 			Add<FollowerTail2>(go);
@@ -239,6 +239,8 @@ public static class Scenes {
 			fc.enemySpottedSoundsAntifollowers = new[] { Clip("EnemySpottedEvil") };
 			go.GetComponent<LevelController>().models_head = heads;
 		});
+		Resources.Add("Prefabs/Follower", followerPrefab);
+		return followerPrefab;
 	}
 
 	/// <summary>A creature the player steers directly.</summary>

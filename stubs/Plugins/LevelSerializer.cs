@@ -2,10 +2,14 @@
 // calls and the one save call GlobalUpdater needs. Saving writes the loaded level's index and, for
 // each scene object, its active state, transform and the serializable fields of its components
 // (public fields and [SerializeThis] ones, not [DoNotSerialize] or [NonSerialized]; references to
-// scene objects by their place in the scene, references to assets left out) to a JSON file.
-// Loading loads that level, destroys the objects the save does not hold, makes again the
-// script-only objects it holds that the level does not, and restores the rest; IsDeserializing
-// stays true through the first Start calls, then every script gets OnDeserialized.
+// scene objects by their place in the scene, references to assets left out) and, for an object
+// instantiated from a prefab, the prefab's name, to a JSON file.
+// Loading loads that level, destroys the objects the save does not hold, makes again those it
+// holds that the level does not (from their prefab, found under the paths given to AddPrefabPath
+// through Resources, or, script-only ones, from their scripts) and restores them all;
+// IsDeserializing stays true through the first Start calls, then every script gets
+// OnDeserialized. An object made again starts before its saved fields are put back, just before
+// OnDeserialized.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,9 +24,11 @@ public static class LevelSerializer {
 	public static bool IsDeserializing;
 	const BindingFlags Instance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-	/// <summary>The plug-in finds prefabs under these resource paths to remake saved prefab
-	/// instances; this replacement remakes none, so it needs no paths.</summary>
-	public static void AddPrefabPath(string path) { }
+	static readonly List<string> prefabPaths = new List<string>();
+
+	/// <summary>Saved prefab instances the loaded level lacks are made again from the prefabs
+	/// found under these resource paths.</summary>
+	public static void AddPrefabPath(string path) { if (!prefabPaths.Contains(path)) prefabPaths.Add(path); }
 
 	// ---------------------------------------------------------------- keys
 	/// <summary>Each scene object's key: its path of names and which of that path it is.</summary>
@@ -68,6 +74,7 @@ public static class LevelSerializer {
 			}
 			list.Add(new JsonObject {
 				["key"] = keys[go], ["name"] = go.name, ["tag"] = go.tag, ["layer"] = go.layer,
+				["prefab"] = go.prefab != null ? go.prefab.name : null,
 				["active"] = go.activeSelf,
 				["parent"] = t.parent != null && keys.ContainsKey(t.parent.gameObject) ? keys[t.parent.gameObject] : null,
 				["position"] = Floats(t.localPosition.x, t.localPosition.y, t.localPosition.z),
@@ -155,17 +162,18 @@ public static class LevelSerializer {
 			if (!savedKeys.Contains(pair.Value) && !pair.Key.transform.root.gameObject.keepOnLoad)
 				Object.Destroy(pair.Key);
 
-		// Script-only objects made while playing (a scripted run, say) are made again.
+		// Objects made while playing (a spawned follower, a scripted run...) are made again.
+		var remade = new List<JsonNode>();
 		foreach (JsonNode o in saved) {
 			string key = (string)o["key"];
 			if (byKey.ContainsKey(key)) continue;
-			List<Type> types = o["components"].AsArray().Select(c => Type.GetType((string)c["type"])).ToList();
-			if (types.Count == 0 || types.Any(t => t == null || !typeof(MonoBehaviour).IsAssignableFrom(t))) continue;
-			var go = new GameObject((string)o["name"]);
+			GameObject go = Remake(o);
+			if (go == null) continue;
 			string parent = (string)o["parent"];
 			if (parent != null && byKey.ContainsKey(parent)) go.transform.parent = byKey[parent].transform;
-			foreach (Type t in types) go.AddComponent(t);
 			byKey[key] = go;
+			remade.Add(o);
+			Match(go, key, saved, byKey, remade);
 		}
 
 		foreach (JsonNode o in saved) {
@@ -181,35 +189,68 @@ public static class LevelSerializer {
 			go.transform.localRotation = new Quaternion(r[0], r[1], r[2], r[3]);
 			go.transform.localScale = new Vector3(s[0], s[1], s[2]);
 		}
-		foreach (JsonNode o in saved) {
-			GameObject go;
-			if (!byKey.TryGetValue((string)o["key"], out go)) continue;
-			var counts = new Dictionary<Type, int>();
-			foreach (JsonNode c in o["components"].AsArray()) {
-				Type t = Type.GetType((string)c["type"]);
-				if (t == null) continue;
-				int n;
-				counts.TryGetValue(t, out n);
-				counts[t] = n + 1;
-				Component comp = go.GetComponents<Component>().Where(x => x.GetType() == t).ElementAtOrDefault(n);
-				if (comp == null) continue;
-				JsonObject fields = c["fields"].AsObject();
-				foreach (FieldInfo f in SavedFields(t)) {
-					JsonNode v;
-					if (fields.TryGetPropertyValue(f.DeclaringType.Name + "." + f.Name, out v)) f.SetValue(comp, Read(v, f.FieldType, byKey));
-				}
-			}
-		}
+		foreach (JsonNode o in saved.Except(remade)) RestoreFields(o, byKey);
 		foreach (JsonNode o in saved) {
 			GameObject go;
 			if (byKey.TryGetValue((string)o["key"], out go)) go.SetActive((bool)o["active"]);
 		}
 
 		Engine.startsDone = () => {
+			foreach (JsonNode o in remade) RestoreFields(o, byKey);
 			foreach (GameObject go in Engine.SceneObjects())
 				Engine.Send(go, "OnDeserialized");
 			IsDeserializing = false;
 		};
+	}
+
+	/// <summary>A saved object made again from its prefab, or from its scripts if it has only
+	/// scripts; none if it cannot be.</summary>
+	static GameObject Remake(JsonNode o) {
+		string prefab = (string)o["prefab"];
+		foreach (string path in prefabPaths) {
+			var found = prefab == null ? null : Resources.Load(path + "/" + prefab, typeof(GameObject)) as GameObject;
+			if (found == null) continue;
+			var made = (GameObject)Object.Instantiate(found);
+			made.name = (string)o["name"];
+			return made;
+		}
+		List<Type> types = o["components"].AsArray().Select(c => Type.GetType((string)c["type"])).ToList();
+		if (types.Count == 0 || types.Any(t => t == null || !typeof(MonoBehaviour).IsAssignableFrom(t))) return null;
+		var go = new GameObject((string)o["name"]);
+		foreach (Type t in types) go.AddComponent(t);
+		return go;
+	}
+
+	/// <summary>Gives the saved children of <paramref name="key"/> to the remade object's own
+	/// children of the same names.</summary>
+	static void Match(GameObject go, string key, JsonArray saved, Dictionary<string, GameObject> byKey, List<JsonNode> remade) {
+		foreach (JsonNode c in saved.Where(c => (string)c["parent"] == key)) {
+			Transform child = go.transform.Cast<Transform>().FirstOrDefault(t => t.name == (string)c["name"] && !byKey.ContainsValue(t.gameObject));
+			if (child == null) continue;
+			byKey[(string)c["key"]] = child.gameObject;
+			remade.Add(c);
+			Match(child.gameObject, (string)c["key"], saved, byKey, remade);
+		}
+	}
+
+	static void RestoreFields(JsonNode o, Dictionary<string, GameObject> byKey) {
+		GameObject go;
+		if (!byKey.TryGetValue((string)o["key"], out go)) return;
+		var counts = new Dictionary<Type, int>();
+		foreach (JsonNode c in o["components"].AsArray()) {
+			Type t = Type.GetType((string)c["type"]);
+			if (t == null) continue;
+			int n;
+			counts.TryGetValue(t, out n);
+			counts[t] = n + 1;
+			Component comp = go.GetComponents<Component>().Where(x => x.GetType() == t).ElementAtOrDefault(n);
+			if (comp == null) continue;
+			JsonObject fields = c["fields"].AsObject();
+			foreach (FieldInfo f in SavedFields(t)) {
+				JsonNode v;
+				if (fields.TryGetPropertyValue(f.DeclaringType.Name + "." + f.Name, out v)) f.SetValue(comp, Read(v, f.FieldType, byKey));
+			}
+		}
 	}
 
 	static float[] Floats(JsonNode n) { return n.AsArray().Select(x => (float)ReadNumber(x)).ToArray(); }

@@ -27,6 +27,7 @@ internal static class Cloner {
 			foreach (KeyValuePair<object, object> pair in map.ToList())
 				if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
 			root.name = source.name + "(Clone)";
+			if (source.isPrefab) root.prefab = source;
 			root.transform.SetParentLocal(null);
 			if (position.HasValue) { root.transform.position = position.Value; root.transform.rotation = rotation.Value; }
 			else { root.transform.position = source.transform.position; root.transform.rotation = source.transform.rotation; }

@@ -41,7 +41,7 @@ public static class Engine {
 		exceptions.Clear();
 		sceneLoaded = null;
 		pendingLoad = -1; afterLoad = null; fixedTime = 0; building = 0; startsDone = null;
-		Time.Reset(); Input.Reset(); GUI.Reset(); Physics.Reset(); Application.Reset();
+		Time.Reset(); Input.Reset(); GUI.Reset(); Physics.Reset(); Application.Reset(); Resources.Reset();
 		Random.seed = 1;
 	}
 

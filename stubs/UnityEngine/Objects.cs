@@ -50,6 +50,8 @@ public class Object {
 public sealed class GameObject : Object {
 	internal readonly List<Component> components = new List<Component>();
 	internal bool selfActive = true, keepOnLoad, isPrefab;
+	/// <summary>The prefab this object was instantiated from, if it was.</summary>
+	internal GameObject prefab;
 	public string tag = "Untagged";
 	public int layer;
 

@@ -109,8 +109,16 @@ public static class PlayerPrefs {
 }
 
 public static class Resources {
-	/// <summary>A blank placeholder of the asked type, named after the path.</summary>
+	static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+	/// <summary>Host call: serves <paramref name="asset"/> at <paramref name="path"/>, as a Resources folder would.</summary>
+	public static void Add(string path, Object asset) { assets[path] = asset; }
+	internal static void Reset() { assets.Clear(); }
+	/// <summary>The asset the host put at the path; else a blank placeholder of the asked type,
+	/// named after the path, or none for a missing prefab.</summary>
 	public static Object Load(string path, Type type) {
+		Object found;
+		if (assets.TryGetValue(path, out found) && type.IsInstanceOfType(found)) return found;
+		if (type == typeof(GameObject)) return null;
 		var o = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type, type == typeof(Texture) || type == typeof(Texture2D) ? new object[] { 1, 1 } : new object[0]);
 		o.name = path;
 		return o;

@@ -1,3 +1,4 @@
+using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,9 @@ namespace Game.Tests {
 			HealthController health = hero.GetComponent<HealthController>();
 			health.minHealthAfterLoad = 7;
 			FollowerController follower = Find<FollowerController>();
+			FollowerController spawned = Build(() => Scenes.Follower(new Vector3(-10, -8, 0), FollowerType.antifollower));
+			Run(0.2f);
+			spawned.GetComponent<LevelController>().IncreaseExp(3);
 			GameObject point = Savepoint(new Vector3(6, 0, 0));
 			hero.transform.position = new Vector3(6, 0, 0);
 			Run(0.2f);
@@ -32,24 +36,35 @@ namespace Game.Tests {
 			Assert.True(point == null);
 			Assert.Equal(-1, PersistenceManager.GetLastStartedLevel_buildId());
 			float savedHealth = health.actualHealth;
+			Vector3 spawnedAt = spawned.transform.position;
 
 			hero.transform.position = new Vector3(-8, 5, 0);
 			health.ApplyDamage(2, follower.transform, 0);
 			Assert.Equal(savedHealth - 2, health.actualHealth);
+			int loads = 0;
+			Engine.sceneLoaded = i => loads++;
 			Camera.main.GetComponent<GUIController>().RewindLevel(false);
-			Run(1.5f);
+			for (int i = 0; i < 300 && (loads < 2 || LevelSerializer.IsDeserializing); ++i) Engine.Frame();
 			Assert.Equal(Scenes.FirstLevel, Application.loadedLevel);
 			Assert.False(LevelSerializer.IsDeserializing);
 			hero = Hero();
 			Assert.True((hero.transform.position - new Vector3(6, 0, 0)).magnitude < 1.5f, "hero at " + hero.transform.position);
 			Assert.InRange(hero.GetComponent<HealthController>().actualHealth, 7, 8);
 			Assert.Null(Find<Savepoint>());
-			Assert.Equal(4, Object.FindObjectsOfType(typeof(FollowerController)).Length);
+			FollowerController[] followers = (FollowerController[])Object.FindObjectsOfType(typeof(FollowerController));
+			Assert.Equal(5, followers.Length);
+			FollowerController back = followers.OrderBy(f => Vector3.Distance(f.transform.position, spawnedAt)).First();
+			Assert.Equal(FollowerType.antifollower, back.followerType);
+			Assert.True((back.transform.position - spawnedAt).magnitude < 1, "spawned follower back at " + back.transform.position);
+			Assert.Equal(2, back.GetComponent<LevelController>().actualLevel);
+			Assert.Equal(5, back.GetComponent<HealthController>().actualHealth);
+			Assert.Equal(1, GlobalUpdater.activeAntifollowers.Count(t => t == back.transform));
 		}
 
 		[Fact]
 		public void ThePlayersDeathFadesOutAndReloadsTheCheckpoint() {
 			HeroController hero = StartLevel();
+			Build(() => Scenes.Follower(new Vector3(-10, -8, 0), FollowerType.follower));
 			Savepoint(Vector3.zero);
 			Run(0.2f);
 			hero.transform.position = new Vector3(-8, 5, 0);
@@ -63,6 +78,31 @@ namespace Game.Tests {
 			Assert.True(hero.transform.position.magnitude < 1.5f);
 			Assert.True(hero.GetComponent<HealthController>().actualHealth > 0);
 			Assert.True(GlobalUpdater.PlayerControlsEnabled());
+			Assert.Equal(5, Object.FindObjectsOfType(typeof(FollowerController)).Length);
+		}
+
+		[Fact]
+		public void AProcedureSavedDuringItsDelayRunsItsRestOnceAfterLoading() {
+			Scenes.Register();
+			CountingExternalEvent external = null;
+			ScriptedProcedure procedure = null;
+			Engine.RegisterScene(Scenes.FirstLevel, "Level1", () => {
+				Scenes.LevelCore();
+				external = Scenes.Add<CountingExternalEvent>(Scenes.Obj("External", new Vector3(30, 45, 0)));
+				procedure = Scenes.Add<ScriptedProcedure>(Scenes.Obj("Procedure", new Vector3(30, 50, 0)));
+				procedure.events = new[] { new C_ScriptedEvent { eventType = ScriptingEventType.delay, duration = 2 },
+					new C_ScriptedEvent { eventType = ScriptingEventType.executeExternalEvent, singleTarget = external.transform } };
+			});
+			Engine.Start(Scenes.FirstLevel);
+			Run(0.5f);
+			procedure.Execute(true);
+			Savepoint(HeroController.playerHero.position);
+			Run(0.2f);
+			Camera.main.GetComponent<GUIController>().RewindLevel(false);
+			Run(1.5f);
+			Assert.Equal(0, external.executed);
+			Run(2);
+			Assert.Equal(1, external.executed);
 		}
 	}
 }
