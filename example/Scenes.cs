@@ -5,9 +5,13 @@ using UnityEngine;
 
 namespace Example {
 
-/// <summary>Scene 0 holds no game script that starts the loading; this is that start.</summary>
+/// <summary>Scene 0 holds no game script that starts the loading; this is that start. It leads to
+/// the main menu, as on a fresh start, also when the last level wraps round to scene 0.</summary>
 public class StartLoading : MonoBehaviour {
-	void Start() { Application.LoadLevel(1); }
+	void Start() {
+		WhatToLoad.levelId = Scenes.Menu;
+		Application.LoadLevel(1);
+	}
 }
 
 public static class Scenes {
@@ -283,6 +287,7 @@ public static class Scenes {
 		gui.cutsceneIco = Tex("CutsceneIcon");
 		gui.loadingIco = Tex("LoadingIcon");
 		gui.menuGUIStyle = new GUIStyle();
+		gui.pauseGameWhileMenuOpened = true;
 		return Hero("Hero", "Hero", Vector3.zero, true);
 	}
 
@@ -371,6 +376,7 @@ public static class Scenes {
 		Barrier(new Vector3(80, 5, 0), new Vector3(80, -5, 0));
 		Snake(new Vector3(100, 0, 0), 8);
 		Current(new Vector3(0, 40, 0), new Vector2(20, 10), 20);
+		Drifter(new Vector3(-5, 40, 0));
 	}
 }
 }

@@ -5,7 +5,8 @@ using UnityEngine;
 /// A jointed strip between this object and endPoint, anchored at both ends and drawn with a
 /// CustomLineRenderer; width holds the widths spread from start to end. When a segment's joint
 /// breaks, Broke tears the strip there into two Barrier_tornPart pieces, which go on drawing the
-/// segments on either side of the tear. It tears once; its segments' joints break past breakForce.
+/// segments on either side of the tear; the whole strip keeps its shape but draws nothing, so the
+/// barrier is still seen where it was. It tears once; its segments' joints break past breakForce.
 /// </summary>
 [Serializable]
 [RequireComponent(typeof(CustomLineRenderer))]
@@ -66,7 +67,7 @@ public class Barrier : MonoBehaviour {
 		TearOff(0, segmentId, "Barrier_tornPart_start");
 		TearOff(segmentId, segments.Length, "Barrier_tornPart_end");
 		customLineRenderer.enabled = false;
-		renderer.enabled = false;
+		customLineRenderer.GetMesh().triangles = new int[0];
 	}
 
 	void TearOff(int from, int to, string partName) {

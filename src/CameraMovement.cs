@@ -28,6 +28,7 @@ public class CameraMovement : MonoBehaviour {
 	float baseHeight;
 	float bonusHeight, bonusFrom, bonusTo, bonusStart, bonusDuration;
 	float shakeStrength, shakeUntil, shakeLength;
+	Vector3 shake;
 	bool shakeFading;
 	Camera myCamera;
 
@@ -44,7 +45,7 @@ public class CameraMovement : MonoBehaviour {
 	public virtual void LateUpdate() {
 		float dt = Time.deltaTime;
 		Transform player = HeroController.playerHero;
-		Vector3 pos = transform.position;
+		Vector3 pos = transform.position - shake;
 		float focusHeight = 0;
 		if (player != null && GlobalUpdater.CameraFixed()) {
 			Vector3 target = player.position + Drag(player, ref focusHeight);
@@ -53,7 +54,8 @@ public class CameraMovement : MonoBehaviour {
 		float t = bonusDuration > 0 ? (Time.time - bonusStart) / bonusDuration : 1;
 		bonusHeight = Mathf.Lerp(bonusFrom, bonusTo, t);
 		myCamera.orthographicSize = Mathf.Lerp(myCamera.orthographicSize, baseHeight + bonusHeight + focusHeight, heightSpeed * dt);
-		transform.position = pos + Shake();
+		shake = Shake();
+		transform.position = pos + shake;
 	}
 
 	/// <summary>

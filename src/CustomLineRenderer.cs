@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Draws a line as a mesh strip: two vertices a point, set apart across the line by the width
-/// there, with UVs from uvCoords running from the first point (top) to the last (bottom). Widths
+/// there, with UVs from uvCoords running from the first point (top) to the last (bottom), set
+/// when the point count changes, so UVs a caller sets stay while it does not. Widths
 /// are spread evenly from the first point to the last. Points given in world space are turned into
 /// this object's space; SetPosition_Prepare works out that turn once, so the
 /// SetPosition_WithoutGoniometry calls after it need no sine or cosine per point.
@@ -124,7 +125,7 @@ public class CustomLineRenderer : MonoBehaviour {
 			triangles[k + 3] = v + 1; triangles[k + 4] = v + 3; triangles[k + 5] = v + 2;
 		}
 		m.vertices = vertices;
-		m.uv = uv;
+		if (m.uv.Length != uv.Length) m.uv = uv;
 		m.triangles = triangles;
 		m.RecalculateBounds();
 	}

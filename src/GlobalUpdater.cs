@@ -74,15 +74,15 @@ public class GlobalUpdater : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Wakes double-screen followers as they come within twice the screen of the camera, and lets
-	/// them go as they leave it.
+	/// Wakes double-screen followers as they come within 0.45 of a screen beyond its edges (as
+	/// Follower_editHelper's double-screen test), and lets them go as they leave it.
 	/// </summary>
 	void UpdateDoubleScreen() {
 		Camera cam = Camera.main;
 		if (cam == null) return;
 		foreach (FollowerDeactivator fd in (FollowerDeactivator[])FindObjectsOfType(typeof(FollowerDeactivator))) {
 			Vector3 v = cam.WorldToViewportPoint(fd.transform.position);
-			bool near = v.x >= -0.5f && v.x <= 1.5f && v.y >= -0.5f && v.y <= 1.5f;
+			bool near = v.x >= -0.45f && v.x <= 1.45f && v.y >= -0.45f && v.y <= 1.45f;
 			if (near && nearScreen.Add(fd)) fd.DoubleScreenActivate();
 			else if (!near && nearScreen.Remove(fd)) fd.DoubleScreenDeactivate();
 		}

@@ -42,10 +42,10 @@ public class Powerup_HeroGrowing : MonoBehaviour
 		DynamicHeroCells heroCells = (DynamicHeroCells) targetHero.GetComponent(typeof(DynamicHeroCells));
 		if (heroCells != null)
 		{
-			// Relative mode adds to the current X scale, e.g. 1.0 becomes 1.055.
-			heroCells.Rescale(absolute ? scaleValue : heroCells.transform.localScale.x + scaleValue);
 			heroCells.AddNextCell();
 		}
+		// Relative mode adds to the current X scale, e.g. 1.0 becomes 1.055. The hero passes the
+		// new scale on to its DynamicHeroCells.
 		targetHero.Rescale(absolute ? scaleValue : targetHero.transform.localScale.x + scaleValue);
 		// An absolute reset to scale 1 on the player also resets its influence settings.
 		if (absolute && scaleValue == 1 && targetHero.player)

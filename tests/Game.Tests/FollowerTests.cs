@@ -236,6 +236,17 @@ namespace Game.Tests {
 			Run(1.5f);
 			Assert.False(follower.enabled);
 			Assert.Equal("Untagged", follower.tag);
+
+			FollowerController wide = Build(() => {
+				FollowerController f = Scenes.Follower(new Vector3(34.6f, 0, 0), FollowerType.follower);
+				f.updateMode = UpdateMode.doubleScreen;
+				return f;
+			});
+			Run(0.2f);
+			Assert.False(wide.enabled);
+			Camera.main.transform.position = new Vector3(3, 0, -10);
+			Run(0.2f);
+			Assert.True(wide.enabled);
 		}
 
 		[Fact]

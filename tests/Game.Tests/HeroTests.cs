@@ -172,10 +172,18 @@ namespace Game.Tests {
 				var zone = Scenes.Obj("GrowZone", new Vector3(15, 0, 0));
 				Scenes.Add<SphereCollider>(zone).isTrigger = true;
 				Scenes.Add<Powerup_HeroGrowing>(zone).targetHero = hero;
+				var cells = Scenes.Add<DynamicHeroCells>(hero.gameObject);
+				cells.cellPrefab = hero.cells.whiteCellPrefab;
+				cells.cells = new[] { new Vector3(0.1f, 0.2f, 1), new Vector3(0.3f, 0.4f, 2) };
+				cells.numCellsNow = 1;
 			});
+			Run(0.05f);
+			HeroHeadCell grown = ((HeroHeadCell[])Object.FindObjectsOfType(typeof(HeroHeadCell))).Single(c => Mathf.Abs(c.scaleRange.y - 0.1f) < 1e-4f);
 			hero.transform.position = new Vector3(15, 0, 0);
 			Run(0.05f);
 			Assert.Equal(0.555f, hero.transform.localScale.x, 3);
+			Assert.Equal(0.111f, grown.scaleRange.y, 4);
+			Assert.Contains((HeroHeadCell[])Object.FindObjectsOfType(typeof(HeroHeadCell)), c => Mathf.Abs(c.scaleRange.y - 0.222f) < 1e-4f);
 		}
 
 		[Fact]

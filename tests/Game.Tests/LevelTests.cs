@@ -58,14 +58,21 @@ namespace Game.Tests {
 			Assert.True(cam.position.y - hero.transform.position.y > 1.5f, "camera at " + cam.position);
 			Assert.True(Camera.main.orthographicSize > 11.5f);
 
-			CameraMovement.SetBonusCamHeight(3, 0.5f);
+			ScriptedProcedure zoom = Build(() => Scenes.Add<ScriptedProcedure>(Scenes.Obj("Zoom", Vector3.zero)));
+			zoom.events = new[] { new C_ScriptedEvent { eventType = ScriptingEventType.rezoom, eventValue = 300, duration = 0.5f } };
+			zoom.Execute(false);
 			Run(4);
 			Assert.True(Camera.main.orthographicSize > 14.5f, "size " + Camera.main.orthographicSize);
 
-			Vector3 before = cam.position;
-			CameraMovement.Vibrate(cam.position, 100);
-			Engine.Frame();
-			Assert.True((cam.position - before).magnitude > 0.01f);
+			GlobalUpdater.instance.cameraFixed = false;
+			Run(0.1f);
+			Vector3 still = cam.position;
+			hero.KnockbackBlast();
+			float most = 0;
+			for (int i = 0; i < 30; ++i) { Engine.Frame(); most = Mathf.Max(most, (cam.position - still).magnitude); }
+			Assert.InRange(most, 0.02f, 0.18f);
+			Run(0.1f);
+			Assert.True((cam.position - still).magnitude < 1e-4f, "camera left at " + cam.position);
 		}
 
 		[Fact]

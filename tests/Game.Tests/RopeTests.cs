@@ -88,7 +88,20 @@ namespace Game.Tests {
 			Barrier_tornPart[] parts = (Barrier_tornPart[])Object.FindObjectsOfType(typeof(Barrier_tornPart));
 			Assert.Equal(2, parts.Length);
 			Assert.Equal(2 * segments.childCount, parts.Sum(p => MeshOf(p).vertices.Length));
-			Assert.False(barrier.renderer.enabled);
+			Assert.Empty(MeshOf(barrier).triangles);
+			Vector2[] partUv = MeshOf(parts.OrderBy(p => MeshOf(p).uv.Length).Last()).uv;
+			Assert.Equal(MeshOf(barrier).uv.Take(partUv.Length), partUv);
+			Transform middle = segments.GetChild(segments.childCount / 2);
+			Vector3 at = middle.position;
+			Run(0.5f);
+			Assert.True(Vector3.Distance(at, middle.position) > 0.1f, "torn segment stays at " + at);
+			GlobalUpdater.instance.cameraFixed = false;
+			Camera.main.transform.position = new Vector3(0, 0, -10);
+			Run(0.1f);
+			Assert.False(segments.gameObject.activeInHierarchy);
+			Camera.main.transform.position = new Vector3(80, 0, -10);
+			Run(0.1f);
+			Assert.True(segments.gameObject.activeInHierarchy);
 			Transform last = segments.GetChild(segments.childCount - 1);
 			last.position += new Vector3(2, 0, 0);
 			Run(0.05f);
@@ -125,6 +138,7 @@ namespace Game.Tests {
 		[Fact]
 		public void ACurrentCarriesBodiesAlongItUnlessTerrainHidesItAndFoamHidesTheHero() {
 			HeroController hero = StartLevel();
+			Transform drifter = GameObject.Find("Drifter").transform;
 			Rigidbody open = null, hidden = null;
 			Current current = null;
 			Engine.Build(() => {
@@ -137,6 +151,7 @@ namespace Game.Tests {
 			});
 			Run(1);
 			Assert.True(open.transform.position.y > 21.5f, "open at " + open.transform.position);
+			Assert.True(drifter.position.y > 41.5f, "the level's drifter at " + drifter.position);
 			Assert.Equal(20, hidden.transform.position.y, 2);
 			Assert.Equal(12, ((ParticleSystem)current.GetComponentInChildren(typeof(ParticleSystem))).startSpeed, 2);
 			Assert.True(current.audio.isPlaying);

@@ -167,6 +167,12 @@ namespace Game.Tests {
 			Engine.sceneLoaded = loads.Add;
 			Run(3);
 			Assert.Equal(new[] { Scenes.LoadingScene, Scenes.FirstLevel + 1 }, loads);
+
+			Engine.Start(Scenes.FirstLevel + Scenes.Levels - 1);
+			loads.Clear();
+			Camera.main.GetComponent<GUIController>().LoadNextLevel(true);
+			Run(3);
+			Assert.Equal(new[] { Scenes.LoadingScene, Scenes.Boot, Scenes.LoadingScene, Scenes.Menu }, loads);
 		}
 	}
 }

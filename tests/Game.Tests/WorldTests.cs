@@ -81,8 +81,6 @@ namespace Game.Tests {
 		[Fact]
 		public void ThePauseMenuPausesTheGameAndClosesWhenAnActionIsChosen() {
 			HeroController hero = StartLevel();
-			GUIController gui = Camera.main.GetComponent<GUIController>();
-			gui.pauseGameWhileMenuOpened = true;
 			hero.audio.clip = Scenes.Clip("Hum", 100);
 			hero.audio.Play();
 			Run(0.5f);
