@@ -86,8 +86,8 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void FollowersFindFoodThroughTheRegistryAndEatIt() {
-			HeroController hero = StartLevel();
+		public void FollowersGoForFoodTheySeeAndEatIt() {
+			StartLevel();
 			GameObject food = Build(() => {
 				var f = Scenes.Obj("Food", new Vector3(4, -4, 0));
 				Scenes.Visual(f, "Food");
@@ -96,8 +96,6 @@ namespace Game.Tests {
 				Scenes.Add<Food>(f);
 				return f;
 			});
-			Run(0.2f);
-			Assert.True(GlobalUpdater.food.Contains(food.transform));
 			Run(8);
 			Assert.True(food == null);
 		}

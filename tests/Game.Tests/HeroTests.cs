@@ -253,7 +253,7 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void ACaptainBitesFollowersHeroesAndAllyHeroesWithItsFrontHalfOnly() {
+		public void ACaptainBitesAnAllyHeroInFrontOfItButNotAFollowerBehindIt() {
 			HeroController hero = StartLevel();
 			CaptainBiting captain = null;
 			HealthController ally = null, follower = null;

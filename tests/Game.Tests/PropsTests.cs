@@ -103,17 +103,17 @@ namespace Game.Tests {
 			Run(1);
 			Assert.False(stay.audio.isPlaying);
 
-			Engine.Build(() => {
-				Scenes.Follower(new Vector3(30, 30, 0), FollowerType.antifollower);
-				Scenes.Follower(new Vector3(32, 30, 0), FollowerType.antifollower);
-			});
-			GlobalUpdater.activeAntifollowers.Add(Scenes.Obj("Enemy1", Vector3.zero).transform);
-			GlobalUpdater.activeAntifollowers.Add(Scenes.Obj("Enemy2", Vector3.zero).transform);
-			GlobalUpdater.ResetFightTimer();
+			GlobalUpdater.instance.followersAttackingEnabled = true;
+			FollowerController[] enemies = Build(() => new[] { 4, 5 }.Select(x => {
+				FollowerController e = Scenes.Follower(new Vector3(x, 4, 0), FollowerType.antifollower);
+				e.GetComponent<LevelController>().doNotOverrideHealth = true;
+				e.GetComponent<HealthController>().startHealth = 1;
+				return e;
+			}).ToArray());
 			Run(1.5f);
 			Assert.True(battle.audio.isPlaying);
 			Assert.False(ambient.isPlaying);
-			GlobalUpdater.activeAntifollowers.Clear();
+			for (int i = 0; i < 1200 && enemies.Any(e => e != null); ++i) Engine.Frame();
 			Run(6);
 			Assert.False(battle.audio.isPlaying);
 			Assert.True(ambient.isPlaying);

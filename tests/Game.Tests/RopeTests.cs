@@ -68,7 +68,9 @@ namespace Game.Tests {
 			Assert.True((grip.position - root).magnitude < 1.5f, "segment at " + grip.position);
 			Run(6);
 			Assert.True((grip.position - root).magnitude > 4, "regrown to " + grip.position);
-			tentacle.Eat(victim.rigidbody, 2);
+			victim.transform.position = grip.position;
+			Run(0.5f);
+			Assert.True((victim.transform.position - grip.position).magnitude < 0.01f);
 			GlobalUpdater.instance.cameraFixed = false;
 			Camera.main.transform.position = new Vector3(200, 0, -10);
 			Run(0.2f);

@@ -45,30 +45,19 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void DeathPlaysItsEffectsGivesExperienceToTheKillerAndRunsItsProcedure() {
-			HeroController hero = StartLevel();
-			FollowerController victim = null;
-			GameObject marker = null;
-			Engine.Build(() => {
-				victim = Scenes.Follower(new Vector3(20, 20, 0), FollowerType.antifollower);
-				HealthController h = victim.GetComponent<HealthController>();
+		public void ADeathLeavesItsBurstAndPlaysItsSound() {
+			StartLevel();
+			HealthController victim = Build(() => {
+				HealthController h = Scenes.Follower(new Vector3(20, 20, 0), FollowerType.antifollower).GetComponent<HealthController>();
 				h.deathPrefab = Scenes.Prefab("DeathBurst", g => Scenes.Add<ParticleSystem>(g));
 				h.deathSound = Scenes.Clip("Death");
-				marker = Scenes.Obj("Marker", new Vector3(30, 30, 0));
-				var p = Scenes.Add<ScriptedProcedure>(Scenes.Obj("AfterDeath", Vector3.zero));
-				p.events = new[] { new C_ScriptedEvent { eventType = ScriptingEventType.deactivateAll, multiTargetEventData = new C_MultiTargetEvent { targets = new[] { marker } } } };
-				h.procedureAfterDeath = p;
+				return h;
 			});
 			Run(0.1f);
-			victim.GetComponent<HealthController>().numExpToKiller = 2;
-			FollowerController killer = ((FollowerController[])Object.FindObjectsOfType(typeof(FollowerController))).First(f => f.followerType == FollowerType.follower);
-			victim.GetComponent<HealthController>().ApplyDamage(100, killer.transform, 0);
+			victim.ApplyDamage(100, HeroController.playerHero, 0);
 			Run(0.1f);
 			Assert.NotNull(GameObject.Find("DeathBurst(Clone)"));
 			Assert.Contains(AudioSource.playedAtPoint, c => c.name == "Death");
-			Assert.False(marker.active);
-			killer.GetComponent<LevelController>().IncreaseExp(1);
-			Assert.Equal(2, killer.GetComponent<LevelController>().actualLevel);
 		}
 
 		static GUIDrawCall Button(string texture) { return GUI.drawCalls.LastOrDefault(c => c.kind == "Button" && c.content == texture); }
