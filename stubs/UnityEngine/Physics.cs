@@ -32,9 +32,7 @@ public class Rigidbody : Component {
 		velocity *= Mathf.Clamp01(1 - drag * dt);
 		angularVelocity *= Mathf.Clamp01(1 - angularDrag * dt);
 		force = Vector3.zero;
-		if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0;
-		if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0;
-		if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
+		velocity = Physics.Free(this, velocity);
 		if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) angularVelocity.x = 0;
 		if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) angularVelocity.y = 0;
 		if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) angularVelocity.z = 0;
@@ -237,7 +235,7 @@ public static class Physics {
 	static float InverseMass(Rigidbody r) { return r == null || r.isKinematic ? 0 : 1 / r.mass; }
 
 	/// <summary>A change of position or velocity, less what the body's constraints freeze.</summary>
-	static Vector3 Free(Rigidbody r, Vector3 v) {
+	internal static Vector3 Free(Rigidbody r, Vector3 v) {
 		if ((r.constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
 		if ((r.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
 		if ((r.constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
