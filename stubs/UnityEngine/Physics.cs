@@ -185,8 +185,9 @@ public static class Physics {
 		List<Joint> joints = live.SelectMany(g => g.components.OfType<Joint>())
 			.Where(j => !j.destroyed && !Engine.IsPendingDestroy(j) && j.connectedBody && j.connectedBody.gameObject.activeInHierarchy).ToList();
 		var joined = new HashSet<Tuple<Rigidbody, Rigidbody>>();
+		var bodies = new Dictionary<Joint, Rigidbody>();
 		foreach (Joint j in joints) {
-			Rigidbody a = j.GetComponent<Rigidbody>();
+			Rigidbody a = bodies[j] = j.GetComponent<Rigidbody>();
 			if (j.restBody != j.connectedBody) { j.restBody = j.connectedBody; j.restDistance = Vector3.Distance(j.transform.position, j.connectedBody.transform.position); }
 			j.impulse = 0;
 			joined.Add(Tuple.Create(a, j.connectedBody)); joined.Add(Tuple.Create(j.connectedBody, a));
@@ -195,7 +196,7 @@ public static class Physics {
 		foreach (Rigidbody r in live.SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
 			if (!r.destroyed) r.Integrate(dt);
 		for (int k = 0; k < JointIterations; ++k)
-			foreach (Joint j in joints) if (!(j is SpringJoint)) Hold(j, j.GetComponent<Rigidbody>(), dt);
+			foreach (Joint j in joints) if (!(j is SpringJoint)) Hold(j, bodies[j], dt);
 		// The joint most past its break force gives way; the load on the others eases with it.
 		Joint broken = joints.Where(j => Mathf.Abs(j.impulse) / dt > j.breakForce).OrderByDescending(j => Mathf.Abs(j.impulse) / dt / j.breakForce).FirstOrDefault();
 		if (broken != null) {
