@@ -4,8 +4,9 @@ using UnityEngine;
 /// <summary>
 /// A tentacle, built like a Rope: jointed segments from this object to endPoint, drawn with a
 /// CustomLineRenderer. A Meat, follower, antifollower or hero body touching a segment is grabbed
-/// and held there, one at a time. Shrink retracts the segments toward the root and lets the
-/// victim go, and the tentacle grows back after regrowDelay seconds. DevourVictim, called when
+/// and held there, one at a time, its collider and the segments' ignoring each other. Shrink lets
+/// the victim go and retracts the segments toward the root, kinematic while moved by hand, and the
+/// tentacle grows back after regrowDelay seconds. DevourVictim, called when
 /// the tentacle goes off screen, finishes the held victim off.
 /// </summary>
 [Serializable]
@@ -63,8 +64,13 @@ public class Tentacle : MonoBehaviour {
 				segments[i].localPosition = Vector3.Lerp(segments[i].localPosition, target, shrinkSpeed * Time.deltaTime);
 				segments[i].rigidbody.velocity = Vector3.zero;
 			}
-			if (regrowing && (segments[segments.Length - 1].localPosition - restPositions[segments.Length - 1]).sqrMagnitude < 0.01f)
+			if (regrowing && (segments[segments.Length - 1].localPosition - restPositions[segments.Length - 1]).sqrMagnitude < 0.01f) {
 				shrinkStartTime = -1;
+				for (int i = 1; i < segments.Length; i++) {
+					segments[i].localPosition = restPositions[i];
+					segments[i].rigidbody.isKinematic = false;
+				}
+			}
 		}
 		if (victim != null) {
 			victim.transform.position = segments[victimSegment].position;
@@ -80,16 +86,27 @@ public class Tentacle : MonoBehaviour {
 			return;
 		victim = body;
 		victimSegment = segmentId;
+		IgnoreVictim(true);
+	}
+
+	private void IgnoreVictim(bool ignore) {
+		if (victim != null && victim.collider != null)
+			for (int i = 1; i < segments.Length; i++)
+				Physics.IgnoreCollision(victim.collider, segments[i].collider, ignore);
 	}
 
 	public virtual void Shrink() {
+		IgnoreVictim(false);
 		victim = null;
 		shrinkStartTime = Time.time;
+		for (int i = 1; i < segments.Length; i++)
+			segments[i].rigidbody.isKinematic = true;
 	}
 
 	public virtual void DevourVictim() {
 		if (victim == null)
 			return;
+		IgnoreVictim(false);
 		HealthController health = (HealthController)victim.GetComponent(typeof(HealthController));
 		if (health != null)
 			health.ApplyDamage(float.PositiveInfinity, transform, 0);

@@ -61,13 +61,20 @@ namespace Game.Tests {
 			FollowerController victim = Build(() => Scenes.Follower(grip.position, FollowerType.antifollower));
 			Run(1);
 			Assert.True((victim.transform.position - grip.position).magnitude < 0.01f);
+			for (int frame = 0; frame < 10; ++frame) {
+				Vector3 held = victim.transform.position;
+				Engine.Frame();
+				Assert.True(Vector3.Distance(held, victim.transform.position) < 0.1f, "held body jumps from " + held + " to " + victim.transform.position);
+			}
 
+			Transform segments = tentacle.transform.Find("Segments"), tip = segments.GetChild(segments.childCount - 1);
+			Vector3 root = segments.GetChild(0).position, built = tip.position;
+			hero.transform.position = root + new Vector3(2, 0, 0);
 			hero.KnockbackBlast();
-			Run(1);
-			Vector3 root = tentacle.transform.Find("Segments").GetChild(0).position;
-			Assert.True((grip.position - root).magnitude < 1.5f, "segment at " + grip.position);
-			Run(6);
-			Assert.True((grip.position - root).magnitude > 4, "regrown to " + grip.position);
+			Run(1.5f);
+			Assert.True((tip.position - root).magnitude < 1, "tip at " + tip.position);
+			Run(tentacle.regrowDelay + 1);
+			Assert.True((tip.position - built).magnitude < 0.1f, "tip regrown to " + tip.position);
 			victim.transform.position = grip.position;
 			Run(0.5f);
 			Assert.True((victim.transform.position - grip.position).magnitude < 0.01f);
