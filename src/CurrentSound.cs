@@ -23,6 +23,9 @@ public class CurrentSound : MonoBehaviour {
 					current = ((Current)transform.parent.GetComponent(typeof(Current)));
 				else
 				{
+					// Disabled as well, since the destroy waits for the end of the frame and Update
+					// would still run once without a current.
+					enabled = false;
 					Destroy(this);
 					return;
 				}
@@ -32,20 +35,24 @@ public class CurrentSound : MonoBehaviour {
 		myAudio.loop = true;
 		dynamicCurrent = current.durationA > 0;
 		
-		// The clip is chosen once from intensityA: up to 19 weak, up to 29 medium, above that
+		// The clip is chosen once from |intensityA|: up to 19 weak, up to 29 medium, above that
 		// strong.
-		if (current.intensityA <= 19)
+		if (Mathf.Abs(current.intensityA) <= 19)
 			myAudio.clip = weakCurrentSound;
-		else if (current.intensityA <= 29)
+		else if (Mathf.Abs(current.intensityA) <= 29)
 			myAudio.clip = mediumCurrentSound;
 		else
 			myAudio.clip = strongCurrentSound;
 		myAudio.Play();
 		
 		// A current with no durationA keeps its looping clip at a fixed volume, so this script is
-		// no longer needed.
+		// no longer needed. It is disabled too, so Update does not run once more before the destroy
+		// and silence the clip.
 		if (!dynamicCurrent)
+		{
+			enabled = false;
 			Destroy(this);
+		}
 		else
 		{
 			originalVolume = myAudio.volume;

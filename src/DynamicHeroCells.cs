@@ -79,7 +79,7 @@ public class DynamicHeroCells : MonoBehaviour
         --numCellsNow;
 
         // The last cell's slot is numCellsNow after the decrement.
-        if (cellRemovedEffect != null) Instantiate(cellRemovedEffect, allCells[numCellsNow].position, allCells[numCellsNow].rotation);
+        if (cellRemovedEffect != null && allCells != null) Instantiate(cellRemovedEffect, allCells[numCellsNow].position, allCells[numCellsNow].rotation);
 
         if (allCells != null)
         {

@@ -53,8 +53,9 @@ public class Egg : MonoBehaviour
 		for(int i=0; i<numFollowersToGenerate; i++){
 			
 			// The int Random.Range excludes its upper bound, so any index from 0 to Length-1 can
-			// be picked, and a clip plays once per follower.
-			AudioSource.PlayClipAtPoint(hatchSound [UnityEngine.Random.Range(0, hatchSound.Length)], transform.position);
+			// be picked, and a clip plays once per follower unless there are none.
+			if(hatchSound.Length > 0)
+				AudioSource.PlayClipAtPoint(hatchSound [UnityEngine.Random.Range(0, hatchSound.Length)], transform.position);
 			
 			GameObject follower = (GameObject)Instantiate (followerPrefab, transform.position, transform.rotation);
 			// put that new follower in the parent group - if it exists

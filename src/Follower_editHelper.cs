@@ -180,15 +180,22 @@ public class FollowersGenerator : MonoBehaviour {
 		while (delayNow <= 0) {
 			// The delay is added rather than assigned, so leftover time carries into the next
 			// interval and the average rate stays exact.
-			delayNow += (objectsPerSecond <= 0
+			float delay = (objectsPerSecond <= 0
 					? Random.Range(randomDelayInSeconds.x, randomDelayInSeconds.y)
 					: 1 / objectsPerSecond);
+			delayNow += delay;
 			if (followerPrefab != null) 
 								GenerateObject();
 			if (
 					numFollowersToGenerate > 0 && !(numFollowersAlreadyGenerated < numFollowersToGenerate)
 			) {
 				enabled = false;
+				break;
+			}
+			// A delay of zero (no rate and the random range left at zero) spawns once a frame
+			// instead of looping forever.
+			if (delay <= 0) {
+				delayNow = 0;
 				break;
 			}
 		}
@@ -275,7 +282,7 @@ public class FollowersGenerator : MonoBehaviour {
 	{
 		// The countdown restarts when the generator was at its cap, which stopped it. The check
 		// runs before the decrement below.
-		if (numFollowersAlive >= maxFollowersAlive) 
+		if (maxFollowersAlive > 0 && numFollowersAlive >= maxFollowersAlive) 
 					delayNow = objectsPerSecond <= 0
 					? Random.Range(randomDelayInSeconds.x, randomDelayInSeconds.y)
 					: 1 / objectsPerSecond;

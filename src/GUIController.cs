@@ -245,7 +245,10 @@ public class GUIController : MonoBehaviour
 					}
 					else
 					{
-						h = h * (size / tutorialPrev.width);
+						// Portrait images are scaled to at most a quarter of screen height wide, keeping
+						// aspect; a 500x1000 image on a 1080 high screen gives 270x540.
+						size = Mathf.Min(Screen.height / 4, tutorialPrev.width);
+						h = h * size / tutorialPrev.width;
 						width = size;
 					}
 				}
@@ -278,7 +281,10 @@ public class GUIController : MonoBehaviour
 					}
 					else
 					{
-						h = h * (size / tutorialTexture.width);
+						// Portrait images are scaled to at most a quarter of screen height wide, keeping
+						// aspect; a 500x1000 image on a 1080 high screen gives 270x540.
+						size = Mathf.Min(Screen.height / 4, tutorialTexture.width);
+						h = h * size / tutorialTexture.width;
 						width = size;
 					}
 				}
@@ -530,13 +536,13 @@ public class GUIController : MonoBehaviour
 	}
 	public virtual IEnumerator LoadLevel(int lvlId, bool immediate, float fadeTime)
 	{
-		// The id is written before the guard, so a rejected call still replaces the target of the
-		// load already in progress.
-		WhatToLoad.levelId = lvlId;
+		// The id is written after the guard, so a rejected call leaves the target of the load
+		// already in progress.
 		if (anotherLevelLoading)
 		{
 			yield break;
 		}
+		WhatToLoad.levelId = lvlId;
 		AmbientSoundController asc = ((AmbientSoundController)GameObject.FindObjectOfType(typeof(AmbientSoundController)));
 		if (asc != null)
 		{

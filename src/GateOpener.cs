@@ -72,14 +72,14 @@ public class GateOpener : MonoBehaviour
 			}
 		}
 		// When loading a save, the saved actuallyClosed is kept and OnDeserialized applies the
-		// pose.
-		if (LevelSerializer.IsDeserializing)
+		// other pose where it differs from the default.
+		if (!LevelSerializer.IsDeserializing)
 		{
-			return;
+			actuallyClosed = closedByDefault;
 		}
-		actuallyClosed = closedByDefault;
-		// Opening by default sets the doors to the derived closed pose at start.
-		if (!actuallyClosed)
+		// Opening by default sets the doors to the derived open pose at start, on a load too
+		// when the saved state is the default one.
+		if (!closedByDefault && !actuallyClosed)
 		{
 			i = 0;
 			while (i < doors.Length)

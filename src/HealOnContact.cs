@@ -78,6 +78,10 @@ public class HealOnContact : MonoBehaviour
 			if (!(healthController == null) && !(particularObjectToHeal != null && healthController != particularObjectToHeal) && !(healthController.actualHealth >= healthController.maxHealth))
 			{
 				healthController.IncreaseHp(hpRestored);
+				if (healSound != null)
+				{
+					AudioSource.PlayClipAtPoint(healSound, transform.position);
+				}
 				if (effectPrefab != null)
 				{
 					UnityEngine.Object.Instantiate(effectPrefab, collider.transform.position, collider.transform.rotation);

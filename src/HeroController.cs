@@ -183,9 +183,9 @@ public class HeroController : MonoBehaviour {
 					//timecheat
 					if(MainMenu.NorteZoCheatsEnabled) {
 						playerHeroHealthController.minHealth = 1;
-						knockback.delay = 1;
-						callback.delay = 1;
-						payback.delay = 1;
+						heroController.knockback.delay = 1;
+						heroController.callback.delay = 1;
+						heroController.payback.delay = 1;
 					}
 				}
 			}
@@ -1592,7 +1592,8 @@ public class HeroController : MonoBehaviour {
 				// already destroyed.
 				if((cell as Object) == null)
 					continue;
-				Destroy(cell.gameObject);
+				// The HeroCells container the cells sit in goes with them.
+				Destroy(cell.parent != null ? cell.parent.gameObject : cell.gameObject);
 			}
 		}
 	}

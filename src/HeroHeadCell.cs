@@ -138,12 +138,13 @@ public class HeroHeadCell : MonoBehaviour {
 	
 	/// <summary>
 	/// Waits a second before removing the cell so a hero assigned in the meantime keeps it alive;
-	/// corStarted stops the coroutine from restarting every frame.
+	/// corStarted stops the coroutine from restarting every frame until the wait is over.
 	/// </summary>
 	public IEnumerator DelayedDestroyCoroutine() {
 		corStarted = true;
 		yield return new WaitForSeconds(1);
+		corStarted = false;
 		if(heroTransform == null)
-			Destroy(this);
+			Destroy(gameObject);
 	}
 }

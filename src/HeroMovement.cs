@@ -101,6 +101,8 @@ public class HeroMovement : MonoBehaviour
 
 	public void Start()
 	{
+		// maxSpeed may be set after the constructor, so its square is taken again here.
+		maxSpeedSq = maxSpeed * maxSpeed;
 		myTransform = transform;
 		// FixedUpdate also reads the rigidbody property directly, not only this cached copy.
 		myRigidbody = rigidbody;

@@ -128,7 +128,7 @@ public class HierarchyDeactivator : MonoBehaviour {
 
 	public void OnDrawGizmos() {
 		Gizmos.color = new Color(1,1,1,0.25f);
-		Vector2 v, v2;
+		Vector3 v, v2;
 		foreach(Vector2 p in additionalPoints) {
 			v = transform.position + transform.right*p.x + transform.up*p.y;
 			Gizmos.DrawWireSphere(v, 0.25f);

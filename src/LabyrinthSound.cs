@@ -39,9 +39,9 @@ public class LabyrinthSound : MonoBehaviour
 		if (myAudio.volume > volume) myAudio.volume = myAudio.volume - 1.5f * Time.deltaTime;
 		else if (myAudio.volume < volume) myAudio.volume = myAudio.volume + 1.5f * Time.deltaTime;
 		
-		// Below 0.025 the sound stops and is pushed further down, so it does not restart just
-		// above the threshold.
-		if (myAudio.volume < 0.025f)
+		// Below 0.025, unless it is rising toward a louder target, the sound stops and is pushed
+		// further down, so it does not restart just above the threshold.
+		if (myAudio.volume < 0.025f && volume < 0.025f)
 		{
 			myAudio.Stop();
 			myAudio.volume = myAudio.volume - 0.05f;

@@ -77,10 +77,11 @@ public class Level25_ContagionSpreading : MonoBehaviour
 			this.blackCells[i].scaleRange = this.blackCells[i].scaleRange * myTransform.localScale.x;
 			
 			this.blackCells[i].SetHero(myTransform);
-			// Black cells repel each other in a ring, like the white ones.
-			this.blackCells[i].SetRepelNeighbours(blackCells[(i + 1) % blackCells.Length]);
 			
 			this.blackCells[i].l25_enabled = false;
 		}
+		// Black cells repel each other in a ring, like the white ones, once all of them exist.
+		for (var i = 0; i < blackCells.Length; ++i)
+			this.blackCells[i].SetRepelNeighbours(blackCells[(i + 1) % blackCells.Length]);
 	}
 }

@@ -10,6 +10,7 @@ public class Mine : MonoBehaviour {
 	public float maxRadius = 5;
 	[DoNotSerialize]
 	public GameObject shockwavePrefab;
+	bool exploded;
 
 	/// <summary>
 	/// Any collision at all sets the mine off.
@@ -19,6 +20,11 @@ public class Mine : MonoBehaviour {
 	}
 
 	public virtual void Explode () {
+		// Destroy waits for the end of the frame, so later collisions in the same step are
+		// ignored here.
+		if (exploded)
+			return;
+		exploded = true;
 		if (shockwavePrefab != null) {
 			// The shockwave receives this mine's damage and radius. The prefab must carry a
 			// Shockwave component.

@@ -23,9 +23,6 @@ public class Paralax : MonoBehaviour
 
 	public virtual void Start()
 	{
-		// layers is read before the null check, so a null array fails here.
-		layersCenter = new Vector3[layers.Length];
-
 		if (RuntimeServices.op_Equality(layers, null) || RuntimeServices.op_Equality(pseudoDistance, null) || layers.Length != pseudoDistance.Length)
 		{
 			isOk = false;
@@ -33,6 +30,7 @@ public class Paralax : MonoBehaviour
 		}
 		else
 		{
+			layersCenter = new Vector3[layers.Length];
 			for (int i = 0; i < layers.Length; i++)
 			{
 				if (layers[i] == null)

@@ -24,8 +24,8 @@ public class Particles_SpiralIn : MonoBehaviour
 	{
 		myTransform = transform;
 		pSystem = (ParticleSystem) GetComponent(typeof(ParticleSystem));
-		numParticlesNow = pSystem.GetParticles(particles);
 		particles = new ParticleSystem.Particle[numParticles];
+		numParticlesNow = pSystem.GetParticles(particles);
 	}
 
 	public virtual void Update ()
@@ -53,7 +53,7 @@ public class Particles_SpiralIn : MonoBehaviour
 				angle = x % numArms * ((Mathf.PI*2.0f) / numArms) + particles[i].lifetime / particles[i].startLifetime * rotAngle*Mathf.Deg2Rad;
 			}
 			else
-				angle = particles[i].rotation + particles[i].lifetime / particles[i].startLifetime * rotAngle;
+				angle = (particles[i].rotation + particles[i].lifetime / particles[i].startLifetime * rotAngle)*Mathf.Deg2Rad;
 			
 			float newX = radius * Mathf.Cos(angle) * (particles[i].lifetime / particles[i].startLifetime);
 			Vector3 newPos = particles[i].position;

@@ -93,8 +93,9 @@ public class Snake : MonoBehaviour
 			else
 			{
 				// Body part i-1 is taken from bodyParts, wrapping only when repeatBodyParts is
-				// set; with two parts and no repeat, segments 3 onward are bare objects.
-				if (bodyParts != null &&
+				// set; with two parts and no repeat, segments 3 onward are bare objects, and with no
+				// parts all of them are.
+				if (bodyParts != null && bodyParts.Length > 0 &&
 				   (i - 1 <= bodyParts.Length - 1 || repeatBodyParts) &&
 				    bodyParts[(i - 1) % bodyParts.Length] != null)
 					segment = (GameObject) Instantiate(bodyParts[(i-1) % bodyParts.Length], new Vector3(0, 0, 0), Quaternion.identity);

@@ -102,7 +102,12 @@ public class SnakeHeadMovement : MonoBehaviour
 			return;
 		}
 		
-		if(targetT == null) ai_subBehavior = 0;
+		// With no hero to chase, the head keeps to its scripted path, as sub-behaviour 0 does.
+		if(targetT == null) {
+			ai_subBehavior = 0;
+			ScriptedMovement();
+			return;
+		}
 		
 		const int numSubBehaviors = 6;
 		

@@ -36,9 +36,12 @@ public void Start() {
 			}
 		}
 
-		// Without a player hero there is nothing to track, so the component removes itself.
-		if( controlRigidbody == null )
+		// Without a player hero there is nothing to track, so the component removes itself. It is
+		// disabled too, since Update would still run once before the destroy.
+		if( controlRigidbody == null ) {
+			enabled = false;
 			Destroy( this );
+		}
 	}
 	else
 		controlRigidbodyIsEvil = controlRigidbody.tag == "Antifollower" || controlRigidbody.tag == "Antihero";

@@ -29,6 +29,13 @@ public class SytaroIdleSounds : MonoBehaviour {
 		StartCoroutine(IdleSounds());
 	}
 	
+	public void OnDisable () {
+		// The loop ends with the component or its object, so no clip plays while disabled, and
+		// OnEnable starts it again.
+		StopAllCoroutines();
+		running = false;
+	}
+	
 	public IEnumerator IdleSounds () {
 		// OnEnable runs each time the component is enabled; the flag stops a second loop from
 		// starting while one is still waiting.

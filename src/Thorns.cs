@@ -37,8 +37,9 @@ public class Thorns : MonoBehaviour
 		var hc = other.GetComponent(typeof(HealthController)) as HealthController;
 		if(hc != null)
 		{
-			// Requires a non-empty sounds array; an empty one throws before any damage is applied.
-			sound = sounds[UnityEngine.Random.Range(0, sounds.Length)];
+			// An empty sounds array leaves the hit silent.
+			if(sounds.Length > 0)
+				sound = sounds[UnityEngine.Random.Range(0, sounds.Length)];
 			if(sound != null)
 				if(myAudio != null)
             {
@@ -61,7 +62,7 @@ public class Thorns : MonoBehaviour
 				Instantiate(dust, transform.position, transform.rotation);
 			if(crushPrefab2 != null)
 				Instantiate(crushPrefab2, transform.position, transform.rotation);
-			if(crushSound != null)
+			if(crushSound != null && crushSound.Length > 0)
 			{
 				sound = crushSound[UnityEngine.Random.Range(0, crushSound.Length)];
 				// The sound goes on a separate object that copies this source's settings, because

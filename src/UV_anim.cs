@@ -43,7 +43,8 @@ public class UV_anim : MonoBehaviour
 	public virtual void Start ()
 	{
 		var mf = GetComponent(typeof(MeshFilter)) as MeshFilter;
-		if(mf == null) Destroy(this);
+		// Without a mesh the component is disabled, so Update does not run before the destroy.
+		if(mf == null) { enabled = false; Destroy(this); }
 		else
 		{
 			mesh = mf.mesh;

@@ -170,6 +170,7 @@ public class MonoBehaviour : Behaviour {
 	public static void print(object message) { Debug.Log(message); }
 	public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 	public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
+	public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 }
 
 public class Transform : Component, IEnumerable {

@@ -153,7 +153,7 @@ namespace Game.Tests {
 				var e = Scenes.Add<Egg>(go);
 				e.followerPrefab = Scenes.FollowerPrefab();
 				e.numFollowersToGenerate = 2;
-				e.hatchSound = new[] { Scenes.Clip("Hatch") };
+				e.hatchSound = new AudioClip[0];
 				return e;
 			});
 			Run(0.1f);
@@ -195,6 +195,12 @@ namespace Game.Tests {
 			Assert.Empty(Spawned());
 			Run(1.6f);
 			Assert.Single(Spawned());
+
+			// With no rate and the random delay left at zero it spawns once a frame up to its cap,
+			// and the frame ends.
+			Build(() => Generator(new Vector3(-8, 7, 0), 0, 2));
+			Assert.True(System.Threading.Tasks.Task.Run(() => Run(1.2f)).Wait(10000));
+			Assert.Equal(3, Spawned().Length);
 		}
 
 		[Fact]

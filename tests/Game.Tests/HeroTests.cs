@@ -142,6 +142,11 @@ namespace Game.Tests {
 			dynamic.RemoveLastCell();
 			Run(0.1f);
 			Assert.Equal(count + 1, Object.FindObjectsOfType(typeof(HeroHeadCell)).Length);
+
+			// A cell left without a hero for a second goes, object and all.
+			GameObject orphan = Build(() => (GameObject)Object.Instantiate(hero.cells.whiteCellPrefab, new Vector3(5, 5, 0), Quaternion.identity));
+			Run(1.2f);
+			Assert.True(orphan == null);
 		}
 
 		[Fact]

@@ -157,6 +157,18 @@ namespace Game.Tests {
 			Engine.Frame();
 			Assert.True(loop.isPlaying);
 			Assert.True(labyrinth.isPlaying);
+			idle.Stop();
+			idle.playOnAwake = false;
+			idle.gameObject.SetActive(false);
+			idle.gameObject.SetActive(true);
+			Run(0.6f);
+			Assert.True(idle.isPlaying);
+			labyrinth.rigidbody.angularVelocity = Vector3.zero;
+			Run(1);
+			Assert.False(labyrinth.isPlaying);
+			labyrinth.rigidbody.angularVelocity = new Vector3(0, 0, 1);
+			Engine.Run(0.5f, 1 / 120f);
+			Assert.True(labyrinth.isPlaying);
 			Assert.Contains(AudioSource.playedAtPoint, c => c.name == "Hello");
 			faded.StartPlaying(Scenes.Clip("Swell", 2), 0, 1, 1);
 			Run(0.5f);

@@ -120,10 +120,17 @@ namespace Game.Tests {
 
 		[Fact]
 		public void TheSnakeWakesBuildsItsBodyChasesTheHeroAndItsSegmentsFollow() {
+			// Where no player hero exists yet (the menu) the head keeps to its path.
+			Start(2);
+			Build(() => Scenes.Snake(Vector3.zero, 3));
+			Run(0.2f);
+
 			HeroController hero = StartLevel();
 			Snake snake = null;
 			Engine.Build(() => {
 				snake = Scenes.Snake(new Vector3(20, 0, 0), 6);
+				snake.bodyParts = new GameObject[0];
+				snake.repeatBodyParts = true;
 				var zone = Scenes.Obj("AwakenZone", new Vector3(3, 0, 0));
 				var c = Scenes.Add<SphereCollider>(zone);
 				c.isTrigger = true;

@@ -42,6 +42,18 @@ namespace Game.Tests {
 			Assert.Equal(4, health.actualHealth);
 			Run(2);
 			Assert.True(health.actualHealth > 4);
+
+			GameObject crushed = Build(() => {
+				GameObject t = Zone("CrushedThorns", new Vector3(-20, 10, 0), 1);
+				Scenes.Add<Thorns>(t).crushSound = new AudioClip[0];
+				var rock = Scenes.Obj("Rock", new Vector3(-20, 10, 0));
+				rock.tag = "Rock";
+				Scenes.Add<SphereCollider>(rock);
+				Scenes.Body(rock, 1, 0);
+				return t;
+			});
+			Run(0.1f);
+			Assert.True(crushed == null);
 		}
 
 		[Fact]
@@ -110,6 +122,9 @@ namespace Game.Tests {
 			Engine.Build(() => Scenes.Add<TextureInGUI>(Zone("Tutorial", hero.transform.position, 3)).texture = Scenes.Tex("TutorialPicture", 256, 128));
 			Run(2);
 			Assert.True(Drawn("TutorialPicture"));
+			Engine.Build(() => Scenes.Add<TextureInGUI>(Zone("TallTutorial", hero.transform.position, 3)).texture = Scenes.Tex("TallPicture", 128, 256));
+			Run(2);
+			Assert.Contains(GUI.drawCalls, c => c.content == "TallPicture" && c.rect.width == 128 && c.rect.height == 256);
 
 			MainMenu.showFpsEnabled = true;
 			Run(1);
