@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-	/// <summary>Savepoints and checkpoints (J12) and the player's death reload (J11's end).</summary>
+	/// <summary>Savepoints and checkpoints and the player's death reload.</summary>
 	public class CheckpointTests : EngineTest {
 		static GameObject Savepoint(Vector3 pos) {
 			GameObject point = null;

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-	/// <summary>Edit-mode helpers (J28) and scene settings (J29).</summary>
+	/// <summary>Edit-mode helpers and scene settings.</summary>
 	public class EditModeTests : EngineTest {
 		static GameObject Line(string name, Vector3 pos) {
 			var go = Scenes.Obj(name, pos);

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-	/// <summary>Followers join and follow (J8), fights and levels (J9), spawning and culling (J10).</summary>
+	/// <summary>Followers join and follow, fights and levels, spawning and culling.</summary>
 	public class FollowerTests : EngineTest {
 		static FollowerController[] Followers() {
 			return ((FollowerController[])Object.FindObjectsOfType(typeof(FollowerController)))

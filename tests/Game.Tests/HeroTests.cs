@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-	/// <summary>Hero abilities (J5), hero cells and look (J6) and AI heroes (J7).</summary>
+	/// <summary>Hero abilities, hero cells and look, and AI heroes.</summary>
 	public class HeroTests : EngineTest {
 		static void Hold(KeyCode key, float seconds) {
 			Input.SetKey(key, true);

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-	/// <summary>The level scene: hero steering (J4) and the level camera (J18).</summary>
+	/// <summary>The level scene: hero steering and the level camera.</summary>
 	public class LevelTests : EngineTest {
 		/// <summary>How far the hero goes in half a second while the mouse is held at a world point.</summary>
 		static float PullToward(Vector3 offset) {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-	/// <summary>Props and emitters (J24), sound (J25), visual effects (J26), off-screen deactivation (J27).</summary>
+	/// <summary>Props and emitters, sound, visual effects, off-screen deactivation.</summary>
 	public class PropsTests : EngineTest {
 		[Fact]
 		public void RocksSoundAndDustMushroomsHoldMeatFleesAndGeneratorsEmit() {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-	/// <summary>Ropes and tails (J19), tentacles (J20), barriers (J21), the snake (J22), currents and foam (J23).</summary>
+	/// <summary>Ropes and tails, tentacles, barriers, the snake, currents and foam.</summary>
 	public class RopeTests : EngineTest {
 		static Mesh MeshOf(Component c) { return c.GetComponent<CustomLineRenderer>().GetMesh(); }
 

@@ -10,7 +10,7 @@ namespace Game.Tests {
 		public override void Execute() { executed++; }
 	}
 
-	/// <summary>Scripted procedures (J15), trigger zones (J16) and level flow (J14).</summary>
+	/// <summary>Scripted procedures, trigger zones and level flow.</summary>
 	public class ScriptingTests : EngineTest {
 		static C_ScriptedEvent Event(ScriptingEventType type, params GameObject[] targets) {
 			return new C_ScriptedEvent { eventType = type, multiTargetEventData = new C_MultiTargetEvent { targets = targets } };

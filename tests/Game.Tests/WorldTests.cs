@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-	/// <summary>Health and damage (J11), the in-level GUI (J13) and waypoint movement (J17).</summary>
+	/// <summary>Health and damage, the in-level GUI and waypoint movement.</summary>
 	public class WorldTests : EngineTest {
 		[Fact]
 		public void HazardsLowerHealthHealsRaiseItAndAutohealRegenerates() {
