@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -22,7 +21,7 @@ public class GuardArea : MonoBehaviour
 		position.z = 0;
 		transform.position = position;
 		// With no followers assigned, the area stays unassigned and nothing else happens.
-		if (RuntimeServices.op_Equality(followers, null))
+		if (followers == null)
 		{
 			return;
 		}

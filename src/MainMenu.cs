@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using Boo.Lang.Runtime;
 
 [Serializable]
 public class MainMenu : MonoBehaviour {
@@ -454,7 +453,7 @@ public class MainMenu : MonoBehaviour {
 		}
 		// cheat is never trimmed, so a code only matches as the whole string entered since About
 		// was opened.
-		cheat = RuntimeServices.op_Addition(cheat, d);
+		cheat += d;
 		if (cheat == "24328") {	//everything
 			PersistenceManager.UnlockNextLevel(Application.levelCount - 1);
 			ResetPreviews();

@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 
@@ -45,7 +44,7 @@ public class MyMath : MonoBehaviour
 	public static float SinDeg(float deg)
 	{
 		// The tables are built lazily on first use.
-		if (RuntimeServices.op_Equality(sinLUT, null))
+		if (sinLUT == null)
 		{
 			SetupGoniomLUT();
 		}
@@ -58,7 +57,7 @@ public class MyMath : MonoBehaviour
 
 	public static float CosDeg(float deg)
 	{
-		if (RuntimeServices.op_Equality(cosLUT, null))
+		if (cosLUT == null)
 		{
 			SetupGoniomLUT();
 		}
@@ -69,7 +68,7 @@ public class MyMath : MonoBehaviour
 
 	public static float Sin(float rad)
 	{
-		if (RuntimeServices.op_Equality(sinLUT, null))
+		if (sinLUT == null)
 		{
 			SetupGoniomLUT();
 		}
@@ -88,7 +87,7 @@ public class MyMath : MonoBehaviour
 
 	public static float Cos(float rad)
 	{
-		if (RuntimeServices.op_Equality(cosLUT, null))
+		if (cosLUT == null)
 		{
 			SetupGoniomLUT();
 		}

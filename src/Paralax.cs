@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 
@@ -23,7 +22,7 @@ public class Paralax : MonoBehaviour
 
 	public virtual void Start()
 	{
-		if (RuntimeServices.op_Equality(layers, null) || RuntimeServices.op_Equality(pseudoDistance, null) || layers.Length != pseudoDistance.Length)
+		if (layers == null || pseudoDistance == null || layers.Length != pseudoDistance.Length)
 		{
 			isOk = false;
 			Debug.Log("Paralax error!");
