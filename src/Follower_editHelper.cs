@@ -217,7 +217,7 @@ public class FollowersGenerator : MonoBehaviour {
 				if (generateOnlyOnPerimeter) {
 					// Degrees are converted to radians. With the int overload of Random.Range this
 					// picks only whole-degree angles from 0 to 359.
-					var angle = 0.017453292f * Random.Range(0, 360);
+					var angle = Mathf.Deg2Rad * Random.Range(0, 360);
 					Vector2 dir = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
 					// The generatorSize is a diameter, so points sit at half of it from the
 					// centre. Spawning only offsets x and y.

@@ -97,14 +97,14 @@ public class GUIController : MonoBehaviour
 				// time the screen was forced to stay awake.
 				if (!(lastTimeNeverSleepSet + minStayAwakeSecs >= Time.realtimeSinceStartup))
 				{
-					// -2 lets the device use its system sleep setting; -1 below keeps the screen
-					// on while cutscenes, camera moves or processing run.
-					Screen.sleepTimeout = -2;
+					// The device's own sleep setting applies again; below, the screen is kept on
+					// while cutscenes, camera moves or processing run.
+					Screen.sleepTimeout = SleepTimeout.SystemSetting;
 				}
 			}
 			else
 			{
-				Screen.sleepTimeout = -1;
+				Screen.sleepTimeout = SleepTimeout.NeverSleep;
 				lastTimeNeverSleepSet = Time.realtimeSinceStartup;
 			}
 		}

@@ -102,7 +102,7 @@ public class MudGenerator : MonoBehaviour
 			case GeneratorShape.circle:
 				// generatorSize is a diameter, so the area is pi*d^2/4; for size 2 that is about
 				// 3.14.
-				surface = (float)Math.PI * (generatorSize * generatorSize) / 4f;
+				surface = Mathf.PI * (generatorSize * generatorSize) / 4f;
 				break;
 		}
 

@@ -75,7 +75,7 @@ public class MyMath : MonoBehaviour
 
 		// Radians are converted to degrees and truncated toward zero, so -0.5 degrees maps to
 		// entry 0, and -1.5 to -1, which wraps to 359.
-		int num = (int)(rad * 57.29578f * goniomInvPrecision % (float)goniomPeriod);
+		int num = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % (float)goniomPeriod);
 
 		if (num < 0)
 		{
@@ -92,7 +92,7 @@ public class MyMath : MonoBehaviour
 			SetupGoniomLUT();
 		}
 
-		int num = (int)(rad * 57.29578f * goniomInvPrecision % (float)goniomPeriod);
+		int num = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % (float)goniomPeriod);
 
 		if (num < 0)
 		{
