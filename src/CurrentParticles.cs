@@ -12,7 +12,7 @@ public class CurrentParticles : MonoBehaviour {
 	public virtual void Start () {
 		if (current == null && transform.parent != null)
 		{
-			if (((Current)transform.parent.GetComponent(typeof(Current))) != null)
+			if (transform.parent.GetComponent(typeof(Current)) != null)
 				current = ((Current)transform.parent.GetComponent(typeof(Current)));
 			else
 			{

@@ -19,7 +19,7 @@ public class CurrentSound : MonoBehaviour {
 			current = (Current)GetComponent(typeof(Current));
 			if (current == null && transform.parent != null)
 			{
-				if (((Current)transform.parent.GetComponent(typeof(Current))) != null)
+				if (transform.parent.GetComponent(typeof(Current)) != null)
 					current = ((Current)transform.parent.GetComponent(typeof(Current)));
 				else
 				{

@@ -747,8 +747,8 @@ public class FollowerController : MonoBehaviour {
 		// Spreads followers by id across the touch points. For example, with id 11 and 2 touches,
 		// 11/23*2 = 0.957, which gives 96% of the way from touch 0 to touch 1. CeilToInt mod
 		// numTouches wraps the last segment back to touch 0.
-		float touchId = (float)followerId / (float)updateFreq;
-		touchId *= (float)myHeroController.numTouches;
+		float touchId = (float)followerId / updateFreq;
+		touchId *= myHeroController.numTouches;
 		
 		followerMovement.SetTargetPos(Vector3.Lerp(myHeroController.touchesWorldPos[Mathf.FloorToInt(touchId)],
 		                                           myHeroController.touchesWorldPos[Mathf.CeilToInt(touchId) % myHeroController.numTouches],

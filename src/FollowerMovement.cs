@@ -50,7 +50,7 @@ public class FollowerMovement : MonoBehaviour {
 	}
 
 	public virtual void Start () {
-		if ((FollowerController_Player) GetComponent(typeof(FollowerController_Player)) != null)
+		if (GetComponent(typeof(FollowerController_Player)) != null)
 			((FollowerController_Player) GetComponent(typeof(FollowerController_Player))).UpdateMaterial(gameObject);
 		else
 			((FollowerController) GetComponent(typeof(FollowerController))).UpdateMaterial(gameObject);

@@ -115,7 +115,7 @@ public class GUIController : MonoBehaviour
 		}
 		if (Input.GetMouseButton(0))
 		{
-			touchPosition = ((Vector2)Input.mousePosition);
+			touchPosition = Input.mousePosition;
 		}
 		if (!GlobalUpdater.PlayerControlsEnabled())
 		{
@@ -239,7 +239,7 @@ public class GUIController : MonoBehaviour
 						// Landscape images are scaled to at most a quarter of screen height,
 						// keeping aspect; a 1000x500 image on a 1080 high screen gives scale 0.54
 						// and 540x270.
-						scale = Mathf.Min(Screen.height / 4f, (float)tutorialPrev.height) / tutorialPrev.height;
+						scale = Mathf.Min(Screen.height / 4f, tutorialPrev.height) / tutorialPrev.height;
 						width = (int)(width * scale);
 						h = (int)(h * scale);
 					}
@@ -275,7 +275,7 @@ public class GUIController : MonoBehaviour
 				{
 					if (h < width)
 					{
-						scale = Mathf.Min(Screen.height / 4f, (float)tutorialTexture.height) / tutorialTexture.height;
+						scale = Mathf.Min(Screen.height / 4f, tutorialTexture.height) / tutorialTexture.height;
 						width = (int)(width * scale);
 						h = (int)(h * scale);
 					}
@@ -436,7 +436,7 @@ public class GUIController : MonoBehaviour
 					int i = 0;
 					// Resuming restarts only sources that were partway through, so sounds that
 					// never started are not triggered.
-					AudioSource[] sources = ((AudioSource[])GameObject.FindObjectsOfType(typeof(AudioSource)));
+					AudioSource[] sources = (AudioSource[])GameObject.FindObjectsOfType(typeof(AudioSource));
 					for (int count = sources.Length; i < count; i++)
 					{
 						if (!(sources[i].time <= 0))
@@ -470,7 +470,7 @@ public class GUIController : MonoBehaviour
 			{
 				Time.timeScale = 1;
 				int i = 0;
-				AudioSource[] sources = ((AudioSource[])GameObject.FindObjectsOfType(typeof(AudioSource)));
+				AudioSource[] sources = (AudioSource[])GameObject.FindObjectsOfType(typeof(AudioSource));
 				for (int count = sources.Length; i < count; i++)
 				{
 					if (!(sources[i].time <= 0))
@@ -483,7 +483,7 @@ public class GUIController : MonoBehaviour
 			{
 				Time.timeScale = 0;
 				int j = 0;
-				AudioSource[] sources2 = ((AudioSource[])GameObject.FindObjectsOfType(typeof(AudioSource)));
+				AudioSource[] sources2 = (AudioSource[])GameObject.FindObjectsOfType(typeof(AudioSource));
 				for (int count = sources2.Length; j < count; j++)
 				{
 					sources2[j].Pause();
@@ -543,7 +543,7 @@ public class GUIController : MonoBehaviour
 			yield break;
 		}
 		WhatToLoad.levelId = lvlId;
-		AmbientSoundController asc = ((AmbientSoundController)GameObject.FindObjectOfType(typeof(AmbientSoundController)));
+		AmbientSoundController asc = (AmbientSoundController)GameObject.FindObjectOfType(typeof(AmbientSoundController));
 		if (asc != null)
 		{
 			// Ambient sound ends a quarter second before the fade so it is silent by the time the

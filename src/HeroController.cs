@@ -236,19 +236,15 @@ public class HeroController : MonoBehaviour {
 		
 		if(player && !this.IsEvil()) {
 			//propagate eternal directions
-			Transform antifollower_;
-			foreach(object antifollowerEntry in GlobalUpdater.activeAntifollowers) {
-				antifollower_ = (antifollowerEntry as Transform);
+			foreach(Transform antifollower_ in GlobalUpdater.activeAntifollowers) {
 				if((antifollower_.position - myTransform.position
 					).sqrMagnitude > 100) {
 					continue;
 				}
 				Destroy(antifollower_.gameObject);
 			}
-			Transform follower_;
 			FollowerController followerController;
-			foreach(object followerEntry in GlobalUpdater.activeFollowers) {
-				follower_ = (followerEntry as Transform);
+			foreach(Transform follower_ in GlobalUpdater.activeFollowers) {
 				if((follower_.position - myTransform.position
 					).sqrMagnitude > 12 * 12 || Physics.Raycast(
 						transform.position, follower_.position - transform.position,
@@ -894,8 +890,7 @@ public class HeroController : MonoBehaviour {
 			}
 			else {
 				//suboptimal search for nearest heroes
-				foreach(object heroEntry in GlobalUpdater.heroes) {
-					var hero = heroEntry as Transform;
+				foreach(Transform hero in GlobalUpdater.heroes) {
 					if((hero.position - myTransform.position).sqrMagnitude <=
 						AI_outerRadiusSq) {
 						target = hero;
@@ -905,8 +900,7 @@ public class HeroController : MonoBehaviour {
 			}
 		}
 		else {
-			foreach(object antiheroEntry in GlobalUpdater.antiheroes) {
-				var antihero = antiheroEntry as Transform;
+			foreach(Transform antihero in GlobalUpdater.antiheroes) {
 				if((antihero.position - myTransform.position).sqrMagnitude <=
 					AI_outerRadiusSq) {
 					target = antihero;
@@ -1396,7 +1390,7 @@ public class HeroController : MonoBehaviour {
 			targetPos = new Vector3(touchPosX, touchPosY, Mathf.Abs(Camera.main.transform.position.z));
 			heroMovement.SetTargetPos(Camera.main.ViewportToWorldPoint(targetPos));
 			
-			var heroScrPos = (Vector3)Camera.main.WorldToViewportPoint(myTransform.position);
+			var heroScrPos = Camera.main.WorldToViewportPoint(myTransform.position);
 			// Atan2 returns -PI..PI; adding PI2 and taking the remainder maps the angle into
 			// 0..2PI, so the sector below is always 0 to 3.
 			var alpha = (Mathf.Atan2(touchPosY - heroScrPos.y, touchPosX - heroScrPos.x) + PI2) % PI2;
@@ -1588,9 +1582,8 @@ public class HeroController : MonoBehaviour {
 			for(int l = allCells1.Length; i != l; ++i)
 			{
 				cell = allCells1[i];
-				// The cast to Object uses Unity's null check, which also skips cells that were
-				// already destroyed.
-				if((cell as Object) == null)
+				// Unity's null check also skips cells that were already destroyed.
+				if(cell == null)
 					continue;
 				// The HeroCells container the cells sit in goes with them.
 				Destroy(cell.parent != null ? cell.parent.gameObject : cell.gameObject);
@@ -1612,7 +1605,7 @@ public class HeroController : MonoBehaviour {
 			for(int l = allCells1.Length; i != l; ++i)
 			{
 				cell = allCells1[i];
-				if((cell as Object) == null)
+				if(cell == null)
 					continue;
 				cell.gameObject.active = false;
 			}
@@ -1644,7 +1637,7 @@ public class HeroController : MonoBehaviour {
 	//--------------------------------------------
 	//non-smooth rescaling
 	public virtual void Rescale(float targetScale) {
-		if(GetComponent(typeof(DynamicHeroCells)) as DynamicHeroCells != null)
+		if(GetComponent(typeof(DynamicHeroCells)) != null)
 			(GetComponent(typeof(DynamicHeroCells)) as DynamicHeroCells).Rescale(targetScale);
 
 		// DynamicHeroCells receives the unclamped scale. The hero itself is never scaled above 1.

@@ -195,7 +195,7 @@ public class LevelController : MonoBehaviour {
 		CompleteUpdate();
 		
 		// Followers get a full heal even when doNotOverrideHealth skipped it in CompleteUpdate.
-		if( (FollowerController)GetComponent(typeof (FollowerController))!=null){
+		if( GetComponent(typeof (FollowerController))!=null){
 		    var heal = (HealthController)GetComponent(typeof (HealthController));			
 			heal.startHealth = heal.maxHealth;
 			heal.Heal();

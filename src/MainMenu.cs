@@ -378,8 +378,8 @@ public class MainMenu : MonoBehaviour {
 			// The pixel drag is converted to world units: screen height maps to twice the
 			// orthographic size. Speed is a running average of the previous speed and this step's
 			// delta.
-			menuTopTarget += (lastTouchPos.y - touchPosNow.y) / (float) Screen.height * (Camera.mainCamera.orthographicSize * 2);
-			menuTopSpeed = (menuTopSpeed + (lastTouchPos.y - touchPosNow.y) / (float) Screen.height * (Camera.mainCamera.orthographicSize * 2)) / 2;
+			menuTopTarget += (lastTouchPos.y - touchPosNow.y) / Screen.height * (Camera.mainCamera.orthographicSize * 2);
+			menuTopSpeed = (menuTopSpeed + (lastTouchPos.y - touchPosNow.y) / Screen.height * (Camera.mainCamera.orthographicSize * 2)) / 2;
 		}
 		menuTopTarget = Mathf.Clamp(menuTopTarget, -Mathf.Min(numLevelsFinished+1, Application.levelCount-3) * previewsSpacing, previewsSpacing);
 		if (touchPosNow == Vector2.zero) {
@@ -395,7 +395,7 @@ public class MainMenu : MonoBehaviour {
 
 	public virtual bool HandleSwipe_Vertical_About () {
 		if (lastTouchPos != Vector2.zero && touchPosNow != Vector2.zero) {
-			aboutPosTarget -= (lastTouchPos.y - touchPosNow.y) / (float) Screen.height * (Camera.mainCamera.orthographicSize * 2);
+			aboutPosTarget -= (lastTouchPos.y - touchPosNow.y) / Screen.height * (Camera.mainCamera.orthographicSize * 2);
 		}
 		// The credits may overscroll by half a unit beyond their limits; the idle scroll clamps
 		// back inside.

@@ -34,8 +34,8 @@ public class MyMath : MonoBehaviour
 
 		for (int i = 0; i < goniomPeriod; i++)
 		{
-			sinLUT[i] = Mathf.Sin((float)i * Mathf.Deg2Rad * goniomPrecision);
-			cosLUT[i] = Mathf.Cos((float)i * Mathf.Deg2Rad * goniomPrecision);
+			sinLUT[i] = Mathf.Sin(i * Mathf.Deg2Rad * goniomPrecision);
+			cosLUT[i] = Mathf.Cos(i * Mathf.Deg2Rad * goniomPrecision);
 		}
 
 		goniomLUTsetup = true;
@@ -51,7 +51,7 @@ public class MyMath : MonoBehaviour
 
 		// No wrap for negative angles here, so a negative deg gives a negative index; callers must
 		// pass non-negative degrees.
-		int num = (int)(deg * goniomInvPrecision % (float)goniomPeriod);
+		int num = (int)(deg * goniomInvPrecision % goniomPeriod);
 		return sinLUT[num];
 	}
 
@@ -62,7 +62,7 @@ public class MyMath : MonoBehaviour
 			SetupGoniomLUT();
 		}
 
-		int num = (int)(deg * goniomInvPrecision % (float)goniomPeriod);
+		int num = (int)(deg * goniomInvPrecision % goniomPeriod);
 		return cosLUT[num];
 	}
 
@@ -75,7 +75,7 @@ public class MyMath : MonoBehaviour
 
 		// Radians are converted to degrees and truncated toward zero, so -0.5 degrees maps to
 		// entry 0, and -1.5 to -1, which wraps to 359.
-		int num = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % (float)goniomPeriod);
+		int num = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % goniomPeriod);
 
 		if (num < 0)
 		{
@@ -92,7 +92,7 @@ public class MyMath : MonoBehaviour
 			SetupGoniomLUT();
 		}
 
-		int num = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % (float)goniomPeriod);
+		int num = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % goniomPeriod);
 
 		if (num < 0)
 		{

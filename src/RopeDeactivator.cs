@@ -27,7 +27,7 @@ public partial class RopeDeactivator : MonoBehaviour
         segments = segs;
         gObject = gameObject;
         LineRenderer line = (LineRenderer)GetComponent(typeof(LineRenderer));
-        if ((line != (null))) Destroy(line);
+        if (line != null) Destroy(line);
         int i = 0;
 
         if (!isBarrier)
@@ -158,7 +158,7 @@ public partial class RopeDeactivator : MonoBehaviour
         if (!gObject.active) return;
         Tentacle tentacle = (Tentacle)GetComponent(typeof(Tentacle));
         // Any tentacle victim is devoured before the rope is switched off.
-        if ((tentacle != (null))) tentacle.DevourVictim();
+        if (tentacle != null) tentacle.DevourVictim();
         hierarchyToDeactivate.SetActiveRecursively(false);
 
         foreach(MonoBehaviour script in GetComponents<MonoBehaviour>())

@@ -41,7 +41,7 @@ public partial class Rope_rubSoundController : MonoBehaviour
     {
         if (dynamicVolume)
         {
-            targetVolume = Mathf.Min((float)1, targetVolume + 0.025f);
+            targetVolume = Mathf.Min(1, targetVolume + 0.025f);
             StartCoroutine(Fading());
         }
         else

@@ -16,15 +16,15 @@ public partial class RotateAccordingToDirection : MonoBehaviour
     public RotateAccordingToDirection()
     {
         lerpKoef = 0.075f;
-        rotLeft = new Vector3((float)0, (float)0, (float)0);
-        rotRight = new Vector3((float)0, (float)180, (float)0);
+        rotLeft = new Vector3(0, 0, 0);
+        rotRight = new Vector3(0, 180, 0);
     }
 
     public virtual void Start()
     {
         myRigidbody = rigidbody;
         myTransform = transform;
-        if (targetObject == (null)) targetObject = transform;
+        if (targetObject == null) targetObject = transform;
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ public partial class Savepoint : MonoBehaviour
     /// </summary>
     public virtual void OnTriggerEnter(Collider other)
     {
-        if ((GlobalUpdater.trailerBuild))
+        if (GlobalUpdater.trailerBuild)
         {
             Destroy(gameObject);
         }
@@ -26,7 +26,7 @@ public partial class Savepoint : MonoBehaviour
 
             // Either a player follower or the player-controlled hero counts. The point is
             // destroyed after saving, so it fires only once.
-            if ((player != (null)) || (other.tag == "Hero" && ((HeroController)other.GetComponent(typeof(HeroController))).player))
+            if (player != null || (other.tag == "Hero" && ((HeroController)other.GetComponent(typeof(HeroController))).player))
             {
                 GlobalUpdater.RequestSave();
                 Destroy(gameObject);

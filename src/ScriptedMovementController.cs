@@ -45,7 +45,7 @@ public partial class ScriptedMovementController : MonoBehaviour
     {
         bool result;
 
-        if ((waypoints == null))
+        if (waypoints == null)
         {
             result = false;
         }
@@ -85,7 +85,7 @@ public partial class ScriptedMovementController : MonoBehaviour
         // waypoint whether to move on.
         if (IsAvailable() && waypoints[actualWaypoint].IsNearby(transform.position))
         {
-            if ((timeEnteredActualWaypoint < 0))
+            if (timeEnteredActualWaypoint < 0)
                 timeEnteredActualWaypoint = Time.time;
             else if (waypoints[actualWaypoint].CanMoveOn(transform.position, timeEnteredActualWaypoint))
                 SwitchToNextWaypoint();

@@ -320,7 +320,7 @@ public class C_ScriptedEvent
 					hero.enteringTunnel = true;
 				}
 				foreach (FollowerController_Player playerfol in currGO.GetComponentsInChildren(typeof(FollowerController_Player))) {
-					((FollowerController_Player)playerfol).enteringTunnel = true;
+					playerfol.enteringTunnel = true;
 				}
 			}
 			// The tunnel position falls back to the procedure object when no singleTarget is set.

@@ -42,7 +42,7 @@ public class Shockwave : MonoBehaviour {
 		// Objects with health take damage; only others with a non-kinematic rigidbody are pushed,
 		// at speed 15.
 		if (h != null  ) 
-			if (other.GetComponent(typeof (HeroController)) as HeroController )
+			if (other.GetComponent(typeof (HeroController)))
 				h.ApplyDamage((1-(actScale/maxRadius)) * maxDamage , transform, 35 );
 			else 
 				h.ApplyDamage((1-(actScale/maxRadius)) * maxDamage , transform, 1.1f );

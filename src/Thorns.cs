@@ -27,7 +27,7 @@ public class Thorns : MonoBehaviour
 	{
 		// Box-shaped thorns push along their own up axis; other shapes use the damage call without
 		// a direction.
-		hasBoxCollider = (GetComponent(typeof(BoxCollider)) as BoxCollider) != null;
+		hasBoxCollider = GetComponent(typeof(BoxCollider)) != null;
 		myAudio = audio;
 	}
 
