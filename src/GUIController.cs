@@ -179,10 +179,9 @@ public class GUIController : MonoBehaviour
 		}
 		if (!(pauseMenuTimer <= 0))
 		{
-			float temp_single = Mathf.Lerp(0f, 0.5f, pauseMenuTimer);
-			Color temp_color = GUI.color;
-			temp_color.a = temp_single;
-			GUI.color = temp_color;
+			Color color = GUI.color;
+			color.a = Mathf.Lerp(0f, 0.5f, pauseMenuTimer);
+			GUI.color = color;
 			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), onePixBlackTexture, ScaleMode.StretchToFill, false);
 		}
 		// Any pending save keeps the overlay visible for ten more OnGUI calls and blocks menu
@@ -194,24 +193,21 @@ public class GUIController : MonoBehaviour
 		if (processingTimer > 0)
 		{
 			processingTimer--;
-			float temp_single_2 = 0.5f;
-			Color temp_color_2 = GUI.color;
-			temp_color_2.a = temp_single_2;
-			GUI.color = temp_color_2;
+			Color color = GUI.color;
+			color.a = 0.5f;
+			GUI.color = color;
 			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), onePixBlackTexture, ScaleMode.StretchToFill, false);
-			float temp_single_3 = 1f;
-			Color temp_color_3 = GUI.color;
-			temp_color_3.a = temp_single_3;
-			GUI.color = temp_color_3;
+			color = GUI.color;
+			color.a = 1f;
+			GUI.color = color;
 			GUI.depth = 0;
 			GUI.DrawTexture(new Rect(Screen.width - 70, Screen.height - 70, 60, 60), loadingIco, ScaleMode.ScaleToFit);
 			GUI.depth = 3;
 		}
 		// Alpha is reset to opaque here because the fades above leave GUI.color translucent.
-		float temp_single_4 = 1f;
-		Color temp_color_4 = GUI.color;
-		temp_color_4.a = temp_single_4;
-		GUI.color = temp_color_4;
+		Color opaque = GUI.color;
+		opaque.a = 1f;
+		GUI.color = opaque;
 		if (tutorialTextureAlpha > 0 || showingTutorialTexture)
 		{
 			int width = default(int);
@@ -253,10 +249,9 @@ public class GUIController : MonoBehaviour
 					}
 				}
 				// The previous image fades out as the new one fades in, so both share one alpha.
-				float temp_single_5 = 1 - tutorialTextureAlpha;
-				Color temp_color_5 = GUI.color;
-				temp_color_5.a = temp_single_5;
-				GUI.color = temp_color_5;
+				Color color = GUI.color;
+				color.a = 1 - tutorialTextureAlpha;
+				GUI.color = color;
 				GUI.DrawTexture(new Rect(Screen.width - width, Screen.height - h, width, h), tutorialPrev, ScaleMode.ScaleToFit);
 			}
 			if (tutorialTexture != null)
@@ -288,10 +283,9 @@ public class GUIController : MonoBehaviour
 						width = size;
 					}
 				}
-				float temp_single_6 = tutorialTextureAlpha;
-				Color temp_color_6 = GUI.color;
-				temp_color_6.a = temp_single_6;
-				GUI.color = temp_color_6;
+				Color color = GUI.color;
+				color.a = tutorialTextureAlpha;
+				GUI.color = color;
 				GUI.DrawTexture(new Rect(Screen.width - width, Screen.height - h, width, h), tutorialTexture, ScaleMode.ScaleToFit);
 			}
 			if (showingTutorialTexture)
@@ -338,16 +332,14 @@ public class GUIController : MonoBehaviour
 				{
 					cutsceneIco_touchTime -= Time.deltaTime;
 					GUI.depth = 0;
-					float temp_single_7 = Mathf.Lerp(0f, 0.5f, cutsceneIco_touchTime / 3);
-					Color temp_color_7 = GUI.color;
-					temp_color_7.a = temp_single_7;
-					GUI.color = temp_color_7;
+					Color color = GUI.color;
+					color.a = Mathf.Lerp(0f, 0.5f, cutsceneIco_touchTime / 3);
+					GUI.color = color;
 					int size = (int)Mathf.Min(cutsceneIco.height, Screen.height * 0.2f);
 					GUI.DrawTexture(new Rect((Screen.width - size) * 0.5f, (Screen.height - size) * 0.5f, size, size), cutsceneIco, ScaleMode.ScaleToFit);
-					float temp_single_8 = 1f;
-					Color temp_color_8 = GUI.color;
-					temp_color_8.a = temp_single_8;
-					GUI.color = temp_color_8;
+					color = GUI.color;
+					color.a = 1f;
+					GUI.color = color;
 				}
 			}
 		}

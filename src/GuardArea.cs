@@ -26,11 +26,10 @@ public class GuardArea : MonoBehaviour
 			return;
 		}
 		int i = 0;
-		GameObject[] followerObjects = followers;
-		int followerCount = followerObjects.Length;
+		int followerCount = followers.Length;
 		while (i < followerCount)
 		{
-			if (followerObjects[i] == null)
+			if (followers[i] == null)
 			{
 				i++;
 				continue;
@@ -38,7 +37,7 @@ public class GuardArea : MonoBehaviour
 			int j = 0;
 			// Every FollowerController anywhere under each follower object is pointed at this
 			// area; null entries are skipped.
-			FollowerController[] controllers = followerObjects[i].GetComponentsInChildren<FollowerController>();
+			FollowerController[] controllers = followers[i].GetComponentsInChildren<FollowerController>();
 			int controllerCount = controllers.Length;
 			while (j < controllerCount)
 			{

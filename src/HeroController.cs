@@ -218,10 +218,9 @@ public class HeroController : MonoBehaviour {
 		{
 			Transform cell;
 			int i = 0;
-			Transform[] allCells1 = allCells;
-			for(int iend = allCells1.Length; i != iend; ++i)
+			for(int iend = allCells.Length; i != iend; ++i)
 			{
-				cell = allCells1[i];
+				cell = allCells[i];
 				// Cells live under a separate HeroCells object, so they are toggled by hand with
 				// the hero.
 				cell.gameObject.active = true;
@@ -1578,10 +1577,9 @@ public class HeroController : MonoBehaviour {
 		{
 			Transform cell;
 			int i = 0;
-			Transform[] allCells1 = allCells;
-			for(int l = allCells1.Length; i != l; ++i)
+			for(int l = allCells.Length; i != l; ++i)
 			{
-				cell = allCells1[i];
+				cell = allCells[i];
 				// Unity's null check also skips cells that were already destroyed.
 				if(cell == null)
 					continue;
@@ -1601,10 +1599,9 @@ public class HeroController : MonoBehaviour {
 		{
 			Transform cell;
 			int i = 0;
-			Transform[] allCells1 = allCells;
-			for(int l = allCells1.Length; i != l; ++i)
+			for(int l = allCells.Length; i != l; ++i)
 			{
-				cell = allCells1[i];
+				cell = allCells[i];
 				if(cell == null)
 					continue;
 				cell.gameObject.active = false;

@@ -40,10 +40,8 @@ public class HeroFading : MonoBehaviour
         // Half health with maxHealthAlpha 0.75 gives a target alpha of 0.375.
         var relation = healthController.actualHealth / healthController.maxHealth * maxHealthAlpha;
         
-        Renderer rend = null;
-        foreach (var currentRend in allRenderers)
+        foreach (var rend in allRenderers)
         {
-            rend = currentRend;
             if (rend == null) continue;
 
             // Alpha moves 5% of the way to the target each frame.
@@ -52,9 +50,8 @@ public class HeroFading : MonoBehaviour
             color.a = newAlpha;
             rend.material.color = color;
         }
-        foreach (var currentRend in cellRenderers)
+        foreach (var rend in cellRenderers)
         {
-            rend = currentRend;
             if (rend == null) continue;
 
             var newAlpha = Mathf.Lerp(rend.material.color.a, relation, 0.05f);

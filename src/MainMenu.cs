@@ -173,14 +173,13 @@ public class MainMenu : MonoBehaviour {
 		// The swipe check must run before the start-of-touch bookkeeping at the end of this
 		// method, because on release it still needs the old startTouchPos.
 		HandleHorizontalSwipe();
-		MenuScreen _switch1 = actualScreen;
-		if (_switch1 == MenuScreen.main) { // main
+		if (actualScreen == MenuScreen.main) { // main
 			if (HandleClick()) {
 				Clicked_Main(startTouchPos);
 			}
 			camTarget.player.position = camTargetTargetPos_default;
 		}
-		else if (_switch1 == MenuScreen.about) { // About
+		else if (actualScreen == MenuScreen.about) { // About
 			camTarget.player.position = camTargetTargetPos_about;
 			if (HandleClick()) {
 				Clicked_About(startTouchPos);
@@ -192,12 +191,11 @@ public class MainMenu : MonoBehaviour {
 				aboutPosTarget = Mathf.Clamp(aboutPosTarget, aboutYMin, aboutYMax);
 			}
 			aboutPos = Mathf.Lerp(aboutPos, aboutPosTarget, 0.2f);
-			float _about = aboutPos;
-			Vector3 _credits = credits.position;
-			_about = _credits.y = _about;
-			credits.position = _credits;
+			Vector3 creditsPosition = credits.position;
+			creditsPosition.y = aboutPos;
+			credits.position = creditsPosition;
 		}
-		else if (_switch1 == MenuScreen.levels) { // levels
+		else if (actualScreen == MenuScreen.levels) { // levels
 			camTarget.player.position = camTargetTargetPos_levels;
 			if (levelGallery) {
 				if (HandleClick()) {
@@ -236,28 +234,28 @@ public class MainMenu : MonoBehaviour {
 					// Previews further from the centre get a slightly smaller z, so the
 					// nearer-to-centre ones draw on top when they overlap.
 					float posZ = -0.9f + (posDiffRatio - 1) * 0.01f;
-					Vector3 _previewsT = previewsT[i].position;
-					_previewsT.z = posZ;
-					previewsT[i].position = _previewsT;
+					Vector3 previewPosition = previewsT[i].position;
+					previewPosition.z = posZ;
+					previewsT[i].position = previewPosition;
 					// The unlocked and finished branches write to sharedMaterial, which changes
 					// that asset for every renderer that uses it.
 					if (i == numLevelsFinished) {
 						float brightness = 1 - posDiffRatio;
-						Color _previewsR0 = previewsR[i].sharedMaterial.color;
-						brightness = _previewsR0.a = brightness;
-						previewsR[i].sharedMaterial.color = _previewsR0;
+						Color previewColor = previewsR[i].sharedMaterial.color;
+						previewColor.a = brightness;
+						previewsR[i].sharedMaterial.color = previewColor;
 					}
 					else if (i > numLevelsFinished) {
 						float brightness = 1 - posDiffRatio;
-						Color _previewsR1 = previewsR[i].material.color;
-						brightness = _previewsR1.a = brightness;
-						previewsR[i].material.color = _previewsR1;
+						Color previewColor = previewsR[i].material.color;
+						previewColor.a = brightness;
+						previewsR[i].material.color = previewColor;
 					}
 					else {
 						float brightness = 1 - posDiffRatio;
-						Color _previewsR2 = previewsR[i].sharedMaterial.color;
-						brightness = _previewsR2.a = brightness;
-						previewsR[i].sharedMaterial.color = _previewsR2;
+						Color previewColor = previewsR[i].sharedMaterial.color;
+						previewColor.a = brightness;
+						previewsR[i].sharedMaterial.color = previewColor;
 					}
 					// Scale is largest at the centre: at ratio 0 the factor is 1+1.5k, and it
 					// shrinks as the ratio grows.
@@ -308,12 +306,12 @@ public class MainMenu : MonoBehaviour {
 		if (exitDialogTimer > 0) {
 			float transparency = Mathf.Lerp(0, 0.6666f, exitDialogTimer);
 			Color c = GUI.color;
-			transparency = c.a = transparency;
+			c.a = transparency;
 			GUI.color = c;
 			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), onePixBlackTexture, ScaleMode.StretchToFill, false);
 			transparency = Mathf.Lerp(0, 1, exitDialogTimer);
 			c = GUI.color;
-			transparency = c.a = transparency;
+			c.a = transparency;
 			GUI.color = c;
 			// Buttons are square, at most 1/5 of the screen height, and centred vertically on
 			// either side of the screen centre.
@@ -335,18 +333,17 @@ public class MainMenu : MonoBehaviour {
 		else {
 			exitDialogTimer = Mathf.Max(exitDialogTimer - Time.deltaTime, 0);
 			int i = 0;
-			MenuScreen _switch2 = actualScreen;
-			if (_switch2 == MenuScreen.main) { // main
+			if (actualScreen == MenuScreen.main) { // main
 				if (showFpsEnabled) {
 					GUI.Label(new Rect(100, 10, 200, 30), "fps enabled");
 				}
 			}
-			else if (_switch2 == MenuScreen.about) { // About
+			else if (actualScreen == MenuScreen.about) { // About
 				if (GUI.Button(new Rect(Screen.width - 80, Screen.height - 80, 70, 70), backButtonTexture_about, menuGUIStyle)) {
 					actualScreen = MenuScreen.main;
 				}
 			}
-			else if (_switch2 == MenuScreen.levels) { // levels
+			else if (actualScreen == MenuScreen.levels) { // levels
 				if (GUI.Button(new Rect(10, Screen.height - 80, 70, 70), backButtonTexture_levels, menuGUIStyle)) {
 					SetActualScreen(MenuScreen.main);
 				}
@@ -555,20 +552,19 @@ public class MainMenu : MonoBehaviour {
 	}
 
 	public virtual void HorizontalFling (float distX) {
-		MenuScreen _switch3 = actualScreen;
-		if (_switch3 == MenuScreen.main) { // main
+		if (actualScreen == MenuScreen.main) { // main
 			// From main, a left swipe (distX <= 0) opens About and a right swipe opens the levels.
 			SetActualScreen(distX <= 0 ? MenuScreen.about : MenuScreen.levels);
 			if (actualScreen == MenuScreen.levels) {
 				menuTopTarget = -PersistenceManager.GetLastPlayedLevel() * previewsSpacing;
 			}
 		}
-		else if (_switch3 == MenuScreen.about) { // About
+		else if (actualScreen == MenuScreen.about) { // About
 			if (!(distX >= 0)) {
 				SetActualScreen(MenuScreen.main);
 			}
 		}
-		else if (_switch3 == MenuScreen.levels) { // levels
+		else if (actualScreen == MenuScreen.levels) { // levels
 			if (!(distX <= 0)) {
 				SetActualScreen(MenuScreen.main);
 			}

@@ -61,14 +61,13 @@ public class Particles_SpiralIn : MonoBehaviour
 			particles[i].position = newPos;
 			
 			float newY = radius * Mathf.Sin(angle) * (particles[i].lifetime / particles[i].startLifetime);
-			Vector3 newPos2 = particles[i].position;
-			newPos2.y = newY;
-			particles[i].position = newPos2;
+			newPos = particles[i].position;
+			newPos.y = newY;
+			particles[i].position = newPos;
 			
-			int newZ = 0;
-			Vector3 newPos3 = particles[i].position;
-			newPos3.z = newZ;
-			particles[i].position = newPos3;
+			newPos = particles[i].position;
+			newPos.z = 0;
+			particles[i].position = newPos;
 			
 			++i;
 		}

@@ -171,26 +171,22 @@ public class Rope : MonoBehaviour
 			characterJoint.anchor = new Vector3(0, 1, 0);
 			characterJoint.axis = new Vector3(1,0,0);
 			characterJoint.swingAxis = new Vector3(0,0,1);
-			float n = 0;
 			// SoftJointLimit is a struct, so each limit is copied, changed and assigned back.
 			// Twist and swing2 are locked at 0, leaving swing1 bending of up to degreeOfFreedom.
 			SoftJointLimit jointLimit = characterJoint.lowTwistLimit;
-			jointLimit.limit = n;
+			jointLimit.limit = 0;
 			characterJoint.lowTwistLimit = jointLimit;
 			
-			n = 0;
 			jointLimit = characterJoint.highTwistLimit;
-			jointLimit.limit = n;
+			jointLimit.limit = 0;
 			characterJoint.highTwistLimit = jointLimit;
 			
-			n = GetComponent<RopeBuilder>().degreeOfFreedom;
 			jointLimit = characterJoint.swing1Limit;
-			jointLimit.limit = n;
+			jointLimit.limit = GetComponent<RopeBuilder>().degreeOfFreedom;
 			characterJoint.swing1Limit = jointLimit;
 			
-			n = 0;
 			jointLimit = characterJoint.swing2Limit;
-			jointLimit.limit = n;
+			jointLimit.limit = 0;
 			characterJoint.swing2Limit = jointLimit;
 
 			//that we will attach to attachedStartRigidbody		
@@ -207,23 +203,19 @@ public class Rope : MonoBehaviour
 			characterJoint.anchor = new Vector3(0, 1, 0);
 			characterJoint.axis = new Vector3(1,0,0);
 			characterJoint.swingAxis = new Vector3(0,0,1);
-			float n = 0;
 			SoftJointLimit jointLimit = characterJoint.lowTwistLimit;
-			jointLimit.limit = n;
+			jointLimit.limit = 0;
 			characterJoint.lowTwistLimit = jointLimit;
-			n = 0;
 			jointLimit = characterJoint.highTwistLimit;
-			jointLimit.limit = n;
+			jointLimit.limit = 0;
 			characterJoint.highTwistLimit = jointLimit;
 			
-			n = GetComponent<RopeBuilder>().degreeOfFreedom;
 			jointLimit = characterJoint.swing1Limit;
-			jointLimit.limit = n;
+			jointLimit.limit = GetComponent<RopeBuilder>().degreeOfFreedom;
 			characterJoint.swing1Limit = jointLimit;
 			
-			n = 0;
 			jointLimit = characterJoint.swing2Limit;
-			jointLimit.limit = n;
+			jointLimit.limit = 0;
 			characterJoint.swing2Limit = jointLimit;
 			
 			characterJoint.connectedBody = positions[positions.Length - 1].rigidbody;

@@ -27,9 +27,8 @@ public class Trigger : MonoBehaviour
 	/// </summary>
 	public virtual void Start ()
 	{
-		var deadline = 0f;
 		var tp = transform.position;
-		tp.z = deadline;
+		tp.z = 0;
 		transform.position = tp;
 		// Skips the create action while restoring a save, since the restored state already
 		// includes its result.

@@ -23,9 +23,8 @@ public class Waypoint : MonoBehaviour
 
 	public virtual void Start ()
 	{
-		var deadline = 0f;
 		var tp = transform.position;
-		tp.z = deadline;
+		tp.z = 0;
 		transform.position = tp;
 		distToMoveOnSq = distToMoveOn*distToMoveOn;
 	}
