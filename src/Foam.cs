@@ -9,19 +9,19 @@ public class Foam : MonoBehaviour {
 	/// Sent on every physics step while the hero stays inside the trigger.
 	/// </summary>
 	public virtual void OnTriggerStay(Collider other) {
-		HeroController charmessenger =
+		HeroController hero =
 			(HeroController)other.GetComponent(typeof(HeroController));
-		if (charmessenger != null)
-			charmessenger.InFoam();
+		if (hero != null)
+			hero.InFoam();
 	}
 
 	/// <summary>
 	/// Only colliders that carry a HeroController are told.
 	/// </summary>
 	public virtual void OnTriggerExit(Collider other) {
-		HeroController charmessenger =
+		HeroController hero =
 			(HeroController)other.GetComponent(typeof(HeroController));
-		if (charmessenger != null)
-			charmessenger.LeftFoam();
+		if (hero != null)
+			hero.LeftFoam();
 	}
 }

@@ -220,9 +220,9 @@ public class FollowerController : MonoBehaviour {
 
 		UpdateMaterial(this.gameObject);
 
-		CustomObjectGenerator particleSys = (CustomObjectGenerator)GetComponentInChildren(typeof(CustomObjectGenerator));
-		if (particleSys != null)
-			particleSys.objectsPerSecond = UnityEngine.Random.Range(0.5f, 0.75f);
+		CustomObjectGenerator generator = (CustomObjectGenerator)GetComponentInChildren(typeof(CustomObjectGenerator));
+		if (generator != null)
+			generator.objectsPerSecond = UnityEngine.Random.Range(0.5f, 0.75f);
 
 		ParticleSystem particleEmitter = (ParticleSystem)GetComponentInChildren(typeof(ParticleSystem));
 		if (particleEmitter != null){
@@ -338,11 +338,11 @@ public class FollowerController : MonoBehaviour {
 											otherFollower.nearestEnemy = myTransform;
 								}
 								if (!myAudio.isPlaying){
-									AudioClip[] gr = (followerType != FollowerType.follower) ?
+									AudioClip[] spottedSounds = (followerType != FollowerType.follower) ?
 										enemySpottedSoundsAntifollowers : enemySpottedSoundsFollowers;
 									// Throws if the chosen sound array is empty, since
 									// Random.Range(0, 0) returns 0.
-									AudioClip snd = gr[UnityEngine.Random.Range(0, gr.Length)];
+									AudioClip snd = spottedSounds[UnityEngine.Random.Range(0, spottedSounds.Length)];
 									PlaySound(snd);
 								}
 							}
@@ -494,15 +494,15 @@ public class FollowerController : MonoBehaviour {
 		if (renderer.isVisible && nearestEnemy == null && !GlobalUpdater.FightIsOn()){
 			idleSoundTimer -= Time.deltaTime;
 			if (idleSoundTimer < 0){
-				AudioClip[] gr = null;
-				if (worker) gr = workerIdleSounds;
-				else gr = (followerType != FollowerType.follower) ?
+				AudioClip[] idleSounds = null;
+				if (worker) idleSounds = workerIdleSounds;
+				else idleSounds = (followerType != FollowerType.follower) ?
 					idleSoundsAntifollowers : idleSoundsFollowers;
 
 				// A null array here would throw, since Length is read without a check.
-				if (gr.Length > 0){
+				if (idleSounds.Length > 0){
 					if (!myAudio.isPlaying){
-						AudioClip snd = gr[UnityEngine.Random.Range(0, gr.Length)];
+						AudioClip snd = idleSounds[UnityEngine.Random.Range(0, idleSounds.Length)];
 						PlaySound(snd);
 
 						if (worker && workerDiggingPrefab != null){
@@ -819,9 +819,9 @@ public class FollowerController : MonoBehaviour {
 				glowRenderer_ForMaterialUpdate.sharedMaterial = matForGlow;
 
 
-		CustomObjectGenerator particleSys = (CustomObjectGenerator)GetComponentInChildren(typeof(CustomObjectGenerator));
-		if (particleSys != null)
-			particleSys.particlesColor = colorForParticles;
+		CustomObjectGenerator generator = (CustomObjectGenerator)GetComponentInChildren(typeof(CustomObjectGenerator));
+		if (generator != null)
+			generator.particlesColor = colorForParticles;
 
 		ParticleSystem particleEmitter = (ParticleSystem)GetComponentInChildren(typeof(ParticleSystem));
 		if (particleEmitter != null){

@@ -135,9 +135,9 @@ else
 		// also turns the creature ten times faster, with t = 0.5 against 0.05.
 		if(UnityEngine.Input.touchCount > 0)
 		{
-			float x_1 = UnityEngine.Input.GetTouch(0).position.x/UnityEngine.Screen.width;
-			float y_1 = UnityEngine.Input.GetTouch(0).position.y/UnityEngine.Screen.height;
-			mpos = new UnityEngine.Vector3(x_1,y_1,UnityEngine.Mathf.Abs(UnityEngine.Camera.main.transform.position.z));
+			float x = UnityEngine.Input.GetTouch(0).position.x/UnityEngine.Screen.width;
+			float y = UnityEngine.Input.GetTouch(0).position.y/UnityEngine.Screen.height;
+			mpos = new UnityEngine.Vector3(x,y,UnityEngine.Mathf.Abs(UnityEngine.Camera.main.transform.position.z));
 			wpos = UnityEngine.Camera.main.ViewportToWorldPoint(mpos);
 			followerMovement.SetTargetPos(wpos);
 			wpos.z = 0;
@@ -208,16 +208,16 @@ levelController.SetParticlesColor(targParticlesColor);
 /// </summary>
 public virtual bool AttackingEnabled()
 {
-bool enabled = followerType == FollowerType.follower;
-if(enabled)
-	enabled = GlobalUpdater.FollowersAttackingEnabled();
-if(!enabled)
+bool res = followerType == FollowerType.follower;
+if(res)
+	res = GlobalUpdater.FollowersAttackingEnabled();
+if(!res)
 {
-	enabled = followerType == FollowerType.antifollower;
-	if(enabled)
-		enabled = GlobalUpdater.AntifollowersAttackingEnabled();
+	res = followerType == FollowerType.antifollower;
+	if(res)
+		res = GlobalUpdater.AntifollowersAttackingEnabled();
 }
-return enabled;
+return res;
 }
 public virtual void SetAppropriateTag()
 {

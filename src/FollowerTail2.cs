@@ -104,8 +104,8 @@ public class FollowerTail2 : UnityEngine.MonoBehaviour
         var myUp = myTransform.up;
         // Square root of the speed ratio, times 1.3. At full speed the phase advances 35 * (1.3 *
         // 4 + 0.1) = 185.5 rad/s, and at rest 3.5 rad/s.
-        var speedSq = UnityEngine.Mathf.Sqrt(followerMovement.GetActualSpeedSq() / maxSpeedSq) * 1.3f;
-        wavePhase += waveSpeed * UnityEngine.Time.deltaTime * (speedSq * 4 + 0.1f);
+        var speedFactor = UnityEngine.Mathf.Sqrt(followerMovement.GetActualSpeedSq() / maxSpeedSq) * 1.3f;
+        wavePhase += waveSpeed * UnityEngine.Time.deltaTime * (speedFactor * 4 + 0.1f);
         var pos = myTransform.position - myUp * tailOffset;
         tailPointPos[0] = pos;
 

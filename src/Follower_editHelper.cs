@@ -227,7 +227,7 @@ public class FollowersGenerator : MonoBehaviour {
 				}
 				break;
 			}
-			GameObject temp = (GameObject)GameObject.Instantiate(followerPrefab, spawnPosition, transform.rotation);
+			GameObject follower = (GameObject)GameObject.Instantiate(followerPrefab, spawnPosition, transform.rotation);
 
 			// Both counters go up before the components are configured. numFollowersAlive goes
 			// down again only through FollowerDied.
@@ -235,34 +235,34 @@ public class FollowersGenerator : MonoBehaviour {
 			numFollowersAlive += 1;
 
 			if (generatorManager != null) 
-								generatorManager.RegisterFollower(temp.transform, followerType != default(FollowerType));
+								generatorManager.RegisterFollower(follower.transform, followerType != default(FollowerType));
 
 
 			// The death callback is wired only when something tracks live counts. The prefab must
 			// carry the informer component.
 			if (maxFollowersAlive > 0 || generatorManager != null)
-				((FollowersGenerator_informer_destroy) temp.GetComponent(typeof(FollowersGenerator_informer_destroy)))
+				((FollowersGenerator_informer_destroy) follower.GetComponent(typeof(FollowersGenerator_informer_destroy)))
 						.responsibleScript = this;
 
 			{
-				var setting = (FollowerController) temp.GetComponent(typeof(FollowerController));
-				setting.updateMode = updateMode;
-				setting.SetType(followerType, false);
+				var controller = (FollowerController) follower.GetComponent(typeof(FollowerController));
+				controller.updateMode = updateMode;
+				controller.SetType(followerType, false);
 			}
 
 
-			((LevelController) temp.GetComponent(typeof(LevelController))).SetActualLevel(
+			((LevelController) follower.GetComponent(typeof(LevelController))).SetActualLevel(
 					levelOfFollowersMax <= 0 ? levelOfFollowers : Random.Range(levelOfFollowers, levelOfFollowersMax + 1)
 			);
 
 			{
-				var scr = (ScriptedMovementController) temp.GetComponent(typeof(ScriptedMovementController));
+				var scr = (ScriptedMovementController) follower.GetComponent(typeof(ScriptedMovementController));
 				scr.preferedBehavior = preferedBehavior;
 				scr.cycleWaypoints = cycleWaypoints;
 				// A guard area is used only when there are no waypoints. Otherwise the waypoints
 				// are assigned, even a null or empty array.
 				if ((waypoints == null || waypoints.Length == 0) && guardArea != null)
-							((FollowerController) temp.GetComponent(typeof(FollowerController))).SetGuardArea(guardArea);
+							((FollowerController) follower.GetComponent(typeof(FollowerController))).SetGuardArea(guardArea);
 				else
 					scr.waypoints = waypoints;
 			}
@@ -270,7 +270,7 @@ public class FollowersGenerator : MonoBehaviour {
 			if (collidersToIgnore != null) {
 				foreach (Collider col in collidersToIgnore) {
 					if (col != null && col.enabled) 
-										Physics.IgnoreCollision(temp.collider, col);
+										Physics.IgnoreCollision(follower.collider, col);
 				}
 			}
 		}

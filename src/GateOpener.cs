@@ -132,7 +132,7 @@ public class GateOpener : MonoBehaviour
 		}
 		actuallyClosed = closed;
 		int i = 0;
-		TransformChangeOverTime myTransform = null;
+		TransformChangeOverTime transformChange = null;
 		C_TransformChangeOverTime cTransform = null;
 		if (closedByDefault != closed)
 		{
@@ -144,9 +144,9 @@ public class GateOpener : MonoBehaviour
 					continue;
 				}
 				// Each door needs a TransformChangeOverTime component; without it this throws.
-				myTransform = (TransformChangeOverTime)doors[i].gameObject.GetComponent(typeof(TransformChangeOverTime));
+				transformChange = (TransformChangeOverTime)doors[i].gameObject.GetComponent(typeof(TransformChangeOverTime));
 				cTransform = doorsTransformChange[Mathf.Clamp(i, 0, doorsTransformChange.Length - 1)];
-				myTransform.SetProperties(cTransform.transformDuration, cTransform.easing, defaultSimpleTransforms[i], targetSimpleTransforms[i]);
+				transformChange.SetProperties(cTransform.transformDuration, cTransform.easing, defaultSimpleTransforms[i], targetSimpleTransforms[i]);
 			}
 		}
 		else
@@ -154,17 +154,17 @@ public class GateOpener : MonoBehaviour
 			i = 0;
 			while (i < doors.Length)
 			{
-				myTransform = (TransformChangeOverTime)doors[i].gameObject.GetComponent(typeof(TransformChangeOverTime));
+				transformChange = (TransformChangeOverTime)doors[i].gameObject.GetComponent(typeof(TransformChangeOverTime));
 				cTransform = doorsTransformChange[Mathf.Clamp(i, 0, doorsTransformChange.Length - 1)];
 				// secondaryDuration, when positive, overrides the duration for the return to the
 				// default state.
 				if (!(cTransform.secondaryDuration > 0))
 				{
-					myTransform.SetProperties(cTransform.transformDuration, cTransform.easing, targetSimpleTransforms[i], defaultSimpleTransforms[i]);
+					transformChange.SetProperties(cTransform.transformDuration, cTransform.easing, targetSimpleTransforms[i], defaultSimpleTransforms[i]);
 				}
 				else
 				{
-					myTransform.SetProperties(cTransform.secondaryDuration, cTransform.easing, targetSimpleTransforms[i], defaultSimpleTransforms[i]);
+					transformChange.SetProperties(cTransform.secondaryDuration, cTransform.easing, targetSimpleTransforms[i], defaultSimpleTransforms[i]);
 				}
 				i++;
 			}

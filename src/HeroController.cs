@@ -373,12 +373,12 @@ public class HeroController : MonoBehaviour {
 			
 			// Red, green and blue cells are spawned last, so they occupy the tail of allCells. j
 			// is the position within that tail.
-			var blueCellsLength = cells.redCells.Length + cells.greenCells.Length +
+			var abilityCellsLength = cells.redCells.Length + cells.greenCells.Length +
 				cells.blueCells.Length;
 			// The first three ability cells repel their neighbours inside the group through
 			// wraparound indices. Every other cell just repels the next cell in the ring.
-			if (player && (i >= allCells.Length - blueCellsLength)) {
-				var j = i - (allCells.Length - blueCellsLength);
+			if (player && (i >= allCells.Length - abilityCellsLength)) {
+				var j = i - (allCells.Length - abilityCellsLength);
 				if(j == 0) {
 					//special case for abilities
 					(allCells[i].GetComponent(
@@ -935,19 +935,19 @@ public class HeroController : MonoBehaviour {
 		else {
 			//fluff
 			Vector2 targetPos = Vector2.zero;
-			var temp = ai_subBehavior % numVariants;
-			if(temp == 0) {
+			var subBehaviorId = ai_subBehavior % numVariants;
+			if(subBehaviorId == 0) {
 				heroMovement.SetTargetPos(target.position);
 				heroMovement.SetSpeedKoef(ai_speedKoef);
 			}
-			else if(temp == 1) {
+			else if(subBehaviorId == 1) {
 				return;
 			}
-			else if(temp == 2) {
+			else if(subBehaviorId == 2) {
 				heroMovement.SetTargetPos(target.position);
 				heroMovement.SetSpeedKoef(ai_speedKoef);
 			}
-			else if(temp == 3) {
+			else if(subBehaviorId == 3) {
 				if(distSq < 6) {
 					// Mirroring the target through the hero gives a point the same distance away
 					// in the opposite direction. This only happens closer than about 2.45 units (6
@@ -956,7 +956,7 @@ public class HeroController : MonoBehaviour {
 					heroMovement.SetSpeedKoef(ai_speedKoef);
 				}
 			}
-			else if(temp == 4) {
+			else if(subBehaviorId == 4) {
 				targetPos = myTransform.position;
 				targetPos.x = myTransform.position.y - target.position.y;
 				targetPos.y = target.position.x - myTransform.position.x;
@@ -965,7 +965,7 @@ public class HeroController : MonoBehaviour {
 				heroMovement.SetTargetPos(myTransform.position + (Vector3)targetPos);
 				heroMovement.SetSpeedKoef(ai_speedKoef);
 			}
-			else if(temp == 5) {
+			else if(subBehaviorId == 5) {
 				targetPos = myTransform.position;
 				targetPos.x = target.position.y - myTransform.position.y;
 				targetPos.y = myTransform.position.x - target.position.x;
@@ -1026,15 +1026,15 @@ public class HeroController : MonoBehaviour {
 		else {
 			//fluff
 			Vector2 targetPos = Vector2.zero;
-			var temp = ai_subBehavior % numVariants;
-			if(temp == 0) {
+			var subBehaviorId = ai_subBehavior % numVariants;
+			if(subBehaviorId == 0) {
 				return;
 			}
-			else if(temp == 1) {
+			else if(subBehaviorId == 1) {
 				heroMovement.SetTargetPos(target.position);
 				heroMovement.SetSpeedKoef(ai_speedKoef);
 			}
-			else if(temp == 2) {
+			else if(subBehaviorId == 2) {
 				// Backs off only between 3 units and half of AI_innerRadius, e.g. between 3 and 5
 				// when the radius is 10.
 				if(distSq < AI_innerRadiusSq / 4.0f && distSq > 3 * 3) {
@@ -1042,14 +1042,14 @@ public class HeroController : MonoBehaviour {
 					heroMovement.SetSpeedKoef(ai_speedKoef);
 				}
 			}
-			else if(temp == 3) {
+			else if(subBehaviorId == 3) {
 				targetPos = myTransform.position;
 				targetPos.x = myTransform.position.y - target.position.y;
 				targetPos.y = target.position.x - myTransform.position.x;
 				heroMovement.SetTargetPos(myTransform.position + (Vector3)targetPos);
 				heroMovement.SetSpeedKoef(ai_speedKoef);
 			}
-			else if(temp == 4) {
+			else if(subBehaviorId == 4) {
 				targetPos = myTransform.position;
 				targetPos.x = target.position.y - myTransform.position.y;
 				targetPos.y = myTransform.position.x - target.position.x;
@@ -1106,44 +1106,44 @@ public class HeroController : MonoBehaviour {
 		else {
 			//fluff
 			Vector2 targetPos = Vector2.zero;
-			var temp = ai_subBehavior % numVariants;
-			if(temp == 0) {
+			var subBehaviorId = ai_subBehavior % numVariants;
+			if(subBehaviorId == 0) {
 				heroMovement.SetTargetPos(target.position);
 				heroMovement.SetSpeedKoef(ai_speedKoef);
 			}
-			else if(temp == 1) {
+			else if(subBehaviorId == 1) {
 				return;
 			}
-			else if(temp == 2) {
+			else if(subBehaviorId == 2) {
 				heroMovement.SetTargetPos(target.position);
 				heroMovement.SetSpeedKoef(ai_speedKoef * 2);
 			}
-			else if(temp == 3) {
+			else if(subBehaviorId == 3) {
 				heroMovement.SetTargetPos(target.position);
 				heroMovement.SetSpeedKoef(ai_speedKoef * 3);
 			}
-			else if(temp == 4) {
+			else if(subBehaviorId == 4) {
 				heroMovement.SetTargetPos(target.position);
 				heroMovement.SetSpeedKoef(ai_speedKoef * 3);
 			}
-			else if(temp == 5) {
+			else if(subBehaviorId == 5) {
 				heroMovement.SetTargetPos(target.position);
 				heroMovement.SetSpeedKoef(ai_speedKoef * 4);
 			}
-			else if(temp == 6) {
+			else if(subBehaviorId == 6) {
 				if(distSq < 6) {
 					heroMovement.SetTargetPos(myTransform.position * 2 - target.position);
 					heroMovement.SetSpeedKoef(ai_speedKoef);
 				}
 			}
-			else if(temp == 7) {
+			else if(subBehaviorId == 7) {
 				targetPos = myTransform.position;
 				targetPos.x = myTransform.position.y - target.position.y;
 				targetPos.y = target.position.x - myTransform.position.x;
 				heroMovement.SetTargetPos(myTransform.position + (Vector3)targetPos);
 				heroMovement.SetSpeedKoef(ai_speedKoef);
 			}
-			else if(temp == 8) {
+			else if(subBehaviorId == 8) {
 				targetPos = myTransform.position;
 				targetPos.x = target.position.y - myTransform.position.y;
 				targetPos.y = myTransform.position.x - target.position.x;

@@ -110,7 +110,7 @@ public class HeroMovement : MonoBehaviour
 
 	public void FixedUpdate()
 	{
-		float temp = 1f;
+		float speedMultiplier = 1f;
 
 		// Если происходит ускорение -- acceleration is happening
 		// * Движение к точке назначения 
@@ -124,7 +124,7 @@ public class HeroMovement : MonoBehaviour
 			if (speedKoef >= 0)
 			{
 				// * множитель равняется добавочной скорости -- mlpr equals spddd
-				temp = speedKoef;
+				speedMultiplier = speedKoef;
 			}
 			else
 			{
@@ -132,24 +132,24 @@ public class HeroMovement : MonoBehaviour
 				// * Рассчитываем расстояние от позиции героя до целевой позиции
 				// * Делим на квадрат радиуса максимальной скорости, чтобы вычислить коэффициент скорости
 				// * Скорость уменьшается к точке в соответствии с локальным квадратичным расстоянием
-				temp = Vector3.SqrMagnitude(myTransform.position - targetPos) / maxSpeedRadiusSq;
+				speedMultiplier = Vector3.SqrMagnitude(myTransform.position - targetPos) / maxSpeedRadiusSq;
 
 				// * Возведение в квадрат скорость
-				temp *= temp;
+				speedMultiplier *= speedMultiplier;
 
 				// * Нормализируем номер в диапозоне от 0.2f до 1f
-				temp = Mathf.Clamp(temp, 0.2f, 1f);
+				speedMultiplier = Mathf.Clamp(speedMultiplier, 0.2f, 1f);
 			}
 
 			// * Рассчитываем силу в направлении целевой позиции
-			Vector3 dir = (targetPos - myTransform.position).normalized * acceleration * temp;
+			Vector3 dir = (targetPos - myTransform.position).normalized * acceleration * speedMultiplier;
 
 			// * Рассчитываем актуальную скорость для расчетов дальше
 			// * Динамические расчеты зависят от этого
 			float actualSpeedPercent = 1 - rigidbody.velocity.magnitude / maxSpeed;
 
 			// * Рассчитываем как сильно новое перемещение направлено в противоположную сторону от прошлого перемещения
-			float angle = Vector3.Dot(rigidbody.velocity, dir);
+			float dot = Vector3.Dot(rigidbody.velocity, dir);
 
 			// Vector3.Lerp clamps its weight to 0..1. Moving against the force, or standing still,
 			// gives the full push. Moving along it, the push fades as speed nears maxSpeed, and it
@@ -157,7 +157,7 @@ public class HeroMovement : MonoBehaviour
 			Vector3 newDir = dir * actualSpeedPercent;
 
 			// * Рассчитываем итоговое переключение скорости
-			Vector3 upgradedDir = Vector3.Lerp(dir, newDir, angle);
+			Vector3 upgradedDir = Vector3.Lerp(dir, newDir, dot);
 
 			// * Добавляем скорость
 			rigidbody.AddForce(upgradedDir);
@@ -180,23 +180,23 @@ public class HeroMovement : MonoBehaviour
 			if (targetPosChangedAfterStop && floatingRadius != 0 && !rigidbody.useGravity)
 			{
 				// * Рассчитываем тригонометрически позицию в коридоре
-				Vector3 dir = new Vector3(targetPos.x + Mathf.Cos(floatingSpeed / floatingRadius * Time.time / 1.325f) * floatingRadius,
+				Vector3 hoverPoint = new Vector3(targetPos.x + Mathf.Cos(floatingSpeed / floatingRadius * Time.time / 1.325f) * floatingRadius,
 					targetPos.y + Mathf.Sin(floatingSpeed / floatingRadius * Time.time) * floatingRadius,
 					targetPos.z);
 
 				// * Рассчитываем активное перемещение в стороне от основного
-				Vector3 direction = (dir - myTransform.position).normalized * acceleration * 0.1f * floatingSpeed;
+				Vector3 direction = (hoverPoint - myTransform.position).normalized * acceleration * 0.1f * floatingSpeed;
 
 				// * Расчитываем актуальную скорость для дальнейших расчетов
 				float actualSpeedPercent = 1 - rigidbody.velocity.magnitude / maxSpeed;
 
 				// * Рассчитываем как сильно новое перемещение направлено в противоположную сторону от прошлого перемещения
-				float angle = Vector3.Dot(rigidbody.velocity, direction);
+				float dot = Vector3.Dot(rigidbody.velocity, direction);
 
-				Vector3 br = direction * actualSpeedPercent;
+				Vector3 brakingDir = direction * actualSpeedPercent;
 
 				// * Рассчитываем итоговое переключение скорости
-				Vector3 upgradedDir = Vector3.Lerp(direction, br, angle);
+				Vector3 upgradedDir = Vector3.Lerp(direction, brakingDir, dot);
 
 				// * Добавляем скорость
 				rigidbody.AddForce(upgradedDir);
@@ -217,19 +217,19 @@ public class HeroMovement : MonoBehaviour
 			if (shakeRadiusY != 0)
 				offset.y = Mathf.Sin(shakeSpeed / shakeRadiusY * Time.time) * shakeRadiusY;
 
-			Vector3 dir = myTransform.position + offset;
+			Vector3 shakePoint = myTransform.position + offset;
 
 			// If both radii are 0 the offset is zero, normalizing gives a zero vector, and no
 			// force is added.
-			Vector3 direction = (dir - myTransform.position).normalized * acceleration * 0.1f * shakeSpeed;
+			Vector3 direction = (shakePoint - myTransform.position).normalized * acceleration * 0.1f * shakeSpeed;
 
 			float actualSpeedPercent = 1 - rigidbody.velocity.magnitude / maxSpeed;
 
-			float angle = Vector3.Dot(rigidbody.velocity, direction);
+			float dot = Vector3.Dot(rigidbody.velocity, direction);
 
 			Vector3 brakingDir = direction * actualSpeedPercent;
 
-			Vector3 upgradedDir = Vector3.Lerp(direction, brakingDir, angle);
+			Vector3 upgradedDir = Vector3.Lerp(direction, brakingDir, dot);
 
 			rigidbody.AddForce(upgradedDir);
 		}

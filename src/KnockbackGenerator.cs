@@ -100,8 +100,8 @@ public class KnockbackGenerator : MonoBehaviour {
 	public void GenerateObject() {
 		// The prefab must carry a Knockback component; the cast result is used without a null
 		// check.
-		var aux = (GameObject)Instantiate(knockback.prefab, transform.position, transform.rotation);
-		var kb = (Knockback)aux.GetComponent(typeof(Knockback));
+		var knockbackObject = (GameObject)Instantiate(knockback.prefab, transform.position, transform.rotation);
+		var kb = (Knockback)knockbackObject.GetComponent(typeof(Knockback));
 		kb.SetMaxRadius(knockback.radius);
 		kb.SetStrength(knockback.strength);
 	}

@@ -55,23 +55,22 @@ public class Level25_ContagionSpreading : MonoBehaviour
 	public virtual void InitBlackCells()
 	{
 		numCells = heroController.allCells.Length;
-		// This local shadows the field; the field is the HeroHeadCell array filled below.
-		var blackCells = new Transform[numCells];
+		var blackCellTransforms = new Transform[numCells];
 		whiteCells = new HeroHeadCell[numCells];
 		this.blackCells = new HeroHeadCell[numCells];
 		var blackParent = new GameObject("HeroCells_specialBlack").transform;
 		var myTransform = transform;
 		
-		for (var i = 0; i < blackCells.Length; ++i)
+		for (var i = 0; i < blackCellTransforms.Length; ++i)
 		{
-			blackCells[i] = ((GameObject)Instantiate(heroController.cells.blackCellPrefab, myTransform.position + new Vector3(0, 0, -0.55f - heroController.cells.whiteCells[i].z/50), Quaternion.identity)).transform;
-			blackCells[i].parent = blackParent;
-			blackCells[i].localScale = Vector3.zero;
+			blackCellTransforms[i] = ((GameObject)Instantiate(heroController.cells.blackCellPrefab, myTransform.position + new Vector3(0, 0, -0.55f - heroController.cells.whiteCells[i].z/50), Quaternion.identity)).transform;
+			blackCellTransforms[i].parent = blackParent;
+			blackCellTransforms[i].localScale = Vector3.zero;
 			
 			whiteCells[i] = (HeroHeadCell)heroController.allCells[i].GetComponent(typeof(HeroHeadCell));
-            blackCells[i].localScale = Vector3.zero;
+            blackCellTransforms[i].localScale = Vector3.zero;
 			
-			this.blackCells[i] = (HeroHeadCell)blackCells[i].GetComponent(typeof(HeroHeadCell));
+			this.blackCells[i] = (HeroHeadCell)blackCellTransforms[i].GetComponent(typeof(HeroHeadCell));
 			this.blackCells[i].scale = 0;
 		    if (heroController.cells.whiteCells[i].y > 0) this.blackCells[i].SetScaleRange(new Vector2(heroController.cells.whiteCells[i].x, heroController.cells.whiteCells[i].y));
 			this.blackCells[i].scaleRange = this.blackCells[i].scaleRange * myTransform.localScale.x;
@@ -81,7 +80,7 @@ public class Level25_ContagionSpreading : MonoBehaviour
 			this.blackCells[i].l25_enabled = false;
 		}
 		// Black cells repel each other in a ring, like the white ones, once all of them exist.
-		for (var i = 0; i < blackCells.Length; ++i)
-			this.blackCells[i].SetRepelNeighbours(blackCells[(i + 1) % blackCells.Length]);
+		for (var i = 0; i < blackCellTransforms.Length; ++i)
+			this.blackCells[i].SetRepelNeighbours(blackCellTransforms[(i + 1) % blackCellTransforms.Length]);
 	}
 }

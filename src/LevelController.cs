@@ -85,9 +85,9 @@ public class LevelController : MonoBehaviour {
 		CompleteUpdate();
 		
 		if(levelUpPrefab!=null){
-			var aux = (GameObject)Instantiate(levelUpPrefab, transform.position, transform.rotation);
-			((ParticleSystem)aux.GetComponent(typeof(ParticleSystem))).startColor = particlesColor;
-			aux.transform.parent = transform;
+			var levelUpEffect = (GameObject)Instantiate(levelUpPrefab, transform.position, transform.rotation);
+			((ParticleSystem)levelUpEffect.GetComponent(typeof(ParticleSystem))).startColor = particlesColor;
+			levelUpEffect.transform.parent = transform;
 		}
 			
 		if(levelUpSound!=null)
@@ -149,14 +149,14 @@ public class LevelController : MonoBehaviour {
 			}
 			
 			// A head model must exist for every level, while misc models may be left empty.
-			var cabezaJueguito = (GameObject)Instantiate(models_head[actualLevel-1], transform.position, head.rotation);
-			cabezaJueguito.transform.parent = head;
+			var headModel = (GameObject)Instantiate(models_head[actualLevel-1], transform.position, head.rotation);
+			headModel.transform.parent = head;
 			
 			if(fCtr!=null)
-				fCtr.UpdateMaterial(cabezaJueguito);
+				fCtr.UpdateMaterial(headModel);
 			else{
 				if(GetComponent(typeof (FollowerController_Player))!=null)
-					((FollowerController_Player)GetComponent(typeof (FollowerController_Player))).UpdateMaterial(cabezaJueguito);
+					((FollowerController_Player)GetComponent(typeof (FollowerController_Player))).UpdateMaterial(headModel);
 			}
 			
 			if(models_misc[actualLevel-1]!=null)
@@ -196,9 +196,9 @@ public class LevelController : MonoBehaviour {
 		
 		// Followers get a full heal even when doNotOverrideHealth skipped it in CompleteUpdate.
 		if( GetComponent(typeof (FollowerController))!=null){
-		    var heal = (HealthController)GetComponent(typeof (HealthController));			
-			heal.startHealth = heal.maxHealth;
-			heal.Heal();
+		    var healthController = (HealthController)GetComponent(typeof (HealthController));			
+			healthController.startHealth = healthController.maxHealth;
+			healthController.Heal();
 		}
 		
 	}

@@ -195,22 +195,22 @@ public class MudGenerator : MonoBehaviour
 				break;
 		}
 
-		GameObject gameObject = (GameObject)Instantiate(mudPrefab, position, transform.rotation);
+		GameObject dropObject = (GameObject)Instantiate(mudPrefab, position, transform.rotation);
 		// The prefab must carry MudDrop and a Rigidbody.
-		MudDrop mudDrop = (MudDrop)gameObject.GetComponent(typeof(MudDrop));
+		MudDrop mudDrop = (MudDrop)dropObject.GetComponent(typeof(MudDrop));
 		mudDrop.SetDuration(this.mudDrop.mudDropDuration);
 		mudDrop.SetScaleKoef(Random.Range(this.mudDrop.minDropScale, this.mudDrop.maxDropScale));
-		gameObject.rigidbody.useGravity = this.mudDrop.useGravity;
-		gameObject.rigidbody.mass = this.mudDrop.mudDropMass;
-		gameObject.rigidbody.drag = this.mudDrop.mudDropDrag;
-		gameObject.rigidbody.velocity = transform.right * Random.Range(this.mudDrop.minDropInitSpeed.x, this.mudDrop.maxDropInitSpeed.x) + transform.up * Random.Range(this.mudDrop.minDropInitSpeed.y, this.mudDrop.maxDropInitSpeed.y);
+		dropObject.rigidbody.useGravity = this.mudDrop.useGravity;
+		dropObject.rigidbody.mass = this.mudDrop.mudDropMass;
+		dropObject.rigidbody.drag = this.mudDrop.mudDropDrag;
+		dropObject.rigidbody.velocity = transform.right * Random.Range(this.mudDrop.minDropInitSpeed.x, this.mudDrop.maxDropInitSpeed.x) + transform.up * Random.Range(this.mudDrop.minDropInitSpeed.y, this.mudDrop.maxDropInitSpeed.y);
 
 		// Consecutive drops are linked both ways so each pulls toward its neighbours and forms a
 		// chain.
 		if (prevDrop != null)
 		{
 			mudDrop.SetNeighboringDrop(prevDrop.transform);
-			prevDrop.SetNeighboringDrop(gameObject.transform);
+			prevDrop.SetNeighboringDrop(dropObject.transform);
 		}
 
 		prevDrop = mudDrop;

@@ -106,7 +106,7 @@ public class Mushrooms : MonoBehaviour
 			}
 			else
 			{
-				bool flag = false;
+				bool isRecentlyReleased = false;
 				int index = 0;
 
 				while (true)
@@ -115,7 +115,7 @@ public class Mushrooms : MonoBehaviour
 					{
 						if (other == recentlyReleased[index])
 						{
-							flag = true;
+							isRecentlyReleased = true;
 							break;
 						}
 
@@ -126,7 +126,7 @@ public class Mushrooms : MonoBehaviour
 					break;
 				}
 
-				if (!flag)
+				if (!isRecentlyReleased)
 				{
 					FixedJoint fixedJoint = (FixedJoint)targetObject.AddComponent(typeof(FixedJoint));
 					fixedJoint.connectedBody = other.rigidbody;

@@ -51,8 +51,8 @@ public class MyMath : MonoBehaviour
 
 		// No wrap for negative angles here, so a negative deg gives a negative index; callers must
 		// pass non-negative degrees.
-		int num = (int)(deg * goniomInvPrecision % goniomPeriod);
-		return sinLUT[num];
+		int index = (int)(deg * goniomInvPrecision % goniomPeriod);
+		return sinLUT[index];
 	}
 
 	public static float CosDeg(float deg)
@@ -62,8 +62,8 @@ public class MyMath : MonoBehaviour
 			SetupGoniomLUT();
 		}
 
-		int num = (int)(deg * goniomInvPrecision % goniomPeriod);
-		return cosLUT[num];
+		int index = (int)(deg * goniomInvPrecision % goniomPeriod);
+		return cosLUT[index];
 	}
 
 	public static float Sin(float rad)
@@ -75,14 +75,14 @@ public class MyMath : MonoBehaviour
 
 		// Radians are converted to degrees and truncated toward zero, so -0.5 degrees maps to
 		// entry 0, and -1.5 to -1, which wraps to 359.
-		int num = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % goniomPeriod);
+		int index = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % goniomPeriod);
 
-		if (num < 0)
+		if (index < 0)
 		{
-			num += sinLUT.Length;
+			index += sinLUT.Length;
 		}
 
-		return sinLUT[num];
+		return sinLUT[index];
 	}
 
 	public static float Cos(float rad)
@@ -92,14 +92,14 @@ public class MyMath : MonoBehaviour
 			SetupGoniomLUT();
 		}
 
-		int num = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % goniomPeriod);
+		int index = (int)(rad * Mathf.Rad2Deg * goniomInvPrecision % goniomPeriod);
 
-		if (num < 0)
+		if (index < 0)
 		{
-			num += cosLUT.Length;
+			index += cosLUT.Length;
 		}
 
-		return cosLUT[num];
+		return cosLUT[index];
 	}
 
 	public virtual void Main()

@@ -33,9 +33,9 @@ public class Payback : MonoBehaviour
 
 		// Alpha fades from 1 to 0 as the wave grows. The shared material is changed, so every
 		// object using it fades with it.
-		float num = 1f - actScale / maxRadius;
+		float alpha = 1f - actScale / maxRadius;
 		Color color = renderer.sharedMaterial.color;
-		color.a = num;
+		color.a = alpha;
 		renderer.sharedMaterial.color = color;
 
 		if (maxRadius - actScale <= 0)

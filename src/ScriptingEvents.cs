@@ -207,11 +207,11 @@ public class C_ScriptedEvent
 					}
 				}
 			}
-			GUIController pmgrs = ( GUIController ) UnityEngine.Object.FindObjectOfType(typeof( GUIController ));
+			GUIController guiController = ( GUIController ) UnityEngine.Object.FindObjectOfType(typeof( GUIController ));
 			// A non-zero duration only acts as a true flag for LoadNextLevel; its size is not
 			// used.
-			if ( pmgrs != null )
-				pmgrs.LoadNextLevel( ( duration != 0 ) ? true : false );
+			if ( guiController != null )
+				guiController.LoadNextLevel( ( duration != 0 ) ? true : false );
 		} else if (eventType == ScriptingEventType.enableGravity) {
 			if(singleTarget.rigidbody != null)
 				singleTarget.rigidbody.useGravity = true;

@@ -83,7 +83,7 @@ public class Snake : MonoBehaviour
 		// The plain LineRenderer only serves the editor preview in OnDrawGizmos.
 		Destroy(GetComponent(typeof(LineRenderer)));
 		int i;
-		SnakeSegment[] segmentsScriptPic = new SnakeSegment[numSegments];
+		SnakeSegment[] segmentScripts = new SnakeSegment[numSegments];
 		segments = new Transform[numSegments];
 		for (i = 0; i < numSegments; ++i)
 		{
@@ -103,7 +103,7 @@ public class Snake : MonoBehaviour
 					segment = new GameObject("SnakeSegment " + i);
 			}
 			
-			segmentsScriptPic[i] = (SnakeSegment) segment.AddComponent(typeof(SnakeSegment));
+			segmentScripts[i] = (SnakeSegment) segment.AddComponent(typeof(SnakeSegment));
 			SphereCollider collider = (SphereCollider) segment.GetComponent(typeof(SphereCollider));
 			collider.radius = segmentsRadius;
 			if (i != 0)
@@ -139,14 +139,14 @@ public class Snake : MonoBehaviour
 		for (i = 0; i < numSegments; ++i)
 		{
 			float x = i;
-			segmentsScriptPic[i].prevSegment = i <= 0 ? null : segmentsScriptPic[i-1];
-			segmentsScriptPic[i].nextSegment = i >= numSegments-1 ? null : segmentsScriptPic[i+1];
-			segmentsScriptPic[i].sinAmplitude = Mathf.Lerp(sinAmplitude.x, sinAmplitude.y, x / (numSegments - 1));
+			segmentScripts[i].prevSegment = i <= 0 ? null : segmentScripts[i-1];
+			segmentScripts[i].nextSegment = i >= numSegments-1 ? null : segmentScripts[i+1];
+			segmentScripts[i].sinAmplitude = Mathf.Lerp(sinAmplitude.x, sinAmplitude.y, x / (numSegments - 1));
 			// Each segment's wave phase lags the previous one by sinShift, and amplitude runs from
 			// sinAmplitude.x at the head to sinAmplitude.y at the tail.
-			segmentsScriptPic[i].sinShift = -i * sinShift;
-			segmentsScriptPic[i].segmentsDistanceMultiplier = segmentsDistanceMultiplier;
-			segmentsScriptPic[i].Init(this);
+			segmentScripts[i].sinShift = -i * sinShift;
+			segmentScripts[i].segmentsDistanceMultiplier = segmentsDistanceMultiplier;
+			segmentScripts[i].Init(this);
 		}
 		
 		// The first numSegmentsWithoutLineRenderer segments are left out of the line; if at most

@@ -67,13 +67,13 @@ public class Vertex_anim : MonoBehaviour
 		if(renderer.isVisible)
 		{
 			var vertices = mesh.vertices;
-			for(var i1 = 0; i1 < numVertices; i1++)
+			for(var i = 0; i < numVertices; i++)
 			{
 				// Time is converted to degrees and wrapped by the period. Example: at 1 second
 				// with speed 1 and multiplier 1 it gives 57, i.e. 57.3 degrees truncated.
-				time = (int)(Time.time*animSpeed*timeMultipliers[i1]*180/Mathf.PI * goniomInvPrecision%goniomPeriod);
-				vertices[i1].x = defVertices[i1].x + sinLUT[time] * animAmplitude;
-				vertices[i1].y = defVertices[i1].y + cosLUT[time] * animAmplitude;
+				time = (int)(Time.time*animSpeed*timeMultipliers[i]*180/Mathf.PI * goniomInvPrecision%goniomPeriod);
+				vertices[i].x = defVertices[i].x + sinLUT[time] * animAmplitude;
+				vertices[i].y = defVertices[i].y + cosLUT[time] * animAmplitude;
 			}
 			mesh.vertices = vertices;
 		}
