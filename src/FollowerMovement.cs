@@ -159,20 +159,20 @@ public class FollowerMovement : MonoBehaviour {
 	}
 	
 	public virtual void IdleMovement () {
-		Vector2 koef = new Vector2();
+		Vector2 offset = new Vector2();
 		// A new idle target is picked on arrival within 0.8 units (0.64 squared) or after 5
 		// seconds.
 		if (Vector3.SqrMagnitude(myTransform.position-targetPos) < 0.64F ||
 		  !(lastTimeIdleTargetPosChanged+5 >= Time.time)) {
 			if(guardArea == null) {
-				koef = Random.insideUnitCircle*Random.Range(0.5F, 2.5F);
+				offset = Random.insideUnitCircle*Random.Range(0.5F, 2.5F);
 				// Targets lie in the z = 0 plane around idlePos, 0.5 to 2.5 units away.
-				targetPos = new Vector3(idlePos.x + koef.x, idlePos.y + koef.y, 0);
+				targetPos = new Vector3(idlePos.x + offset.x, idlePos.y + offset.y, 0);
 				idleSpeedKoef = Random.Range(0.025F, 0.2F);
 			}
 			else {
-				koef = Random.insideUnitCircle*Random.Range(0.3F, 1F)*guardArea.radius;
-				targetPos = new Vector3(guardArea.transform.position.x + koef.x, guardArea.transform.position.y + koef.y, 0);
+				offset = Random.insideUnitCircle*Random.Range(0.3F, 1F)*guardArea.radius;
+				targetPos = new Vector3(guardArea.transform.position.x + offset.x, guardArea.transform.position.y + offset.y, 0);
 				idleSpeedKoef = Random.Range(guardArea.idleMovementSpeedMultiplier.x, guardArea.idleMovementSpeedMultiplier.y);
 			}
 			lastTimeIdleTargetPosChanged = Time.time;
@@ -195,9 +195,8 @@ public class FollowerMovement : MonoBehaviour {
 	/// </summary>
 	public virtual void SetGuardArea (GuardArea ga) {
 		guardArea = ga;
-		Vector2 koef = new Vector2();
-		koef = Random.insideUnitCircle*Random.Range(0.3F, 1F)*guardArea.radius;
-		targetPos = new Vector3(guardArea.transform.position.x + koef.x, guardArea.transform.position.y + koef.y, 0);
+		Vector2 offset = Random.insideUnitCircle*Random.Range(0.3F, 1F)*guardArea.radius;
+		targetPos = new Vector3(guardArea.transform.position.x + offset.x, guardArea.transform.position.y + offset.y, 0);
 		idleSpeedKoef = Random.Range(guardArea.idleMovementSpeedMultiplier.x, guardArea.idleMovementSpeedMultiplier.y);
 	}
 	

@@ -163,7 +163,7 @@ public class HealthController : MonoBehaviour {
 
 		
 		Egg egg = (Egg)GetComponent(typeof(Egg));
-		if (egg != null && egg != null)
+		if (egg != null)
 			particlesColor = egg.TryOpenBy(attacker);
 		
 		if (deathPrefab != null)

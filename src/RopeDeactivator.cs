@@ -103,21 +103,17 @@ public partial class RopeDeactivator : MonoBehaviour
     {
         Vector3[] actPoss = null;
         Quaternion[] actRots = null;
-        int i = default(int);
+        int i = 0;
         if (!isBarrier)
         {
             actPoss = new Vector3[segments.Length];
             actRots = new Quaternion[segments.Length];
-            i = 0;
 
             for (i = 0; i < segments.Length; i++)
             {
                 actPoss[i] = segments[i].position;
                 actRots[i] = segments[i].rotation;
             }
-
-
-            i = 0;
 
             for (i = 0; i < segments.Length; i++)
             {
@@ -136,8 +132,6 @@ public partial class RopeDeactivator : MonoBehaviour
 
         if (!isBarrier)
         {
-            i = 0;
-
             for (i = 0; i < segments.Length; i++)
             {
                 segments[i].position = actPoss[i];

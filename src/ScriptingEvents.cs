@@ -147,7 +147,7 @@ public class C_ScriptedEvent
 			//- eventValue equal to 0 plays it once and destroys it afterwards, anything else loops
 			if(eventValue == 0)
 				((DelayedDestroy) soundObject.AddComponent(typeof(DelayedDestroy))).delay = sound.length + 1;
-			audioSourceComponent.loop = (eventValue == 0) ? false : true;
+			audioSourceComponent.loop = eventValue != 0;
 			audioSourceComponent.clip = sound;
 			audioSourceComponent.Play();
 		} else if (eventType == ScriptingEventType.assignGuardAreaToFollowers) {
@@ -203,7 +203,7 @@ public class C_ScriptedEvent
 					} else {
 						fc = ( FollowerController ) followerObj.GetComponent( typeof ( FollowerController ) );
 						if ( fc != null )
-							( ( FollowerController ) followerObj.GetComponent( typeof ( FollowerController ) ) ).enteringTunnel = true;
+							fc.enteringTunnel = true;
 					}
 				}
 			}
@@ -211,7 +211,7 @@ public class C_ScriptedEvent
 			// A non-zero duration only acts as a true flag for LoadNextLevel; its size is not
 			// used.
 			if ( guiController != null )
-				guiController.LoadNextLevel( ( duration != 0 ) ? true : false );
+				guiController.LoadNextLevel( duration != 0 );
 		} else if (eventType == ScriptingEventType.enableGravity) {
 			if(singleTarget.rigidbody != null)
 				singleTarget.rigidbody.useGravity = true;
@@ -240,7 +240,7 @@ public class C_ScriptedEvent
 		} else if (eventType == ScriptingEventType.shakeCamera) {
 			// The sign of eventValue selects the shake variant passed as the third argument, its
 			// magnitude the strength; -2 shakes with strength 2 and the flag set.
-			CameraMovement.Vibrate( Math.Abs( eventValue ), duration, ( ( eventValue < 0 ) ? true : false ) );
+			CameraMovement.Vibrate( Math.Abs( eventValue ), duration, eventValue < 0 );
 		} else if (eventType == ScriptingEventType.shakeHero) {
 			HeroMovement heroScript = ( HeroMovement ) singleTarget.GetComponent( typeof( HeroMovement ) );
 			if ( heroScript != null ) {
